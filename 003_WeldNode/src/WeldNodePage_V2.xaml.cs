@@ -1,0 +1,790 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using System.Data;
+using System.Net.Mail;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Data;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.ComponentModel;
+using TMcraft;
+using WeavePath;
+using Newtonsoft.Json;
+using HslCommunication.ModBus;
+using KeyPad;
+
+namespace WeldNode
+{
+    public partial class UserControl1 : UserControl, ITMcraftNodeEntry
+    {
+        #region Test Weld Device!
+        /// <summary>
+        /// Test-fires the welder: writes the OFF digital outputs, computes the voltage and current
+        /// outputs into project variables, then writes Variables_ArcB entries 10 to 14 to the
+        /// fieldbus over one Modbus TCP connection. Any exception is shown in a message box, and no
+        /// write after it is attempted.
+        /// </summary>
+        private void TestArcB_MouseUp(object sender, EventArgs e) //試焊按鈕控制
+        {
+            // Clearing bTestModbus and then sleeping 80 ms blocks the UI thread. Keep the clear
+            // ahead of the connection below, because other code reading bTestModbus runs against
+            // the same device.
+            bTestModbus = false;
+            Thread.Sleep(80);
+
+            try
+            {
+                /*  Set OFF IO  */
+                if (TMNodeEditor != null)
+                {
+                    // The list index is used as the output channel number, so IO_ArcB_Off must
+                    // stay in channel order. A true entry drives the channel high and a null entry
+                    // drives it low. A false entry leaves the channel untouched.
+                    for (int i = 0; i < IO_ArcB_Off.Count; i++)
+                    {
+                        if (IO_ArcB_Off[i].IO_Value == true)
+                            TMNodeEditor.IOProvider.WriteDigitOutput(IO_TYPE.IO_TYPE_CONTROLLER, 0, i, true);
+                        else if (IO_ArcB_Off[i].IO_Value == null)
+                            TMNodeEditor.IOProvider.WriteDigitOutput(IO_TYPE.IO_TYPE_CONTROLLER, 0, i, false);
+                    }
+
+
+                    // Variables[46] and Variables[47] hold formula text that names the target
+                    // variable. The target value is substituted in as text, and DataTable.Compute
+                    // evaluates the result. For example, "var_Weld_VoltageTarget1*2+1" with a
+                    // target of 20 evaluates to 41. A formula that does not parse throws into the
+                    // catch below.
+                    string voltage_compute = Variables[46].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
+                    var voltage_temp = new DataTable().Compute(voltage_compute, null);
+                    // Compute may return an int, a decimal or a double. Going through ToString and
+                    // float.Parse turns any of them into the float output field.
+                    fWeld_VoltageOutput1 = float.Parse(voltage_temp.ToString());
+                    string current_compute = Variables[47].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
+                    var current_temp = new DataTable().Compute(current_compute, null);
+                    fWeld_CurrentOutput1 = float.Parse(current_temp.ToString());
+
+                    List<string[]> arg_list = new List<string[]>();
+                    string[] arg1 = new string[] { "var_Weld_VoltageOutput1", fWeld_VoltageOutput1.ToString() };
+                    string[] arg2 = new string[] { "var_Weld_CurrentOutput1", fWeld_CurrentOutput1.ToString() };
+                    arg_list.Add(arg1);
+                    arg_list.Add(arg2);
+                    // Both outputs go to the project in one call, so the variable side holds the
+                    // computed values before any fieldbus write.
+                    TMNodeEditor.VariableProvider.ChangeProjectVariableValue(arg_list);
+                }
+
+                // Port 502 with station 1 is fixed, and only the IP address comes from TB_Modbus.
+                // A new client is built on every press.
+                ModbusTcpNet modbusTcp = new ModbusTcpNet(TB_Modbus.Text, 502, 1);
+                bool connflag = modbusTcp.ConnectServer().IsSuccess;
+                // The short pause after connecting blocks the UI thread before the first write.
+                Thread.Sleep(30);
+
+                if (connflag)
+                {
+                    // The five blocks below differ only in the index, 10 to 14. A Var_Name of "-1"
+                    // means the slot has no mapping. Otherwise Var_Name is an index into
+                    // ModbusSetting, and Var_Data is the value to send.
+                    if (Variables_ArcB[10].Var_Name != "-1")
+                    {
+                        // Convert.ToInt16 throws on text that is not an integer or lies outside
+                        // -32768..32767. Either failure lands in the catch, which skips the
+                        // remaining writes and also the ConnectClose call.
+                        int temp = Convert.ToInt16(Variables_ArcB[10].Var_Name);
+                        if (ModbusSetting[temp].Modbus_Type == 0)
+                        {
+                            // Type 0 is a register write, scaled as value*ScaleMul+ScaleAdd and
+                            // rounded. For example, 12.5 with Mul 10 and Add 0 gives 125. The
+                            // ushort cast wraps negatives and anything over 65535 instead of
+                            // clamping them.
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), (ushort)Math.Round(Convert.ToSingle(Variables_ArcB[10].Var_Data) * ModbusSetting[temp].Modbus_ScaleMul + ModbusSetting[temp].Modbus_ScaleAdd));
+                        }
+                        else if (ModbusSetting[temp].Modbus_Type == 1)
+                        {
+                            // Type 1 is a coil write. The value is rounded, so anything that
+                            // rounds to 0 is false and everything else is true. Any other
+                            // Modbus_Type value writes nothing.
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), Convert.ToBoolean(Math.Round(Convert.ToSingle(Variables_ArcB[10].Var_Data))));
+                        }
+                    }
+                    if (Variables_ArcB[11].Var_Name != "-1")
+                    {
+                        int temp = Convert.ToInt16(Variables_ArcB[11].Var_Name);
+                        if (ModbusSetting[temp].Modbus_Type == 0)
+                        {
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), (ushort)Math.Round(Convert.ToSingle(Variables_ArcB[11].Var_Data) * ModbusSetting[temp].Modbus_ScaleMul + ModbusSetting[temp].Modbus_ScaleAdd));
+                        }
+                        else if (ModbusSetting[temp].Modbus_Type == 1)
+                        {
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), Convert.ToBoolean(Math.Round(Convert.ToSingle(Variables_ArcB[11].Var_Data))));
+                        }
+                    }
+                    if (Variables_ArcB[12].Var_Name != "-1")
+                    {
+                        int temp = Convert.ToInt16(Variables_ArcB[12].Var_Name);
+                        if (ModbusSetting[temp].Modbus_Type == 0)
+                        {
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), (ushort)Math.Round(Convert.ToSingle(Variables_ArcB[12].Var_Data) * ModbusSetting[temp].Modbus_ScaleMul + ModbusSetting[temp].Modbus_ScaleAdd));
+                        }
+                        else if (ModbusSetting[temp].Modbus_Type == 1)
+                        {
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), Convert.ToBoolean(Math.Round(Convert.ToSingle(Variables_ArcB[12].Var_Data))));
+                        }
+                    }
+                    if (Variables_ArcB[13].Var_Name != "-1")
+                    {
+                        int temp = Convert.ToInt16(Variables_ArcB[13].Var_Name);
+                        if (ModbusSetting[temp].Modbus_Type == 0)
+                        {
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), (ushort)Math.Round(Convert.ToSingle(Variables_ArcB[13].Var_Data) * ModbusSetting[temp].Modbus_ScaleMul + ModbusSetting[temp].Modbus_ScaleAdd));
+                        }
+                        else if (ModbusSetting[temp].Modbus_Type == 1)
+                        {
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), Convert.ToBoolean(Math.Round(Convert.ToSingle(Variables_ArcB[13].Var_Data))));
+                        }
+                    }
+                    if (Variables_ArcB[14].Var_Name != "-1")
+                    {
+                        int temp = Convert.ToInt16(Variables_ArcB[14].Var_Name);
+                        if (ModbusSetting[temp].Modbus_Type == 0)
+                        {
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), (ushort)Math.Round(Convert.ToSingle(Variables_ArcB[14].Var_Data) * ModbusSetting[temp].Modbus_ScaleMul + ModbusSetting[temp].Modbus_ScaleAdd));
+                        }
+                        else if (ModbusSetting[temp].Modbus_Type == 1)
+                        {
+                            modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), Convert.ToBoolean(Math.Round(Convert.ToSingle(Variables_ArcB[14].Var_Data))));
+                        }
+                    }
+                    // The connection is closed only on the success path. An exception in any write
+                    // skips this line.
+                    modbusTcp.ConnectClose();
+
+                }
+                else
+                {
+                    MessageBox.Show("Connect Error!");
+                }
+
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Test ArcB Error: \n" + ex.Message);
+            }
+
+
+        }
+        #endregion
+
+        #region Move to point True/False
+        /// <summary>
+        /// Ends move-to-point mode. It stops the jog, cancels the pending move token and re-enables
+        /// the controls that were locked while the arm moved.
+        /// </summary>
+        private void MoveToPoint_Unchecked(object sender, RoutedEventArgs e)
+        {
+            if (TMNodeEditor != null) TMNodeEditor.RobotJogProvider.StopJog();
+
+            txtMoveToPoint.Text = "Move to Point";
+            imgMoveToPoint.Visibility = Visibility.Collapsed;
+            txtMoveToPoint2.Visibility = Visibility.Collapsed;
+
+            Toggle_Reverse.Visibility = Visibility.Hidden;
+            lineReverse.Visibility = Visibility.Hidden;
+
+            blockMovetoPoint.Visibility = Visibility.Hidden;
+
+            // cts_mtp must already exist when this handler fires. A null token throws here, after
+            // the jog has already been stopped.
+            cts_mtp.Cancel();
+
+            OverwriteWithPose.IsEnabled = true;
+            Add_Button.IsEnabled = true;
+            CB_Functon.IsEnabled = true;
+            CB_WD.IsEnabled = true;
+            CB_WP.IsEnabled = true;
+            CB_MP.IsEnabled = true;
+            Tab_WD.IsEnabled = true;
+            Tab_WP.IsEnabled = true;
+            Tab_MP.IsEnabled = true;
+            Tab_Settings.IsEnabled = true;
+        }
+        #endregion
+
+        #region Weld Path List Check
+        /// <summary>
+        /// Checks that the function sequence of the weld path is valid. It returns 1 after playing
+        /// the matching error animation, and 0 when the path passes or is empty. Function codes 1
+        /// to 4 may not be used on the first or the last point.
+        /// </summary>
+        private int Check_Weld_Path()
+        {
+            int move_count = 0;
+            for (int i = 0; i < weldpointCollection.Count; i++)
+            {
+                // This tests index 0 on every pass, not index i. It rejects a path whose first
+                // point has Function 1 to 4, and that is why the lookups of i-1 further down never
+                // reach index -1.
+                if (weldpointCollection[0].Function > 0 && weldpointCollection[0].Function < 5)
+                {
+                    Storyboard sb = FindResource("MoveGenerationError") as Storyboard;
+                    sb.Begin();
+                    return 1;
+                }
+                if (i == weldpointCollection.Count - 1)
+                {
+                    if (weldpointCollection[i].Function > 0 && weldpointCollection[i].Function < 5)
+                    {
+                        Storyboard sb = FindResource("MoveGenerationError") as Storyboard;
+                        sb.Begin();
+                        return 1;
+                    }
+                }
+                // A Function 2 point must be followed directly by a Function 3 point. Together
+                // they make one arc pair.
+                if (weldpointCollection[i].Function == 2)
+                {
+                    if (i >= weldpointCollection.Count - 1)
+                    {
+                        Storyboard sb = FindResource("ArcGenerationError") as Storyboard;
+                        sb.Begin();
+                        return 1;
+                    }
+                    if (weldpointCollection[i + 1].Function != 3)
+                    {
+                        Storyboard sb = FindResource("ArcGenerationError") as Storyboard;
+                        sb.Begin();
+                        return 1;
+                    }
+                }
+                // A Function 3 point must come directly after a Function 2 point.
+                if (weldpointCollection[i].Function == 3)
+                {
+                    if (weldpointCollection[i - 1].Function != 2)
+                    {
+                        Storyboard sb = FindResource("ArcGenerationError") as Storyboard;
+                        sb.Begin();
+                        return 1;
+                    }
+                }
+                // A run of Function 4 points needs at least two members. Only the first point of a
+                // run checks that the next point is also 4.
+                if (weldpointCollection[i].Function == 4)
+                {
+                    if (weldpointCollection[i - 1].Function != 4)
+                    {
+                        if (i >= weldpointCollection.Count - 1)
+                        {
+                            Storyboard sb = FindResource("SplineGenerationError") as Storyboard;
+                            sb.Begin();
+                            return 1;
+                        }
+                        if (weldpointCollection[i + 1].Function != 4)
+                        {
+                            Storyboard sb = FindResource("SplineGenerationError") as Storyboard;
+                            sb.Begin();
+                            return 1;
+                        }
+                    }
+                }
+                if (weldpointCollection[i].Function == 5)
+                {
+                    move_count++;
+                }
+                // Function 5 points must appear an even number of times across the whole path. The
+                // count is checked only on the last pass, after every point has been counted.
+                if (i + 1 == weldpointCollection.Count && move_count % 2 == 1)
+                {
+                    Storyboard sb = FindResource("MidPointGenerationError") as Storyboard;
+                    sb.Begin();
+                    return 1;
+                }
+
+            }
+            return 0;
+        }
+        #endregion
+
+        #region Check MTP Status
+        /// <summary>
+        /// Cancels an active move-to-point from code. mtp_change is set before IsChecked is
+        /// cleared, so the Unchecked handler that runs next can tell this came from code and not
+        /// from the user.
+        /// </summary>
+        private void Check_MTP_Status()
+        {
+            if (MoveToPoint.IsChecked == true)
+            {
+                if (TMNodeEditor != null) TMNodeEditor.RobotJogProvider.StopJog();
+                mtp_change = true;
+                MoveToPoint.IsChecked = false;
+                CB_Functon.IsHitTestVisible = true;
+                CB_Functon.Focusable = true;
+                CB_WD.IsHitTestVisible = true;
+                CB_WD.Focusable = true;
+                CB_WP.IsHitTestVisible = true;
+                CB_WP.Focusable = true;
+                CB_MP.IsHitTestVisible = true;
+                CB_MP.Focusable = true;
+                WeldPath.IsEnabled = true;
+            }
+        }
+        #endregion
+
+        #region Tab Selection Changed
+        /// <summary>
+        /// WPF bubbles SelectionChanged up from inner selectors such as DataGrids. Comparing the
+        /// index with regTabSelected makes the reset run only when the tab really changes.
+        /// </summary>
+        private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (tabControl1.SelectedIndex != regTabSelected)
+            {
+                regTabSelected = tabControl1.SelectedIndex;
+                if (WeldDevice != null && WeaveProgram != null && MLDisplay != null && ModbusSetting != null)
+                {
+                    // Leaving a tab throws away uncommitted edits. Data_Initial(-1) resets the
+                    // data, every edit flag is cleared, and any open grid edit is cancelled. The
+                    // reset runs only after all four collections exist.
+                    Data_Initial(-1);
+                    for (int i = 0; i < WeldDevice.Count; i++)
+                    {
+                        WeldDevice[i].WD_Edit = false;
+                    }
+                    for (int i = 0; i < WeaveProgram.Count; i++)
+                    {
+                        WeaveProgram[i].WP_Edit = false;
+                    }
+                    for (int i = 0; i < MLDisplay.Count; i++)
+                    {
+                        MLDisplay[i].ML_Edit = false;
+                    }
+                    for (int i = 0; i < ModbusSetting.Count; i++)
+                    {
+                        ModbusSetting[i].Modbus_Edit = false;
+                    }
+                    // regMLList is 1-based, and 0 means no list is selected. The list that was
+                    // selected before is loaded again after the reset.
+                    if (regMLList != 0)
+                    {
+                        Data_Initial(regMLList - 1);
+                    }
+                    Welding_Device_DataGrid.CancelEdit();
+                    Weave_Path_DataGrid.CancelEdit();
+                    ML_Content_DataGrid.CancelEdit();
+                    Modbus_DataGrid.CancelEdit();
+                    Welding_Device_DataGrid.Items.Refresh();
+                    Weave_Path_DataGrid.Items.Refresh();
+                    ML_Content_DataGrid.Items.Refresh();
+                    Modbus_DataGrid.Items.Refresh();                  
+                    
+                }
+            }
+        }
+        #endregion
+
+        #region Display MLProgram
+        /// <summary>
+        /// index is a 1-based ML_Num, and the list position used is index-1. Every program is
+        /// assumed to hold at least 30 rows, and MLProgram to be ordered by ML_Num.
+        /// </summary>
+        private void Display_MLProgram(int index)
+        {
+            MLLists tempvalue = MLProgram.Where(x => x.ML_Num == index).FirstOrDefault();
+            MLDisplay.Clear();
+            for (int i = 0; i < 30; i++)
+            {
+                MLDisplay.Add(MLProgram[index-1].Program[i]);
+            }
+            ML_Content_DataGrid.Items.Refresh();
+        }
+        #endregion
+
+        #region Listview Click
+        private void ListViewItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            MLLists ListviewItem = (sender as FrameworkElement).DataContext as MLLists;
+            if (ListviewItem != null)
+            {
+                Display_MLProgram(ListviewItem.ML_Num);
+                // regML keeps copies of the displayed rows, with the edit flag set to false, as a
+                // snapshot that later edits of MLDisplay can be compared with or reverted to.
+                regML.Clear();
+                for (int i = 0; i < MLDisplay.Count; i++)
+                {
+                    regML.Add(new ML(MLDisplay[i].ML_Num, MLDisplay[i].ML_OnOff, MLDisplay[i].ML_X, MLDisplay[i].ML_Z, MLDisplay[i].ML_Ry, MLDisplay[i].ML_Rz, MLDisplay[i].ML_PRy, false));
+                }
+                regMLList = ListviewItem.ML_Num;
+            }
+        }
+        #endregion
+
+        #region Keypad
+        /// <summary>
+        /// Opens the on-screen keypad next to the tapped TextBox when Variables[33] enables it.
+        /// Only one keypad is kept open at a time.
+        /// </summary>
+        private void Textbox_Num_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            if (Variables[33].Var_Bool)
+            {
+                try
+                {
+                    bnumpad = true;
+                    var numpad = Application.Current.Windows.OfType<Keypad>().FirstOrDefault();
+                    if (numpad != null)
+                    {
+                        numpad.Close();
+                    }
+                    var window = Window.GetWindow(this);
+                    var window_numpad = new Keypad(window);
+                    window_numpad.WindowStartupLocation = WindowStartupLocation.Manual;
+                    var pos1 = sender as TextBox;
+                    var p = ((UIElement)pos1).TransformToAncestor(window).Transform(new Point(0, 0));
+                    var posx = p.X;
+                    var posy = p.Y;
+                    window_numpad.Left = window.Left + posx + ((FrameworkElement)pos1).ActualWidth * 1.1;
+                    window_numpad.Top = window.Top + posy + ((FrameworkElement)pos1).ActualHeight * 1.55;
+                    // When less than 313 px is left below the box, the keypad moves above it. When
+                    // less than 300 px is left to the right, it shifts 400 px left.
+                    if ((SystemParameters.FullPrimaryScreenHeight - window.Top - posy) < 313) //15+281+17
+                    {
+                        window_numpad.Top = window.Top + posy + ((FrameworkElement)pos1).ActualHeight * 1.5 - 343;
+                    }
+                    if (SystemParameters.FullPrimaryScreenWidth - window.Left - posx < 300)
+                    {
+                        window_numpad.Left = window.Left + posx + ((FrameworkElement)pos1).ActualWidth * 1.1 - 400;
+                    }
+                    window_numpad.ResizeMode = ResizeMode.NoResize;
+                    window_numpad.AllowsTransparency = true;
+                    window_numpad.WindowStyle = WindowStyle.None;
+                    var result = window_numpad.ShowDialog();
+
+                    // ShowDialog returns true or false once the keypad closes. Only true commits
+                    // the typed value, and any closed result clears bnumpad.
+                    if (result != null)
+                    {
+                        bnumpad = false;
+                        if (result == true) pos1.Text = window_numpad.Result;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Textbox Num Error: \n" + ex.Message);
+                }
+            }
+        }
+        #endregion
+
+        #region Validation
+        /// <summary>
+        /// A non-integer entry reverts to the value saved on focus. The binding is not pushed again
+        /// here, unlike the double handler.
+        /// </summary>
+        private void TextBox_LostFocus_int(object sender, RoutedEventArgs e)
+        {
+            TextBox textBox = sender as TextBox;
+            int result = 0;
+            if (!int.TryParse(textBox.Text, out result))
+            {
+                textBox.Text = temp_ival.ToString();
+            }
+        }
+
+        private void TextBox_LostFocus_double(object sender, RoutedEventArgs e)
+        {
+            TextBox textBox = sender as TextBox;
+            double result = 0;
+            if (!double.TryParse(textBox.Text, out result))
+            {
+                textBox.Text = temp_dval.ToString();
+                textBox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+            }
+        }
+
+        /// <summary>
+        /// Saves the last valid value for the LostFocus handlers to restore. A value that parses
+        /// only as a double leaves temp_ival unchanged.
+        /// </summary>
+        private void TextBox_GotFocus(object sender, RoutedEventArgs e)
+        {
+            TextBox textBox = sender as TextBox;
+            double result_d = 0;
+            int result_i = 0;
+            if (double.TryParse(textBox.Text, out result_d))
+            {
+                temp_dval = result_d;
+            }
+            if (int.TryParse(textBox.Text, out result_i))
+            {
+                temp_ival = result_i;
+            }
+        }
+        #endregion
+
+        #region Weld Device - Clear / Save / Load
+        /* Weld Device */
+        private void WD_Clear_Click(object sender, RoutedEventArgs e)
+        {
+            int i = 1;
+            for (i = 0; i < WeldDevice.Count; i++)
+            {
+                int temp = i + 1;
+                WeldDevice[i].Clear_All();
+                WeldDevice[i].WD_Title = "WD_" + temp.ToString();
+            }
+            ICollectionView cv = CollectionViewSource.GetDefaultView(WeldDevice);
+            cv.Refresh();
+        }
+
+        /// <summary>
+        /// Writes all 30 devices into g_WD_Parameters_Global_1..30 as "{v0,...,v9}" in a fixed
+        /// field order, plus g_WD_Name as a quoted, comma-separated title array. The load methods
+        /// read fields by these positions. WeldDevice must hold at least 30 entries.
+        /// </summary>
+        private void WD_Save_Global_Click(object sender, RoutedEventArgs e)
+        {
+            if (TMNodeEditor != null)
+            {
+                try
+                {
+                    List<VariableInfo> Varlist = new List<VariableInfo>();
+                    TMNodeEditor.VariableProvider.GetGlobalVariableList(ref Varlist);
+                    double[] Temp_Value = new double[10];
+                    List<string[]> arg_list = new List<string[]>();
+                    int i = 0;
+                    // The titles are wrapped in quotes with no escaping. A title that contains a
+                    // comma or a quote breaks the split when it is loaded back.
+                    string Save_WD_Title = "{\"" + WeldDevice[0].WD_Title + "\"";
+                    for (int temp = 0; temp < 30; temp++)
+                    {
+                        i = temp + 1;
+                        Temp_Value[0] = WeldDevice[temp].WD_SVoltage;
+                        Temp_Value[1] = WeldDevice[temp].WD_SCurrent;
+                        Temp_Value[2] = WeldDevice[temp].WD_STime;
+                        Temp_Value[3] = WeldDevice[temp].WD_EVoltage;
+                        Temp_Value[4] = WeldDevice[temp].WD_ECurrent;
+                        Temp_Value[5] = WeldDevice[temp].WD_ETime;
+                        Temp_Value[6] = WeldDevice[temp].WD_LWSpeed;
+                        Temp_Value[7] = WeldDevice[temp].WD_RWSpeed;
+                        Temp_Value[8] = WeldDevice[temp].WD_MSpeed;
+                        Temp_Value[9] = WeldDevice[temp].WD_Blending;
+
+                        string str1 = "g_WD_Parameters_Global_" + i.ToString();
+                        // The numbers are joined with the current culture's formatting. Under a
+                        // decimal-comma culture the fields no longer split cleanly on ",".
+                        string str2 = "{" + String.Join(",", Temp_Value) + "}";
+                        string[] arg = new string[] { str1, str2 };
+                        arg_list.Add(arg);
+                        if (temp > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[temp].WD_Title + "\"";
+                    }
+                    Save_WD_Title = Save_WD_Title + "}";
+                    string[] WD_Title = new string[] { "g_WD_Name", Save_WD_Title };
+                    arg_list.Add(WD_Title);
+                    TMNodeEditor.VariableProvider.ChangeGlobalVariableValue(arg_list);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("GlobalSave Error: \n" + ex.Message);
+                }
+            }
+        }
+
+        /// <summary>
+        /// This is the same layout as the global save, but it goes to the project variables
+        /// var_WD_Parameters_Local_N and var_WD_Name.
+        /// </summary>
+        private void WD_Save_Local_Click(object sender, RoutedEventArgs e)
+        {
+            if (TMNodeEditor != null)
+            {
+                try
+                {
+                    List<VariableInfo> Varlist = new List<VariableInfo>();
+                    TMNodeEditor.VariableProvider.GetProjectVariableList(ref Varlist);
+                    double[] Temp_Value = new double[10];
+                    List<string[]> arg_list = new List<string[]>();
+                    int i = 0;
+                    string Save_WD_Title = "{\"" + WeldDevice[0].WD_Title + "\"";
+                    for (int temp = 0; temp < 30; temp++)
+                    {
+                        i = temp + 1;
+                        Temp_Value[0] = WeldDevice[temp].WD_SVoltage;
+                        Temp_Value[1] = WeldDevice[temp].WD_SCurrent;
+                        Temp_Value[2] = WeldDevice[temp].WD_STime;
+                        Temp_Value[3] = WeldDevice[temp].WD_EVoltage;
+                        Temp_Value[4] = WeldDevice[temp].WD_ECurrent;
+                        Temp_Value[5] = WeldDevice[temp].WD_ETime;
+                        Temp_Value[6] = WeldDevice[temp].WD_LWSpeed;
+                        Temp_Value[7] = WeldDevice[temp].WD_RWSpeed;
+                        Temp_Value[8] = WeldDevice[temp].WD_MSpeed;
+                        Temp_Value[9] = WeldDevice[temp].WD_Blending;
+
+                        string str1 = "var_WD_Parameters_Local_" + i.ToString();
+                        string str2 = "{" + String.Join(",", Temp_Value) + "}";
+                        string[] arg = new string[] { str1, str2 };
+                        arg_list.Add(arg);
+                        if (temp > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[temp].WD_Title + "\"";
+                    }
+
+                    Save_WD_Title = Save_WD_Title + "}";
+                    string[] WD_Title = new string[] { "var_WD_Name", Save_WD_Title };
+                    arg_list.Add(WD_Title);
+                    TMNodeEditor.VariableProvider.ChangeProjectVariableValue(arg_list);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("LocalSave Error: \n" + ex.Message);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Restores WeldDevice from the global variables. Each variable that is missing is skipped
+        /// and its device is left as it was. Parsing mirrors the save: outer braces removed, split
+        /// on ",", and fields mapped by position.
+        /// </summary>
+        private void WD_Load_Global_Click(object sender, RoutedEventArgs e)
+        {
+            if (TMNodeEditor != null)
+            {
+                try
+                {
+                    List<VariableInfo> Varlist = new List<VariableInfo>();
+                    TMNodeEditor.VariableProvider.GetGlobalVariableList(ref Varlist);
+                    int i = 0;
+
+                    VariableInfo tempvalue = Varlist.Where(x => x.Name == "g_WD_Name").FirstOrDefault();
+                    if (tempvalue != null)
+                    {
+                        // The first and last characters, the braces, are dropped. Then each title
+                        // drops its surrounding quotes. Fewer than 30 titles throws
+                        // IndexOutOfRange.
+                        var s1 = tempvalue.value.Substring(1, tempvalue.value.Length - 2);
+                        var data = s1.Split(',');
+                        for (int j = 0; j < 30; j++)
+                        {
+                            var s2 = data[j].Substring(1, data[j].Length - 2);
+                            WeldDevice[j].WD_Title = s2;
+                        }
+                    }
+
+                    for (int temp = 0; temp < 30; temp++)
+                    {
+                        i = temp + 1;
+                        string str_Name = "g_WD_Parameters_Global_" + i.ToString();
+                        VariableInfo tempvalue0 = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
+                        if (tempvalue0 != null)
+                        {
+                            var s3 = tempvalue0.value.Substring(1, tempvalue0.value.Length - 2);
+                            // float.Parse uses the current culture. Fields other than the two
+                            // times are truncated toward zero by the int casts, so 12.9 becomes
+                            // 12.
+                            float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
+                            WeldDevice[temp].WD_SVoltage = (int)Temp_Value[0];
+                            WeldDevice[temp].WD_SCurrent = (int)Temp_Value[1];
+                            WeldDevice[temp].WD_STime = Temp_Value[2];
+                            WeldDevice[temp].WD_EVoltage = (int)Temp_Value[3];
+                            WeldDevice[temp].WD_ECurrent = (int)Temp_Value[4];
+                            WeldDevice[temp].WD_ETime = Temp_Value[5];
+                            WeldDevice[temp].WD_LWSpeed = (int)Temp_Value[6];
+                            WeldDevice[temp].WD_RWSpeed = (int)Temp_Value[7];
+                            WeldDevice[temp].WD_MSpeed = (int)Temp_Value[8];
+                            WeldDevice[temp].WD_Blending = (int)Temp_Value[9];
+                        }
+
+                    }
+                    ICollectionView cv = CollectionViewSource.GetDefaultView(WeldDevice);
+                    cv.Refresh();
+                    MessageBox.Show("Imported from Global Variables");
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("GlobalLoad Error: \n" + ex.Message);
+                }
+            }
+        }
+        /// <summary>
+        /// This is the same load as the global one, reading the var_WD_* project variables that the
+        /// local save wrote.
+        /// </summary>
+        private void WD_Load_Local_Click(object sender, RoutedEventArgs e)
+        {
+            if (TMNodeEditor != null)
+            {
+                try
+                {
+                    List<VariableInfo> Varlist = new List<VariableInfo>();
+                    TMNodeEditor.VariableProvider.GetProjectVariableList(ref Varlist);
+                    int i = 0;
+                    
+                    VariableInfo tempvalue = Varlist.Where(x => x.Name == "var_WD_Name").FirstOrDefault();
+                    if (tempvalue != null)
+                    {
+                        var s1 = tempvalue.value.Substring(1, tempvalue.value.Length - 2);
+                        var data = s1.Split(',');
+                        for (int j = 0; j < 30; j++)
+                        {
+                            var s2 = data[j].Substring(1, data[j].Length - 2);
+                            WeldDevice[j].WD_Title = s2;
+                        }
+                    }
+
+                    for (int temp = 0; temp < 30; temp++)
+                    {
+                        i = temp + 1;
+                        string str_Name = "var_WD_Parameters_Local_" + i.ToString();
+                        VariableInfo tempvalue0 = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
+                        if (tempvalue0 != null)
+                        {
+                            var s3 = tempvalue0.value.Substring(1, tempvalue0.value.Length - 2);
+                            float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
+                            WeldDevice[temp].WD_SVoltage = (int)Temp_Value[0];
+                            WeldDevice[temp].WD_SCurrent = (int)Temp_Value[1];
+                            WeldDevice[temp].WD_STime = Temp_Value[2];
+                            WeldDevice[temp].WD_EVoltage = (int)Temp_Value[3];
+                            WeldDevice[temp].WD_ECurrent = (int)Temp_Value[4];
+                            WeldDevice[temp].WD_ETime = Temp_Value[5];
+                            WeldDevice[temp].WD_LWSpeed = (int)Temp_Value[6];
+                            WeldDevice[temp].WD_RWSpeed = (int)Temp_Value[7];
+                            WeldDevice[temp].WD_MSpeed = (int)Temp_Value[8];
+                            WeldDevice[temp].WD_Blending = (int)Temp_Value[9];
+                        }
+
+                    }
+                    ICollectionView cv = CollectionViewSource.GetDefaultView(WeldDevice);
+                    cv.Refresh();
+                    MessageBox.Show("Imported from Local Variables");
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("LocalLoad Error: \n" + ex.Message);
+                }
+            }
+        }
+        #endregion
+
+        #region Weave Path - Clear / Save / Load
+        /* Weave Path */
+        private void WP_Clear_Click(object sender, RoutedEventArgs e)
+        {
+            int i = 1;
+            for (i = 0; i < WeaveProgram.Count; i++)
+            {
+                int temp = i + 1;
+                WeaveProgram[i].Clear_All();
+                WeaveProgram[i].WP_Title = "WP_" + temp.ToString();
+            }
+            ICollectionView cv = CollectionViewSource.GetDefaultView(WeaveProgram);
+            cv.Refresh();
+        }
+        #endregion
+    }
+}

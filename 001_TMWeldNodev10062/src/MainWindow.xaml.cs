@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
@@ -18,6 +21,20 @@ namespace TM_WeldNode_v10062
         string UserCtrlNameWithNameSpace;        
         private string TMcert = "";
 
+        /// <summary>
+        /// Loads the node from its assembly beside the shell, hands it the editor and shows it.
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            DllNameWithExt = "WeldNode.dll";
+            UserCtrlNameWithNameSpace = "WeldNode.UserControl1";
+            Assembly assembly = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DllNameWithExt));
+            instance = (ITMcraftNodeEntry)assembly.CreateInstance(UserCtrlNameWithNameSpace);
+            tMNodeEditor = new TMcraftNodeAPI();
+            hiddenEditor = new TMcraft.Internal();
+            instance.InitializeNode(tMNodeEditor);
+            ITMCustomEntryMain.Children.Add((UIElement)instance);
+        }
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {

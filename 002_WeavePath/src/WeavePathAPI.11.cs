@@ -971,6 +971,44 @@ namespace WeavePath
 
         }
 
+        /// <summary>
+        /// Distance between the positions (x, y, z) of two points; anything past index 2 is
+        /// ignored.
+        /// </summary>
+        public double GetTwoPointDistance(double[] a, double[] b)
+        {
+            return Math.Sqrt(Math.Pow(a[0] - b[0], 2) + Math.Pow(a[1] - b[1], 2) + Math.Pow(a[2] - b[2], 2));
+        }
+
+        /// <summary>
+        /// Spherical linear interpolation: the orientation at fraction t (0..1) from a to b. q and
+        /// -q are the same rotation, so the sign of b picks which way round the blend turns:
+        /// normally the shorter way, and the other way when flip is set. dt is the step between
+        /// samples; the blend itself needs only t.
+        /// </summary>
+        public Quaternion SlerpInterp(ref Quaternion a, ref Quaternion b, double t, double dt, bool flip)
+        {
+            double dot = a.qw * b.qw + a.qx * b.qx + a.qy * b.qy + a.qz * b.qz;
+            double sign = ((dot < 0) != flip) ? -1 : 1;
+            dot = Math.Max(-1.0, Math.Min(1.0, sign * dot));
+            double theta = Math.Acos(dot);
+            double sinTheta = Math.Sin(theta);
+            Quaternion q = new Quaternion();
+            if (sinTheta < 1e-9)
+            {
+                // Both ends are the same rotation.
+                q.qw = a.qw; q.qx = a.qx; q.qy = a.qy; q.qz = a.qz;
+                return q;
+            }
+            double wa = Math.Sin((1 - t) * theta) / sinTheta;
+            double wb = sign * Math.Sin(t * theta) / sinTheta;
+            q.qw = wa * a.qw + wb * b.qw;
+            q.qx = wa * a.qx + wb * b.qx;
+            q.qy = wa * a.qy + wb * b.qy;
+            q.qz = wa * a.qz + wb * b.qz;
+            return q;
+        }
+
         //矩阵乘法
         public double[,] MatMultiplication(double[,] a, double[,] b)
         {
@@ -989,6 +1027,20 @@ namespace WeavePath
                     {
                         C[i, j] += a[i, k] * b[k, j];
                     }
+                }
+            }
+            return C;
+        }
+
+        //矩阵加法
+        public double[,] MatAddition(double[,] a, double[,] b)
+        {
+            double[,] C = new double[a.GetLength(0), a.GetLength(1)];
+            for (int i = 0; i < a.GetLength(0); i++)//遍历A矩阵的行
+            {
+                for (int j = 0; j < a.GetLength(1); j++)//遍历A矩阵的列
+                {
+                    C[i, j] = a[i, j] + b[i, j];
                 }
             }
             return C;

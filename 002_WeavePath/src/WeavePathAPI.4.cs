@@ -180,12 +180,10 @@ namespace WeavePath
                 p3_lay[i] = p3[i] + LH_vec[i, 0];
                 p4_slay[i] = p4[i] + LH_vec[i, 0];
 
-                // This loop writes only p1_lay's orientation, so the orientation slots of p2_lay,
-                // p3_lay and p4_slay stay zero and only p1_lay carries a pose.
                 p1_lay[i + 3] = p1[i + 3];
-                p1_lay[i + 3] = p1[i + 3];
-                p1_lay[i + 3] = p1[i + 3];
-                p1_lay[i + 3] = p1[i + 3];
+                p2_lay[i + 3] = p2[i + 3];
+                p3_lay[i + 3] = p3[i + 3];
+                p4_slay[i + 3] = p4[i + 3];
             }
 
             // The angle increments go to slots 4 and 5 only; slot 3 keeps its taught value.

@@ -655,7 +655,7 @@ namespace WeavePath
             double BlendLength = GetTwoPointDistance(p1, p2) * BlendingRitio;
             double[] p22 = VectAddition(p2, VectScalarMultiplication(VectSubtraction(p3, p2),
                 BlendLength / GetTwoPointDistance(p2, p3)));
-            double[] MLO = new double[4] { 0,0,0,0 };
+            double[] MLO = new double[5] { 0,0,0,0,0 };
             double L12 = GetTwoPointDistance(p1, p2);
             double L13 = GetTwoPointDistance(p1, p3);
             double L23 = GetTwoPointDistance(p2, p3);

@@ -21,10 +21,8 @@ using TMcraft;
 using System.Windows.Shapes;
 using Newtonsoft.Json;
 using WeavePath;
-using HslCommunication.ModBus;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using KeyPad;
 using Microsoft.Win32;
 
 namespace WeldNode
@@ -89,6 +87,29 @@ namespace WeldNode
                 current_mode = 1;
                 Rad_L.IsChecked = true;
             }
+        }
+
+        /// <summary>
+        /// The three mode buttons pick a mode directly. SelectModeChange steps to the mode after
+        /// current_mode, so each handler sets the mode before the one it wants and lets
+        /// SelectModeChange restyle the display (0 falls into its last branch and gives Line).
+        /// </summary>
+        private void Rad_L_Click(object sender, RoutedEventArgs e)
+        {
+            current_mode = 0;
+            SelectModeChange();
+        }
+
+        private void Rad_C_Click(object sender, RoutedEventArgs e)
+        {
+            current_mode = 1;
+            SelectModeChange();
+        }
+
+        private void Rad_S_Click(object sender, RoutedEventArgs e)
+        {
+            current_mode = 2;
+            SelectModeChange();
         }
 
         /* Button functions */

@@ -11,8 +11,6 @@ using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
-using HslCommunication;
-using CNCWELD;
 
 namespace WeldNode
 {
@@ -22,8 +20,16 @@ namespace WeldNode
         /// These static fields are shared by every instance of this control, so any state set by
         /// one node is seen by all the others.
         /// </summary>
-        static int curr_Index = 0;
-        static int curr_added_index = 0;
+        /// <summary>
+        /// Position in weldpointCollection, which can differ from the point's Index label. A value
+        /// outside 0..Count-1 means no current point, and the next add starts a new list.
+        /// </summary>
+        static int curr_Index = 0;                      // Current Position Index
+        /// <summary>
+        /// Holds the Index label of the last created point, not its position. The synthetic pose in
+        /// Add_Click also reads it.
+        /// </summary>
+        static int curr_added_index = 0;                // Point that just add into the list previously.
         static string curr_WeldImg = "";
 
         static float fWeld_VoltageOutput1 = 20; //default weld voltage value.
@@ -38,9 +44,17 @@ namespace WeldNode
 
         static bool bnumpad = false; //Visibility for pad
 
+        /// <summary>
+        /// Only one of the three end-button flags may start an action at a time. Each press is
+        /// accepted only while all three are false.
+        /// </summary>
         static bool pointbutton_pressed = false;
         static bool gripbutton_pressed = false;
         static bool visionbutton_pressed = false;
+        /// <summary>
+        /// Set when the point button is held past the countdown. The release then skips creating a
+        /// point, because the hold already opened mode selection.
+        /// </summary>
         static bool endbutton_hold = false;
 
         static bool mtp_change = false;
@@ -48,14 +62,30 @@ namespace WeldNode
         static CancellationTokenSource cts = new();
         static CancellationTokenSource cts_mtp = new();
 
+        /** Welding Mode Selection: 
+        * 0 == P2P
+        * 1 == Line
+        * 2 == Circle
+        * 3 == Spline
+        */
         static int current_mode = 1;
 
         static int curr_lws = 0;
         static float curr_weaveWidth = 0;
         static float curr_weaveStep = 0;
 
+        /** Auto Generate Sign:
+         * 0 == Without Auto-Generation
+         * 1 == Auto-Generate by inputting new joint into the start of the circle
+         * 2 == Auto-Generate by inputting new joint into the middle of the circle
+         */
         static int AutoGenerate = 0;
 
+        /// <summary>
+        /// The reg* lists are the last confirmed copies of each table. Edits are rolled back from
+        /// them in Data_Initial and committed into them in Confirm_Click. They are static, so every
+        /// instance of this control shares them.
+        /// </summary>
         static List<WD> regWD = new List<WD>();
         static List<WP> regWP = new List<WP>();
         static List<ML> regML = new List<ML>();
@@ -235,6 +265,14 @@ namespace WeldNode
 
                 isoffsetnode_selected = false;
             }
+        }
+
+        /// <summary>
+        /// Function codes of WeldPoints that the scripts look for by name.
+        /// </summary>
+        public static class ToolBox
+        {
+            public const int Transition = 5; //Move Line Table: the move between multi-layer passes
         }
         #endregion
 

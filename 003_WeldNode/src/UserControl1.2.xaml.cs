@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Linq;
-using HslCommunication.Profinet.Omron;
 using System.Windows.Automation.Peers;
 using TMcraft;
 using System.Text.Json;
@@ -22,16 +21,6 @@ namespace WeldNode
     /// </summary>
     public partial class UserControl1 : UserControl, ITMcraftNodeEntry
     {
-        /// <summary>
-        /// Editor handle for the running node. When it is null, the code takes the branches that
-        /// need no live robot: the pose display shows zeros and Add_Click builds a synthetic pose.
-        /// </summary>
-        private TMcraftNodeAPI TMNodeEditor;
-
-        //--- Asynchronous Countdown Bar Setting -----
-        private static Task runningTask;
-        //---------------------------------------------
-
         public List<WD> WeldDevice { get; private set; }
         public List<WP> WeaveProgram { get; private set; }
         public List<ML> MLDisplay { get; private set; }
@@ -114,52 +103,6 @@ namespace WeldNode
         }
 
         //---------- Menu Functions ----------
-        private List<int> del_Label;                        // Store deleted label number for future use.
-        /// <summary>
-        /// Holds positions in weldpointCollection, not point labels. It must be cleared whenever
-        /// points are unselected or the list is re-indexed.
-        /// </summary>
-        private List<int> selectedIndex;                    // Store all the index of selected items.
-        public ObservableCollection<WeldPoints> weldpointCollection;
-        /// <summary>
-        /// Position in weldpointCollection, which can differ from the point's Index label. A value
-        /// outside 0..Count-1 means no current point, and the next add starts a new list.
-        /// </summary>
-        private static int curr_Index;                      // Current Position Index
-        /// <summary>
-        /// Holds the Index label of the last created point, not its position. The synthetic pose in
-        /// Add_Click also reads it.
-        /// </summary>
-        private static int curr_added_index;                // Point that just add into the list previously.
-        private static string curr_WeldImg;
-
-        /// <summary>
-        /// Only one of the three end-button flags may start an action at a time. Each press is
-        /// accepted only while all three are false.
-        /// </summary>
-        private static bool pointbutton_pressed;
-        private static bool gripbutton_pressed;
-        private static bool visionbutton_pressed;
-        /// <summary>
-        /// Set when the point button is held past the countdown. The release then skips creating a
-        /// point, because the hold already opened mode selection.
-        /// </summary>
-        private static bool endbutton_hold;
-        private static CancellationTokenSource cts;
-
-        /** Welding Mode Selection: 
-        * 0 == P2P
-        * 1 == Line
-        * 2 == Circle
-        * 3 == Spline
-        */
-        private static int current_mode;
-        /** Auto Generate Sign:
-         * 0 == Without Auto-Generation
-         * 1 == Auto-Generate by inputting new joint into the start of the circle
-         * 2 == Auto-Generate by inputting new joint into the middle of the circle
-         */
-        private static int AutoGenerate;
         /// <summary>
         /// Adds a point after the current one. Its function is chosen from the current point's
         /// function and current_mode. Circle mode may first insert an arc midpoint. An empty or
@@ -472,6 +415,71 @@ namespace WeldNode
         }
 
         /// <summary>
+        /// Closes the arc begun by the current function 2 point: a Function 3 point at the robot's
+        /// pose goes right after it, linked into the prev_Index/next_Index chain and taking its
+        /// settings. The callers have saved the current point and cleared the selection.
+        /// </summary>
+        void Add_ArcPoint()
+        {
+            try
+            {
+                float[] Coord_temp = new float[6];
+                if (TMNodeEditor != null)
+                {
+                    TMNodeEditor.RobotStatusProvider.GetCurrentPoseByCurrentBase(ref Coord_temp);
+                }
+                else
+                {
+                    // Same synthetic pose as Add_Click.
+                    for (int i = 0; i < 6; i++) Coord_temp[i] = curr_added_index * 10 + 0.5f;
+                    Coord_temp[1] = (1 - 2 * (curr_added_index % 2)) * curr_added_index * 10;
+                }
+
+                WeldPoints curr_point = weldpointCollection[curr_Index];
+                curr_WeldImg = "resources/icon_WeldingNode_Circle.png";
+                weldpointCollection.Insert(curr_Index + 1, new WeldPoints(3, Coord_temp));
+                WeldPoints temp_point = weldpointCollection[curr_Index + 1];
+                if (del_Label.Count > 0)
+                {
+                    temp_point.Index = del_Label.Min();
+                    del_Label.RemoveAll(x => x == temp_point.Index);
+                }
+                curr_Index = curr_Index + 1;
+                curr_added_index = temp_point.Index;
+
+                curr_point.next_Index = temp_point.Index;
+                temp_point.prev_Index = curr_point.Index;
+                temp_point.WD = curr_point.WD;
+                temp_point.WP = curr_point.WP;
+                temp_point.MP = curr_point.MP;
+                if (curr_Index < weldpointCollection.Count - 1)
+                {
+                    WeldPoints next_point = weldpointCollection[curr_Index + 1];
+                    next_point.prev_Index = temp_point.Index;
+                    temp_point.next_Index = next_point.Index;
+                    SV_WeldPath.ScrollToVerticalOffset(SV_WeldPath.VerticalOffset + 67.8);
+                }
+                else
+                {
+                    SV_WeldPath.ScrollToBottom();
+                }
+
+                // The arc end takes the Offset of the nearest earlier function 6 point, as in
+                // Add_Click.
+                for (int i = curr_Index - 1; i >= 0; i--)
+                {
+                    if (weldpointCollection[i].Function == 6)
+                    {
+                        for (int j = 0; j < 6; j++) { temp_point.Coord[j] = temp_point.Coord_withoutOffset[j] + weldpointCollection[i].Offset[j]; }
+                        break;
+                    }
+                }
+            }
+            catch (Exception ee) { MessageBox.Show("Create Arc Point Error: \n" + ee.Message); }
+            DisplayWeldPointData();
+        }
+
+        /// <summary>
         /// Computes the arc midpoint of p1, p2 and p3 and inserts it as a function 2 point flagged
         /// isAutoGenerate. When insertPos is true it goes at curr_Index+2 and needs curr_Index+3 to
         /// exist. When false it goes at curr_Index, needs curr_Index-1, and advances curr_Index.
@@ -559,7 +567,7 @@ namespace WeldNode
         }
 
         //---------- Event Button Functions ----------
-        void EndButton_Event(RobotEventType type, object data)
+        void RobotStatusProvider_EndButtonClickEvent(RobotEventType type, object data)
         {
             // data is compared as text with "True" to tell a press from a release.
             string temp = "True";

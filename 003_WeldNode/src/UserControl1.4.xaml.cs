@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 
 using TMcraft;
 using WeldNode;
-using static WeldNode.UWeave_SubFunc;
 
 namespace WeldNode
 {

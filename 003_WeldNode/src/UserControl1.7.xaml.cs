@@ -1,6 +1,3 @@
-using HslCommunication;
-using HslCommunication.ModBus;
-using HslCommunication.Profinet.Omron;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;
@@ -12,6 +9,9 @@ using TMcraft;
 using WeavePath;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Input;
 
 
 
@@ -22,9 +22,103 @@ namespace WeldNode
     /// </summary>
     public partial class UserControl1 : UserControl, ITMcraftNodeEntry
     {
-        // initial
-        public ObservableCollection<WeldPoints> weldpointCollection;
-        
+        /// <summary>
+        /// Path-edit mode works on the selected points through Grid_EditPath rather than on the one
+        /// point in the editor. The editor's point is saved first, because SaveWeldPointData does
+        /// nothing while the toggle is checked, and the offset-node values, which are saved only
+        /// outside this mode, are hidden.
+        /// </summary>
+        private void Toggle_Path_Checked(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                SaveWeldPointData();
+            }
+            catch (Exception Except_)
+            {
+                MessageBox.Show("Edit Path Error: \n" + Except_.Message);
+            }
+            Grid_OffsetNode_Data.Visibility = Visibility.Hidden;
+            Grid_EditPath.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Leaving path-edit mode closes its panels (unchecking EditPath_Sync hides the sync panel
+        /// through EditPath_Sync_Unchecked) and brings the editor back to the current point alone.
+        /// </summary>
+        private void Toggle_Path_UnChecked(object sender, RoutedEventArgs e)
+        {
+            EditPath_Sync.IsChecked = false;
+            Grid_EditPath_Offset_Trans.Visibility = Visibility.Hidden;
+            Grid_EditPath_Offset_Rad.Visibility = Visibility.Hidden;
+            Grid_EditPath.Visibility = Visibility.Hidden;
+            foreach (WeldPoints wp in weldpointCollection)
+            {
+                wp.isSelected = false;
+            }
+            selectedIndex.Clear();
+            DisplayWeldPointData();
+        }
+
+        /// <summary>
+        /// Saves the taught path to a file, as the same JSON that SaveDatatoFile stores.
+        /// </summary>
+        private void EditPath_Export_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                SaveFileDialog saveFileDialog = new SaveFileDialog();
+                saveFileDialog.Filter = "Json files (*.json)|*.json";
+                saveFileDialog.FileName = "WeldPoint.json";
+                if (saveFileDialog.ShowDialog() == true)
+                {
+                    File.WriteAllText(saveFileDialog.FileName, JsonConvert.SerializeObject(weldpointCollection));
+                }
+            }
+            catch (Exception Except_)
+            {
+                MessageBox.Show("Export Path Error: \n" + Except_.Message);
+            }
+        }
+
+        /// <summary>
+        /// Reads a path written by EditPath_Export_Click in place of the taught one, and sets the
+        /// indexes up as UserControl_Loaded does for a stored path: no point keeps its saved
+        /// selection, the last point is the current one, and del_Label holds only labels not in
+        /// use.
+        /// </summary>
+        private void EditPath_Import_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                OpenFileDialog openFileDialog = new OpenFileDialog();
+                openFileDialog.Filter = "Json files (*.json)|*.json";
+                if (openFileDialog.ShowDialog() == true)
+                {
+                    ObservableCollection<WeldPoints> points = JsonConvert.DeserializeObject<ObservableCollection<WeldPoints>>(File.ReadAllText(openFileDialog.FileName));
+                    // The points go into the existing collection, which WeldPath is bound to.
+                    weldpointCollection.Clear();
+                    selectedIndex.Clear();
+                    foreach (WeldPoints point in points)
+                    {
+                        point.isSelected = false;
+                        weldpointCollection.Add(point);
+                    }
+                    curr_Index = weldpointCollection.Count - 1;
+                    curr_added_index = weldpointCollection.Count > 0 ? weldpointCollection.Max(x => x.Index) : 0;
+                    del_Label.Clear();
+                    for (int i = 1; i < Math.Max(50, curr_added_index); i++)
+                    {
+                        if (!weldpointCollection.Any(x => x.Index == i)) del_Label.Add(i);
+                    }
+                    DisplayWeldPointData();
+                }
+            }
+            catch (Exception Except_)
+            {
+                MessageBox.Show("Import Path Error: \n" + Except_.Message);
+            }
+        }
 
         private void EditPath_Offset_Trans_Click(object sender, RoutedEventArgs e)
         {
@@ -216,10 +310,28 @@ namespace WeldNode
             return ans;
         }
 
+      /// <summary>
+      /// Straight-line distance between the positions (first three components) of two poses, so
+      /// the rotation part is ignored.
+      /// </summary>
+      public float GetTwoPointDistance(float[] p1, float[] p2)
+        {
+            return (float)new WeavePathAPI().GetTwoPointDistance(Array.ConvertAll(p1, x => (double)x), Array.ConvertAll(p2, x => (double)x));
+        }
+
         private void OffsetR_Cancel_Click(object sender, RoutedEventArgs e)
         {
             Grid_EditPath_Offset_Rad.Visibility = Visibility.Hidden;
         }
+        /// <summary>
+        /// Shows the WD/WP/MP combos that CB_EP_*_DropDownClosed apply to the selected points
+        /// while the sync toggle is checked.
+        /// </summary>
+        private void EditPath_Sync_Click(object sender, RoutedEventArgs e)
+        {
+            Grid_EditPath_Sync_Panel.Visibility = Visibility.Visible;
+        }
+
         private void EditPath_Sync_Unchecked(object sender, RoutedEventArgs e)
         {
             Grid_EditPath_Sync_Panel.Visibility = Visibility.Hidden;
@@ -309,16 +421,6 @@ namespace WeldNode
         }
 
         #region 修改資料
-        /// <summary>
-        /// The reg* lists are the last confirmed copies of each table. Edits are rolled back from
-        /// them in Data_Initial and committed into them in Confirm_Click. They are static, so every
-        /// instance of this control shares them.
-        /// </summary>
-        private static int curr_Index, regMLList;
-        private static List<WD> regWD; private static List<WP> regWP;
-        private static List<ML> regML; private static List<Modbus> regModbus;
-        private List<int> selectedIndex;
-
         /// <summary>
         /// Restores every row of each table from the confirmed copies and clears all edit flags.
         /// The reg* lists must have at least as many rows as the displayed tables, or indexing
@@ -646,6 +748,141 @@ namespace WeldNode
                 MessageBox.Show("Edit Point Error: \n" + Except_.Message);
             }
 
+        }
+
+        /// <summary>
+        /// Applies the function chosen in CB_Functon to the point in the editor; the item index is
+        /// the function code. Closing without a choice leaves the index that DisplayWeldPointData
+        /// set, so the point keeps its function. The editor is saved first; the function is set
+        /// here because SaveWeldPointData gives none to offset (6) and arc-end (3) points.
+        /// </summary>
+        private void CB_Functon_DropDownClosed(object sender, EventArgs e)
+        {
+            try
+            {
+                int function = CB_Functon.SelectedIndex;
+                if (function < 0 || curr_Index < 0 || curr_Index >= weldpointCollection.Count)
+                {
+                    return;
+                }
+                SaveWeldPointData();
+                weldpointCollection[curr_Index].Function = function;
+                DisplayWeldPointData();
+            }
+            catch (Exception Except_)
+            {
+                MessageBox.Show("Function Select Error: \n" + Except_.Message);
+            }
+        }
+
+        /// <summary>
+        /// Picking Weld Arc also closes the arc, even when the point already is an arc point: the
+        /// point after it becomes its end (Function 3) with its WD/WP/MP, unless that is an offset
+        /// point. Without a point after it the arc waits for its end, which adding a point in
+        /// circle mode creates. The point's own Function 2 is applied by CB_Functon_DropDownClosed.
+        /// </summary>
+        private void Weld_Arc_Select(object sender, MouseButtonEventArgs e)
+        {
+            if (curr_Index < 0 || curr_Index >= weldpointCollection.Count - 1)
+            {
+                return;
+            }
+            WeldPoints curr_point = weldpointCollection[curr_Index];
+            WeldPoints next_point = weldpointCollection[curr_Index + 1];
+            if (next_point.Function != 6)
+            {
+                next_point.Function = 3;
+                next_point.WD = curr_point.WD;
+                next_point.WP = curr_point.WP;
+                next_point.MP = curr_point.MP;
+            }
+        }
+
+        /// <summary>
+        /// Starts the overwrite step for the point in the editor. The countdown overlay covers the
+        /// editor and counts cnt_Overwrite seconds down while Confirm and Cancel, drawn above it,
+        /// wait for the answer. Either of them closes the step and so stops the countdown; a
+        /// countdown that runs out closes it as cancelled.
+        /// </summary>
+        private async void Overwrite_CurrentPose_Click(object sender, RoutedEventArgs e)
+        {
+            if (curr_Index < 0 || curr_Index >= weldpointCollection.Count)
+            {
+                return;
+            }
+            Overwrite_CurrentPose.IsEnabled = false;
+            Overwrite_Countdown.Visibility = Visibility.Visible;
+            Overwrite_Confirm.Visibility = Visibility.Visible;
+            Overwrite_Cancel.Visibility = Visibility.Visible;
+            for (int cnt = cnt_Overwrite; cnt > 0 && Overwrite_Countdown.Visibility == Visibility.Visible; cnt--)
+            {
+                Overwrite_Text.Text = cnt.ToString();
+                await Task.Delay(1000);
+            }
+            Overwrite_Close();
+            Overwrite_CurrentPose.IsEnabled = true;
+        }
+
+        private void Overwrite_Confirm_Click(object sender, RoutedEventArgs e)
+        {
+            // Only while the step is open, that is while its countdown is shown.
+            if (Overwrite_Countdown.Visibility == Visibility.Visible)
+            {
+                OverwriteWithCurrentPose();
+            }
+            Overwrite_Close();
+        }
+
+        private void Overwrite_Cancel_Click(object sender, RoutedEventArgs e)
+        {
+            Overwrite_Close();
+        }
+
+        /// <summary>
+        /// Closes the overwrite step. Hiding the overlay also ends the countdown loop.
+        /// </summary>
+        private void Overwrite_Close()
+        {
+            Overwrite_Countdown.Visibility = Visibility.Hidden;
+            Overwrite_Confirm.Visibility = Visibility.Hidden;
+            Overwrite_Cancel.Visibility = Visibility.Hidden;
+        }
+
+        /// <summary>
+        /// Overwrites the point in the editor with the robot's current pose. As for a new point,
+        /// the pose is kept raw in Coord_withoutOffset and shifted in Coord by the Offset of the
+        /// nearest earlier offset point (Function 6). Without an editor there is no pose to take.
+        /// </summary>
+        private void OverwriteWithCurrentPose()
+        {
+            if (TMNodeEditor == null || curr_Index < 0 || curr_Index >= weldpointCollection.Count)
+            {
+                return;
+            }
+            try
+            {
+                float[] Coord_temp = new float[6];
+                TMNodeEditor.RobotStatusProvider.GetCurrentPoseByCurrentBase(ref Coord_temp);
+                float[] temp_offset = new float[6];
+                for (int i = curr_Index - 1; i >= 0; i--)
+                {
+                    if (weldpointCollection[i].Function == 6)
+                    {
+                        temp_offset = weldpointCollection[i].Offset;
+                        break;
+                    }
+                }
+                float[] NewPoint = new float[6];
+                for (int j = 0; j < 6; j++) { NewPoint[j] = Coord_temp[j] + temp_offset[j]; }
+                WeldPoints point = weldpointCollection[curr_Index];
+                point.Coord_withoutOffset = Coord_temp;
+                point.Coord = NewPoint;
+                DisplayWeldPointData();
+            }
+            catch (Exception Except_)
+            {
+                MessageBox.Show("Overwrite Point Error: \n" + Except_.Message);
+            }
         }
 
     }

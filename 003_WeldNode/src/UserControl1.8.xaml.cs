@@ -8,8 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using System.Dynamic;
-using HslCommunication.Instrument.DLT;
-using HslCommunication.Profinet.YASKAWA;
 using System.Windows.Media.Animation;
 using System.Runtime.CompilerServices;
 using TMcraft;

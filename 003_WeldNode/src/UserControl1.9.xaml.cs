@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using TMcraft;
-using static TMcraft.NodeCheck;
-using static TMcraft.MfcApp;
-using HslCommunication.ModBus;
 
 namespace WeldNode
 {

@@ -10,10 +10,8 @@ using System.Security.Cryptography;
 using System.Data;
 using System.Numerics;
 using HslCommunication;
-using HslCommunication.Profinet.Omron;
 using HslCommunication.ModBus;
 using TMcraft;
-using static KeyPad.KeyPad;
 namespace WeldNode
 {
     /// <summary>
@@ -174,18 +172,18 @@ namespace WeldNode
         {
             // Hovering swaps the label between the point name and its coordinates. When curr_Index
             // is out of range, the label is left unchanged.
-            if (this.curr_Index >= 0 && this.curr_Index < this.weldpointCollection.Count)
+            if (curr_Index >= 0 && curr_Index < this.weldpointCollection.Count)
             {
-                WeldPoints weldPoints = this.weldpointCollection[this.curr_Index];
+                WeldPoints weldPoints = this.weldpointCollection[curr_Index];
                 this.PointLabel.Text = "W" + weldPoints.Index.ToString();
             }
         }
 
         private void MoveToPoint_MouseEnter(object sender, MouseEventArgs e)
         {
-            if (this.curr_Index >= 0 && this.curr_Index < this.weldpointCollection.Count)
+            if (curr_Index >= 0 && curr_Index < this.weldpointCollection.Count)
             {
-                WeldPoints weldPoints = this.weldpointCollection[this.curr_Index];
+                WeldPoints weldPoints = this.weldpointCollection[curr_Index];
                 float[] coord = weldPoints.Coord;
                 // The text shows all six coordinates rounded to whole numbers and separated by
                 // commas, such as "100, -20, 350, 180, 0, 90". Coord must hold at least six
@@ -235,26 +233,26 @@ namespace WeldNode
                     // swapped for its current value and the result is evaluated by
                     // DataTable.Compute. For example, "var_Weld_VoltageTarget1*2+1" with a target
                     // of 10 becomes "10*2+1" and evaluates to 21.
-                    string exprVoltage = this.Variables[20].Var_Data.Replace("var_Weld_VoltageTarget1", this.fWeld_VoltageTarget1.ToString());
+                    string exprVoltage = this.Variables[20].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
                     // Both ToString here and float.Parse below use the current culture, so a
                     // decimal-comma culture can change how the expression and its result are read.
                     // A formula that fails to parse throws into the catch before any project
                     // variable is changed.
                     string valVoltage = new DataTable().Compute(exprVoltage, null).ToString();
-                    this.fWeld_VoltageOutput1 = float.Parse(valVoltage);
-                    string exprCurrent = this.Variables[21].Var_Data.Replace("var_Weld_CurrentTarget1", this.fWeld_CurrentTarget1.ToString());
+                    fWeld_VoltageOutput1 = float.Parse(valVoltage);
+                    string exprCurrent = this.Variables[21].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
                     string valCurrent = new DataTable().Compute(exprCurrent, null).ToString();
-                    this.fWeld_CurrentOutput1 = float.Parse(valCurrent);
+                    fWeld_CurrentOutput1 = float.Parse(valCurrent);
                     List<string[]> list = new List<string[]>();
                     string[] array = new string[]
                     {
                         "var_Weld_VoltageOutput1",
-                        this.fWeld_VoltageOutput1.ToString()
+                        fWeld_VoltageOutput1.ToString()
                     };
                     string[] item = new string[]
                     {
                         "var_Weld_CurrentOutput1",
-                        this.fWeld_CurrentOutput1.ToString()
+                        fWeld_CurrentOutput1.ToString()
                     };
                     list.Add(array);
                     list.Add(item);
@@ -267,9 +265,9 @@ namespace WeldNode
                     MessageBox.Show("Test WireForward Error: \n" + ex.Message);
                 }
             }
-            this.regIP = this.TB_Modbus.Text;
+            regIP = this.TB_Modbus.Text;
             Thread thread = new Thread(new ThreadStart(TestWireForward_Modbus));
-            this.bTestModbus = true;
+            bTestModbus = true;
             thread.Start();
         }
 
@@ -285,7 +283,7 @@ namespace WeldNode
                 // Port 502 and station 1 are fixed here; only the host comes from regIP, which the
                 // click handler copies from TB_Modbus before the thread starts, so this thread
                 // never reads the text box itself.
-                ModbusTcpNet modbusTcpNet = new ModbusTcpNet(this.regIP, 502, 1);
+                ModbusTcpNet modbusTcpNet = new ModbusTcpNet(regIP, 502, 1);
                 bool flag = modbusTcpNet.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
                 if (flag)
@@ -293,7 +291,7 @@ namespace WeldNode
                     // The loop runs until bTestModbus is set false from elsewhere; the click
                     // handler sets it true just before starting the thread, so a second click
                     // starts another writer thread that shares the same flag and target.
-                    while (this.bTestModbus)
+                    while (bTestModbus)
                     {
                         // A Var_Name of "-1" marks an unmapped slot and skips the write. Any other
                         // value must parse as an index into ModbusSetting, or the catch below ends
@@ -418,22 +416,22 @@ namespace WeldNode
                     // The wire-backward test reads its formulas from Variables[4] and [5], while
                     // the wire-forward test uses [20] and [21]. Both store their results in the
                     // same output fields and project variables.
-                    string exprVoltage = this.Variables[4].Var_Data.Replace("var_Weld_VoltageTarget1", this.fWeld_VoltageTarget1.ToString());
+                    string exprVoltage = this.Variables[4].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
                     string valVoltage = new DataTable().Compute(exprVoltage, null).ToString();
-                    this.fWeld_VoltageOutput1 = float.Parse(valVoltage);
-                    string exprCurrent = this.Variables[5].Var_Data.Replace("var_Weld_CurrentTarget1", this.fWeld_CurrentTarget1.ToString());
+                    fWeld_VoltageOutput1 = float.Parse(valVoltage);
+                    string exprCurrent = this.Variables[5].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
                     string valCurrent = new DataTable().Compute(exprCurrent, null).ToString();
-                    this.fWeld_CurrentOutput1 = float.Parse(valCurrent);
+                    fWeld_CurrentOutput1 = float.Parse(valCurrent);
                     List<string[]> list = new List<string[]>();
                     string[] array = new string[]
                     {
                         "var_Weld_VoltageOutput1",
-                        this.fWeld_VoltageOutput1.ToString()
+                        fWeld_VoltageOutput1.ToString()
                     };
                     string[] item = new string[]
                     {
                         "var_Weld_CurrentOutput1",
-                        this.fWeld_CurrentOutput1.ToString()
+                        fWeld_CurrentOutput1.ToString()
                     };
                     list.Add(array);
                     list.Add(item);
@@ -444,12 +442,12 @@ namespace WeldNode
                     MessageBox.Show("Test WireBackward Error: \n" + ex.Message);
                 }
             }
-            this.regIP = this.TB_Modbus.Text;
+            regIP = this.TB_Modbus.Text;
             // The worker started here writes only wire-backward slots, not the wire-forward
             // entries. It shares bTestModbus and regIP with the wire-forward test, so both stop
             // when that flag is cleared.
             Thread thread = new Thread(new ThreadStart(TestWireBackward_Modbus));
-            this.bTestModbus = true;
+            bTestModbus = true;
             thread.Start();
         }
     }

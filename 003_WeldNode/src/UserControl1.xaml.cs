@@ -11,11 +11,8 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 
 using TMcraft;
-using HslCommunication;
 using WeavePath;
 using Newtonsoft.Json;
-using KeyPad;
-using static HslCommunication.Profinet.Siemens.SiemensPLCS;
 using System.Net.Http;
 using System.Globalization;
 
@@ -26,14 +23,24 @@ namespace WeldNode
     /// </summary>
     public partial class UserControl1 : UserControl, ITMcraftNodeEntry
     {
+        //--- Asynchronous Countdown Bar Setting -----
         static Task runningTask;
+        //---------------------------------------------
         Timer timer;
+        /// <summary>
+        /// Editor handle for the running node. When it is null, the code takes the branches that
+        /// need no live robot: the pose display shows zeros and Add_Click builds a synthetic pose.
+        /// </summary>
         private TMcraftNodeAPI TMNodeEditor;
 
-        private List<int> del_Label = new List<int>();
+        private List<int> del_Label = new List<int>();                  // Store deleted label number for future use.
         private int temp_ival = 0;
         private double temp_dval = 0;
-        private List<int> selectedIndex = new List<int>();
+        /// <summary>
+        /// Holds positions in weldpointCollection, not point labels. It must be cleared whenever
+        /// points are unselected or the list is re-indexed.
+        /// </summary>
+        private List<int> selectedIndex = new List<int>();              // Store all the index of selected items.
         private int multiselect_first = -1;
 
         public ObservableCollection<WeldPoints> weldpointCollection = new ObservableCollection<WeldPoints>();
@@ -82,6 +89,25 @@ namespace WeldNode
                 CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.InvariantCulture;
             }
             catch { }
+        }
+
+        /// <summary>
+        /// The host hands the node its editor. Every TMNodeEditor != null branch depends on it.
+        /// </summary>
+        public void InitializeNode(TMcraftNodeAPI tMNodeEditor)
+        {
+            TMNodeEditor = tMNodeEditor;
+        }
+
+        /// <summary>
+        /// Writes the script that Close_Click saved into UserSaveData, one line at a time.
+        /// </summary>
+        public void InscribeScript(ScriptWriteProvider scriptWriteProvider)
+        {
+            foreach (string line in UserSaveData)
+            {
+                scriptWriteProvider.AppendScript(line);
+            }
         }
     }
 }

@@ -1,18 +1,20 @@
+using System;
 using System.Net.NetworkInformation;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls.Ribbon;
+using System.Windows.Data;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using System.Windows.Navigation;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using HslCommunication;
-using HslCommunication.Core;
-using HslCommunication.Profinet.Melsec;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using TMcraft;
 using WeavePath;
-using WeldNode.WeldFunction;
 
 namespace WeldNode
 {
@@ -335,6 +337,15 @@ namespace WeldNode
             Loaded += UserControl_Loaded;
             Unloaded += UserControl_Unloaded;
 
+            // What a compiled view would set: relative image paths in the templates (a point's
+            // WeldImg) resolve inside this assembly's resources, and every control carries its
+            // field's name, which btnSettingCancel_Click dispatches on.
+            SetValue(BaseUriHelper.BaseUriProperty, new Uri("pack://application:,,,/WeldNode;component/Useruc.xaml"));
+            foreach (FieldInfo field in typeof(UserControl1).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+            {
+                if (field.GetValue(this) is FrameworkElement element) element.Name = field.Name;
+            }
+
             Content = UC_Viewbox;
             UC_Viewbox.Child = Grid_Weld;
 
@@ -353,6 +364,34 @@ namespace WeldNode
             BuildPathTab();
             BuildDataTabs();
             BuildSettingsTab();
+
+            // The animations the code starts by key through FindResource. The banners and the
+            // mode panel are shown only while flashed.
+            foreach (UIElement flashed in new UIElement[] { Mode_Select_Display, MoveLine_Error_Text, WeldArc_Error_Text, Spline_Error_Text, MidPoint_Error_Text })
+            {
+                flashed.Opacity = 0;
+                flashed.IsHitTestVisible = false;
+            }
+            AddFlashStoryboard("MoveGenerationError", MoveLine_Error_Text);
+            AddFlashStoryboard("ArcGenerationError", WeldArc_Error_Text);
+            AddFlashStoryboard("SplineGenerationError", Spline_Error_Text);
+            AddFlashStoryboard("MidPointGenerationError", MidPoint_Error_Text);
+            AddFlashStoryboard("DisplayModeSelection", Mode_Select_Display);
+            AddFlashStoryboard("DisplayPointGeneration", Display_Path_Window);
+        }
+
+        /// <summary>
+        /// Adds a Storyboard under key that fades target in and out once. It stops at the end, so
+        /// target goes back to its own Opacity afterwards.
+        /// </summary>
+        private void AddFlashStoryboard(string key, UIElement target)
+        {
+            DoubleAnimation fade = new DoubleAnimation(0, 1, new Duration(TimeSpan.FromSeconds(1))) { AutoReverse = true };
+            Storyboard.SetTarget(fade, target);
+            Storyboard.SetTargetProperty(fade, new PropertyPath(UIElement.OpacityProperty));
+            Storyboard storyboard = new Storyboard { FillBehavior = FillBehavior.Stop };
+            storyboard.Children.Add(fade);
+            Resources.Add(key, storyboard);
         }
 
         /// <summary>
@@ -384,6 +423,15 @@ namespace WeldNode
 
             Display_Path_Window.Child = SV_WeldPath;
             SV_WeldPath.Content = WeldPath;
+            // Each point of the path shows its icon (WeldImg) and its label, "W" and its Index.
+            FrameworkElementFactory pointIcon = new FrameworkElementFactory(typeof(Image));
+            pointIcon.SetBinding(Image.SourceProperty, new Binding(nameof(WeldPoints.WeldImg)));
+            FrameworkElementFactory pointLabel = new FrameworkElementFactory(typeof(TextBlock));
+            pointLabel.SetBinding(TextBlock.TextProperty, new Binding(nameof(WeldPoints.Index)) { StringFormat = "W{0}" });
+            FrameworkElementFactory pointPanel = new FrameworkElementFactory(typeof(StackPanel));
+            pointPanel.AppendChild(pointIcon);
+            pointPanel.AppendChild(pointLabel);
+            WeldPath.ItemTemplate = new DataTemplate { VisualTree = pointPanel };
             pathGrid.Children.Add(Display_Path_Window);
 
             Grid_WeldPointData.Children.Add(PointLabel);
@@ -396,6 +444,7 @@ namespace WeldNode
                 // bypass this filter, so the commit handler still has to cope with text that does
                 // not parse.
                 poseBox.PreviewTextInput += NumericOnly;
+                poseBox.PreviewMouseUp += Textbox_Num_PreviewMouseUp;
                 // The edit is committed on LostFocus, not on every keystroke. A half-typed value
                 // such as "-" or "1." is never applied, but a value is applied only once focus
                 // moves elsewhere.
@@ -424,6 +473,10 @@ namespace WeldNode
             CB_Functon.Items.Add(CB_F_MLT);
             CB_Functon.Items.Add(CB_F_ON);
             Grid_WeldPointData.Children.Add(CB_Functon);
+            // The three tables are listed by title; their item sources are set on load.
+            CB_WD.DisplayMemberPath = nameof(WD.WD_Title);
+            CB_WP.DisplayMemberPath = nameof(WP.WP_Title);
+            CB_MP.DisplayMemberPath = nameof(MLLists.ML_Title);
             Grid_WeldPointData.Children.Add(CB_WD);
             Grid_WeldPointData.Children.Add(CB_WP);
             Grid_WeldPointData.Children.Add(CB_MP);
@@ -512,6 +565,9 @@ namespace WeldNode
             CB_EP_WD.DropDownClosed += CB_EP_WD_DropDownClosed;
             CB_EP_WP.DropDownClosed += CB_EP_WP_DropDownClosed;
             CB_EP_MP.DropDownClosed += CB_EP_MP_DropDownClosed;
+            CB_EP_WD.DisplayMemberPath = nameof(WD.WD_Title);
+            CB_EP_WP.DisplayMemberPath = nameof(WP.WP_Title);
+            CB_EP_MP.DisplayMemberPath = nameof(MLLists.ML_Title);
             syncPanel.Children.Add(CB_EP_WD);
             syncPanel.Children.Add(CB_EP_WP);
             syncPanel.Children.Add(CB_EP_MP);
@@ -547,6 +603,9 @@ namespace WeldNode
             // IsChecked from code raises the same handlers.
             MoveToPoint.Checked += MoveToPoint_Click;
             MoveToPoint.Unchecked += MoveToPoint_Unchecked;
+            // Hovering shows the selected point's coordinates in PointLabel instead of its name.
+            MoveToPoint.MouseEnter += MoveToPoint_MouseEnter;
+            MoveToPoint.MouseLeave += MoveToPoint_MouseLeave;
             StackPanel moveToPointContent = new StackPanel();
             moveToPointContent.Children.Add(txtMoveToPoint);
             moveToPointContent.Children.Add(imgMoveToPoint);
@@ -588,6 +647,19 @@ namespace WeldNode
         private void BuildDataTabs()
         {
             Tab_WD.Content = Welding_Device_DataGrid;
+            AddEditColumns(Welding_Device_DataGrid, typeof(WD), nameof(WD.WD_Num), nameof(WD.WD_Edit));
+            AddEditColumns(Weave_Path_DataGrid, typeof(WP), nameof(WP.WP_Num), nameof(WP.WP_Edit));
+            AddEditColumns(ML_Content_DataGrid, typeof(ML), nameof(ML.ML_Num), nameof(ML.ML_Edit));
+
+            // The group list only chooses which program ML_Content_DataGrid shows: a press on a
+            // row hands that row (its DataContext, an MLLists) to the handler.
+            ML_Group_DataGrid.AutoGenerateColumns = false;
+            ML_Group_DataGrid.IsReadOnly = true;
+            ML_Group_DataGrid.Columns.Add(new DataGridTextColumn { Header = nameof(MLLists.ML_Num), Binding = new Binding(nameof(MLLists.ML_Num)) });
+            ML_Group_DataGrid.Columns.Add(new DataGridTextColumn { Header = nameof(MLLists.ML_Title), Binding = new Binding(nameof(MLLists.ML_Title)) });
+            Style groupRowStyle = new Style(typeof(DataGridRow));
+            groupRowStyle.Setters.Add(new EventSetter(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(ListViewItem_PreviewMouseLeftButtonDown)));
+            ML_Group_DataGrid.RowStyle = groupRowStyle;
 
             Grid weavePathGrid = new Grid();
             Tab_WP.Content = weavePathGrid;
@@ -752,6 +824,10 @@ namespace WeldNode
             // TB_Modbus, tbAliveAddress and the signal-setting boxes use PNumericOnly, while pose
             // and offset boxes use NumericOnly. The two filters are not interchangeable.
             TB_Modbus.PreviewTextInput += PNumericOnly;
+            TB_Modbus.PreviewMouseUp += Textbox_Num_PreviewMouseUp;
+            // The device names of Variables_Modbus[1..5], in that order: SelectedIndex i-1 is
+            // slot i.
+            CB_Modbus.DisplayMemberPath = nameof(Var.Var_Name);
             // ckModbusAlive uses Checked/Unchecked, which also run when its state is restored from
             // code.
             ckModbusAlive.Checked += ckModbusAlive_Checked;
@@ -762,9 +838,10 @@ namespace WeldNode
 
             StackPanel alivePanel = new StackPanel();
             scrollAlive.Content = alivePanel;
-            // tbAliveAddress gets only the input filter. It has no commit handler, so its text is
-            // read when needed.
+            // tbAliveAddress gets the input filter and the keypad. It has no commit handler, so its
+            // text is read when needed.
             tbAliveAddress.PreviewTextInput += PNumericOnly;
+            tbAliveAddress.PreviewMouseUp += Textbox_Num_PreviewMouseUp;
             // Only Checked is hooked. With three radio buttons in one group, unchecking one always
             // checks another, so each choice is seen once through its own Checked handler.
             rbAliveFlash.Checked += rbAliveFlash_Checked;
@@ -777,6 +854,7 @@ namespace WeldNode
             alivePanel.Children.Add(rbAliveNormalOn);
             alivePanel.Children.Add(rbAliveNormalOff);
             gModbus.Children.Add(scrollAlive);
+            AddEditColumns(Modbus_DataGrid, typeof(Modbus), nameof(Modbus.Modbus_Num), nameof(Modbus.Modbus_Edit));
             gModbus.Children.Add(Modbus_DataGrid);
 
             OtherPage2.Children.Add(gModbus);
@@ -991,13 +1069,14 @@ namespace WeldNode
         }
 
         /// <summary>
-        /// Attaches the same NumericOnly filter used by the pose boxes, then adds the box to the
-        /// panel. Because the handler is attached by +=, calling this twice for one box would run
-        /// the filter twice per keystroke.
+        /// Attaches the same NumericOnly filter and keypad used by the pose boxes, then adds the
+        /// box to the panel. Because the handlers are attached by +=, calling this twice for one
+        /// box would run the filter twice per keystroke.
         /// </summary>
         private void AddNumericBox(Panel panel, TextBox textBox)
         {
             textBox.PreviewTextInput += NumericOnly;
+            textBox.PreviewMouseUp += Textbox_Num_PreviewMouseUp;
             panel.Children.Add(textBox);
         }
 
@@ -1014,11 +1093,62 @@ namespace WeldNode
             comboBox.SelectionChanged += selectionChanged;
             cancelButton.Click += btnSettingCancel_Click;
             textBox.PreviewTextInput += PNumericOnly;
+            textBox.PreviewMouseUp += Textbox_Num_PreviewMouseUp;
+            // The rows offer the entries of ModbusSetting (their ItemsSource), listed by title.
+            comboBox.DisplayMemberPath = nameof(Modbus.Modbus_Title);
             // The children are added in a fixed order: combo, button, text. Anything that finds a
             // row's controls by their position in the panel depends on this order.
             panel.Children.Add(comboBox);
             panel.Children.Add(cancelButton);
             panel.Children.Add(textBox);
+        }
+
+        /// <summary>
+        /// Columns of an editable table (WD, WP, ML content, Modbus): the row number, one cell per
+        /// other property of rowType, enabled only while the row's edit flag is on, and the row's
+        /// Edit / Cancel / Confirm buttons, which carry the row number in Tag. Number cells keep
+        /// their last valid value on a bad entry and open the keypad.
+        /// </summary>
+        private void AddEditColumns(DataGrid grid, Type rowType, string numPath, string editPath)
+        {
+            grid.AutoGenerateColumns = false;
+            grid.CanUserAddRows = false;
+            grid.Columns.Add(new DataGridTextColumn { Header = numPath, Binding = new Binding(numPath), IsReadOnly = true });
+            foreach (PropertyInfo property in rowType.GetProperties())
+            {
+                if (property.Name == numPath || property.Name == editPath) continue;
+                FrameworkElementFactory cell;
+                if (property.PropertyType == typeof(bool))
+                {
+                    cell = new FrameworkElementFactory(typeof(CheckBox));
+                    cell.SetBinding(ToggleButton.IsCheckedProperty, new Binding(property.Name));
+                }
+                else
+                {
+                    cell = new FrameworkElementFactory(typeof(TextBox));
+                    cell.SetBinding(TextBox.TextProperty, new Binding(property.Name));
+                    if (property.PropertyType != typeof(string))
+                    {
+                        cell.AddHandler(UIElement.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));
+                        cell.AddHandler(UIElement.LostFocusEvent, property.PropertyType == typeof(int) ? new RoutedEventHandler(TextBox_LostFocus_int) : new RoutedEventHandler(TextBox_LostFocus_double));
+                        cell.AddHandler(UIElement.PreviewMouseUpEvent, new MouseButtonEventHandler(Textbox_Num_PreviewMouseUp));
+                    }
+                }
+                cell.SetBinding(UIElement.IsEnabledProperty, new Binding(editPath));
+                grid.Columns.Add(new DataGridTemplateColumn { Header = property.Name, CellTemplate = new DataTemplate { VisualTree = cell } });
+            }
+
+            FrameworkElementFactory rowButtons = new FrameworkElementFactory(typeof(StackPanel));
+            rowButtons.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            foreach ((string text, RoutedEventHandler click) in new (string, RoutedEventHandler)[] { ("Edit", Edit_Click), ("Cancel", Cancel_Click), ("Confirm", Confirm_Click) })
+            {
+                FrameworkElementFactory rowButton = new FrameworkElementFactory(typeof(Button));
+                rowButton.SetValue(ContentControl.ContentProperty, text);
+                rowButton.SetBinding(FrameworkElement.TagProperty, new Binding(numPath));
+                rowButton.AddHandler(ButtonBase.ClickEvent, click);
+                rowButtons.AppendChild(rowButton);
+            }
+            grid.Columns.Add(new DataGridTemplateColumn { CellTemplate = new DataTemplate { VisualTree = rowButtons } });
         }
     }
 }

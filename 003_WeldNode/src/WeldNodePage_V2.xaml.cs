@@ -6,6 +6,7 @@ using System.Data;
 using System.Net.Mail;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Data;
@@ -185,6 +186,98 @@ namespace WeldNode
 
         #region Move to point True/False
         /// <summary>
+        /// Starts move-to-point mode for the selected point. It locks the controls that
+        /// MoveToPoint_Unchecked re-enables, covers the editing panels with blockMovetoPoint and
+        /// shows the Reverse toggle, heading forward. With no selected point the toggle springs
+        /// back at once.
+        /// </summary>
+        private async void MoveToPoint_Click(object sender, RoutedEventArgs e)
+        {
+            if (curr_Index < 0 || curr_Index >= weldpointCollection.Count)
+            {
+                MoveToPoint.IsChecked = false;
+                return;
+            }
+
+            txtMoveToPoint.Text = "Moving to";
+            imgMoveToPoint.Visibility = Visibility.Visible;
+            txtMoveToPoint2.Visibility = Visibility.Visible;
+
+            Toggle_Reverse.IsChecked = false;
+            Toggle_Reverse.Visibility = Visibility.Visible;
+            lineReverse.Visibility = Visibility.Visible;
+
+            blockMovetoPoint.Visibility = Visibility.Visible;
+
+            OverwriteWithPose.IsEnabled = false;
+            Add_Button.IsEnabled = false;
+            CB_Functon.IsEnabled = false;
+            CB_WD.IsEnabled = false;
+            CB_WP.IsEnabled = false;
+            CB_MP.IsEnabled = false;
+            Tab_WD.IsEnabled = false;
+            Tab_WP.IsEnabled = false;
+            Tab_MP.IsEnabled = false;
+            Tab_Settings.IsEnabled = false;
+
+            await MoveToWeldPoint(weldpointCollection[curr_Index]);
+        }
+
+        /// <summary>
+        /// Turns a running move round. The handler runs before the toggle flips, so Reverse still
+        /// unchecked means the move now heads back along the path to the point before the
+        /// selected one (the first point has none and keeps its own), and Reverse checked means it
+        /// heads for the selected point again.
+        /// </summary>
+        private async void Toggle_Reverse_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            if (MoveToPoint.IsChecked != true || curr_Index < 0 || curr_Index >= weldpointCollection.Count)
+            {
+                return;
+            }
+            int target = Toggle_Reverse.IsChecked == true ? curr_Index : Math.Max(curr_Index - 1, 0);
+            if (TMNodeEditor != null) TMNodeEditor.RobotJogProvider.StopJog();
+            // Stops the wait on the old target; GetCurrPose2 then sets mtp_change, so that wait
+            // leaves the toggle alone.
+            cts_mtp.Cancel();
+            await MoveToWeldPoint(weldpointCollection[target]);
+        }
+
+        /// <summary>
+        /// Jogs the arm toward the point's pose (Coord, the pose the script moves to) and waits in
+        /// GetCurrPose2 until it is there. Arrival, and the timeout, end move-to-point by
+        /// unchecking MoveToPoint. A wait stopped through cts_mtp (MoveToPoint_Unchecked, or
+        /// Reverse turning the move round) comes back with mtp_change set and changes nothing.
+        /// </summary>
+        private async Task MoveToWeldPoint(WeldPoints point)
+        {
+            txtMoveToPoint2.Text = "W" + point.Index.ToString();
+            cts_mtp = new CancellationTokenSource();
+            try
+            {
+                if (TMNodeEditor != null) TMNodeEditor.RobotJogProvider.JogToPoint(point.Coord);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Move to Point Error: \n" + ex.Message);
+            }
+            await GetCurrPose2(point.Coord, cts_mtp.Token);
+            if (!mtp_change)
+            {
+                MoveToPoint.IsChecked = false;
+            }
+        }
+
+        /// <summary>
+        /// Overwrites the selected point with the robot's current pose at once, for example after
+        /// moving to it and adjusting the arm.
+        /// </summary>
+        private void OverwriteWithPose_Click(object sender, RoutedEventArgs e)
+        {
+            OverwriteWithCurrentPose();
+        }
+
+        /// <summary>
         /// Ends move-to-point mode. It stops the jog, cancels the pending move token and re-enables
         /// the controls that were locked while the arm moved.
         /// </summary>
@@ -215,6 +308,62 @@ namespace WeldNode
             Tab_WP.IsEnabled = true;
             Tab_MP.IsEnabled = true;
             Tab_Settings.IsEnabled = true;
+        }
+        #endregion
+
+        #region Free Bot
+        /// <summary>
+        /// The two free-drive toggles let the arm be moved by hand by translation only (XYZ) or by
+        /// rotation only (RXYZ). They share the robot's one free-drive setting, so checking one
+        /// unchecks the other; unchecking gives back all six axes, as UserControl_Unloaded does.
+        /// </summary>
+        private void Toggle_FB_XYZ_Checked(object sender, RoutedEventArgs e)
+        {
+            Toggle_FB_RXYZ.IsChecked = false;
+            SetFreeBotAxes(true, false);
+        }
+
+        private void Toggle_FB_XYZ_Unchecked(object sender, RoutedEventArgs e)
+        {
+            SetFreeBotAxes(true, true);
+        }
+
+        private void Toggle_FB_RXYZ_Checked(object sender, RoutedEventArgs e)
+        {
+            Toggle_FB_XYZ.IsChecked = false;
+            SetFreeBotAxes(false, true);
+        }
+
+        private void Toggle_FB_RXYZ_Unchecked(object sender, RoutedEventArgs e)
+        {
+            SetFreeBotAxes(true, true);
+        }
+
+        /// <summary>
+        /// Frees X, Y, Z when translation is true and RX, RY, RZ when rotation is true, in the
+        /// base frame.
+        /// </summary>
+        private void SetFreeBotAxes(bool translation, bool rotation)
+        {
+            if (TMNodeEditor != null)
+            {
+                try
+                {
+                    FreeBotInfo freeBotInfo = new FreeBotInfo();
+                    freeBotInfo.isBaseMode = true;
+                    freeBotInfo.isFreeX = translation;
+                    freeBotInfo.isFreeY = translation;
+                    freeBotInfo.isFreeZ = translation;
+                    freeBotInfo.isFreeRX = rotation;
+                    freeBotInfo.isFreeRY = rotation;
+                    freeBotInfo.isFreeRZ = rotation;
+                    TMNodeEditor.RobotStatusProvider.SetFreeBot(freeBotInfo);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("FreeBot Error: \n" + ex.Message);
+                }
+            }
         }
         #endregion
 
@@ -527,6 +676,25 @@ namespace WeldNode
                 temp_ival = result_i;
             }
         }
+
+        /// <summary>
+        /// Typed-character filter of the pose and offset boxes. These values may be signed
+        /// decimals, so digits, the decimal point and the minus sign get through.
+        /// </summary>
+        private void NumericOnly(object sender, TextCompositionEventArgs e)
+        {
+            e.Handled = !e.Text.All(c => (c >= '0' && c <= '9') || c == '.' || c == '-');
+        }
+
+        /// <summary>
+        /// Typed-character filter of the Modbus boxes (device IP, alive address, signal values).
+        /// They take plain non-negative numbers, so only digits and the point get through; the
+        /// point may repeat, as in an IP address.
+        /// </summary>
+        private void PNumericOnly(object sender, TextCompositionEventArgs e)
+        {
+            e.Handled = !e.Text.All(c => (c >= '0' && c <= '9') || c == '.');
+        }
         #endregion
 
         #region Weld Device - Clear / Save / Load
@@ -784,6 +952,121 @@ namespace WeldNode
             }
             ICollectionView cv = CollectionViewSource.GetDefaultView(WeaveProgram);
             cv.Refresh();
+        }
+
+        /// <summary>
+        /// The weave-program twins of the WD saves and loads: g_WP_* global variables or var_WP_*
+        /// project variables, in the same layout.
+        /// </summary>
+        private void WP_Save_Global_Click(object sender, RoutedEventArgs e)
+        {
+            WP_Save_Variables("g_WP_Parameters_Global_", "g_WP_Name", true);
+        }
+
+        private void WP_Save_Local_Click(object sender, RoutedEventArgs e)
+        {
+            WP_Save_Variables("var_WP_Parameters_Local_", "var_WP_Name", false);
+        }
+
+        private void WP_Load_Global_Click(object sender, RoutedEventArgs e)
+        {
+            WP_Load_Variables("g_WP_Parameters_Global_", "g_WP_Name", true);
+        }
+
+        private void WP_Load_Local_Click(object sender, RoutedEventArgs e)
+        {
+            WP_Load_Variables("var_WP_Parameters_Local_", "var_WP_Name", false);
+        }
+
+        /// <summary>
+        /// Writes all 30 weave programs into str_Param1..30 as "{width,step,dmode,wtime}", plus
+        /// str_Title as a quoted, comma-separated title array, into the global variables or the
+        /// project variables. WP_Load_Variables reads the fields back by these positions.
+        /// WeaveProgram must hold at least 30 entries.
+        /// </summary>
+        private void WP_Save_Variables(string str_Param, string str_Title, bool global)
+        {
+            if (TMNodeEditor != null)
+            {
+                try
+                {
+                    float[] Temp_Value = new float[4];
+                    List<string[]> arg_list = new List<string[]>();
+                    // As with the WD titles, a title that contains a comma or a quote breaks the
+                    // split when it is loaded back.
+                    string Save_WP_Title = "{\"" + WeaveProgram[0].WP_Title + "\"";
+                    for (int temp = 0; temp < 30; temp++)
+                    {
+                        Temp_Value[0] = WeaveProgram[temp].WP_Width;
+                        Temp_Value[1] = WeaveProgram[temp].WP_Step;
+                        Temp_Value[2] = WeaveProgram[temp].WP_DMode;
+                        Temp_Value[3] = WeaveProgram[temp].WP_WTime;
+
+                        string str1 = str_Param + (temp + 1).ToString();
+                        string str2 = "{" + String.Join(",", Temp_Value) + "}";
+                        arg_list.Add(new string[] { str1, str2 });
+                        if (temp > 0) Save_WP_Title = Save_WP_Title + ",\"" + WeaveProgram[temp].WP_Title + "\"";
+                    }
+                    Save_WP_Title = Save_WP_Title + "}";
+                    arg_list.Add(new string[] { str_Title, Save_WP_Title });
+                    if (global) TMNodeEditor.VariableProvider.ChangeGlobalVariableValue(arg_list);
+                    else TMNodeEditor.VariableProvider.ChangeProjectVariableValue(arg_list);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show((global ? "GlobalSave" : "LocalSave") + " Error: \n" + ex.Message);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Restores WeaveProgram from the variables WP_Save_Variables wrote. A missing variable is
+        /// skipped and its program is left as it was; a step below 1 is raised to 1 by WP_Step.
+        /// </summary>
+        private void WP_Load_Variables(string str_Param, string str_Title, bool global)
+        {
+            if (TMNodeEditor != null)
+            {
+                try
+                {
+                    List<VariableInfo> Varlist = new List<VariableInfo>();
+                    if (global) TMNodeEditor.VariableProvider.GetGlobalVariableList(ref Varlist);
+                    else TMNodeEditor.VariableProvider.GetProjectVariableList(ref Varlist);
+
+                    VariableInfo tempvalue = Varlist.Where(x => x.Name == str_Title).FirstOrDefault();
+                    if (tempvalue != null)
+                    {
+                        var s1 = tempvalue.value.Substring(1, tempvalue.value.Length - 2);
+                        var data = s1.Split(',');
+                        for (int j = 0; j < 30; j++)
+                        {
+                            WeaveProgram[j].WP_Title = data[j].Substring(1, data[j].Length - 2);
+                        }
+                    }
+
+                    for (int temp = 0; temp < 30; temp++)
+                    {
+                        string str_Name = str_Param + (temp + 1).ToString();
+                        VariableInfo tempvalue0 = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
+                        if (tempvalue0 != null)
+                        {
+                            var s3 = tempvalue0.value.Substring(1, tempvalue0.value.Length - 2);
+                            float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
+                            WeaveProgram[temp].WP_Width = Temp_Value[0];
+                            WeaveProgram[temp].WP_Step = Temp_Value[1];
+                            WeaveProgram[temp].WP_DMode = (int)Temp_Value[2];
+                            WeaveProgram[temp].WP_WTime = Temp_Value[3];
+                        }
+                    }
+                    ICollectionView cv = CollectionViewSource.GetDefaultView(WeaveProgram);
+                    cv.Refresh();
+                    MessageBox.Show(global ? "Imported from Global Variables" : "Imported from Local Variables");
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show((global ? "GlobalLoad" : "LocalLoad") + " Error: \n" + ex.Message);
+                }
+            }
         }
         #endregion
     }

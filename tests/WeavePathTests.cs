@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using WeavePath;
+using Xunit;
+
+namespace Tests
+{
+    public class WeavePathTests
+    {
+        private readonly WeavePathAPI api = new WeavePathAPI();
+
+        private static void SameAngle(double expected, double actual)
+        {
+            Assert.Equal(0, Math.IEEERemainder(actual - expected, 360), 6);
+        }
+
+        private static void SameMatrix(MatrixCS expected, MatrixCS actual)
+        {
+            double[,] e = expected.getContent(), a = actual.getContent();
+            Assert.Equal(e.GetLength(0), a.GetLength(0));
+            Assert.Equal(e.GetLength(1), a.GetLength(1));
+            for (int i = 0; i < e.GetLength(0); i++)
+                for (int j = 0; j < e.GetLength(1); j++)
+                    Assert.Equal(e[i, j], a[i, j], 6);
+        }
+
+        private static MatrixCS Vec(double x, double y, double z)
+        {
+            return new MatrixCS(new double[,] { { x }, { y }, { z } });
+        }
+
+        [Fact]
+        public void PoseConversions_RoundTripInTheRzRyRxConvention()
+        {
+            foreach (double[] pose in new[]
+            {
+                new double[] { 10, -20, 30, 170, -35, 80 },
+                new double[] { 1, 2, 3, -90, 45, -120 },
+                new double[] { 0, 0, 0, 180, 0, 0 },
+            })
+            {
+                MatrixCS H = MatrixCS.ConvertTSFtoH(pose);
+                double[] back = new double[6];
+                MatrixCS.ConvertHtoTSF(H, back, true);
+                for (int i = 0; i < 3; i++) Assert.Equal(pose[i], back[i], 9);
+                for (int i = 3; i < 6; i++) SameAngle(pose[i], back[i]);
+
+                // R = Rz(rz)*Ry(ry)*Rx(rx), the translation in the last column.
+                MatrixCS R = MatrixCS.ConvertTSFtoH(new double[] { 0, 0, 0, 0, 0, pose[5] })
+                    * MatrixCS.ConvertTSFtoH(new double[] { 0, 0, 0, 0, pose[4], 0 })
+                    * MatrixCS.ConvertTSFtoH(new double[] { 0, 0, 0, pose[3], 0, 0 });
+                SameMatrix(MatrixCS.getRfH(R), MatrixCS.getRfH(H));
+                SameMatrix(Vec(pose[0], pose[1], pose[2]), MatrixCS.getTfH(H));
+
+                // The quaternion's Euler angles go straight back into ConvertTSFtoH.
+                MatrixCS e = new Quaternion(pose[3], pose[4], pose[5]).toEulerVec();
+                for (int i = 0; i < 3; i++) SameAngle(pose[i + 3], e.getElement(i, 0));
+            }
+
+            // rz = 90 turns the x axis onto y.
+            Assert.Equal(1, MatrixCS.ConvertTSFtoH(new double[] { 0, 0, 0, 0, 0, 90 }).getElement(1, 0), 9);
+
+            // At ry = 90 the angles are not unique, but they give the same transform back.
+            MatrixCS G = MatrixCS.ConvertTSFtoH(new double[] { 5, 6, 7, 30, 90, 40 });
+            double[] g = new double[6];
+            MatrixCS.ConvertHtoTSF(G, g, true);
+            SameMatrix(G, MatrixCS.ConvertTSFtoH(g));
+        }
+
+        [Fact]
+        public void Inverse_IsGeneral()
+        {
+            MatrixCS H = MatrixCS.ConvertTSFtoH(new double[] { 100, -50, 20, 12, -34, 56 });
+            SameMatrix(new MatrixCS(4, 4, true), ~H * H);
+
+            // GetCircleCenter inverts a non-orthogonal 3x3.
+            double[] c = api.GetCircleCenter(new double[] { 1, 0, 0, 180, 0, 0 }, new double[] { 0, 1, 0, 0, 0, 0 }, new double[] { -1, 0, 0, 0, 0, 0 });
+            Assert.Equal(new double[] { 0, 0, 0, 180, 0, 0 }, c, (x, y) => Math.Abs(x - y) < 1e-9);
+            double[] p1 = { 12, 3, -4, 0, 0, 0 }, p2 = { 5, 17, 9, 0, 0, 0 }, p3 = { -8, 1, 6, 0, 0, 0 };
+            c = api.GetCircleCenter(p1, p2, p3);
+            double r = api.GetTwoPointDistance(c, p1);
+            Assert.Equal(r, api.GetTwoPointDistance(c, p2), 6);
+            Assert.Equal(r, api.GetTwoPointDistance(c, p3), 6);
+            // In the plane of the three points.
+            MatrixCS n = (Vec(p2[0] - p1[0], p2[1] - p1[1], p2[2] - p1[2])) * (Vec(p3[0] - p1[0], p3[1] - p1[1], p3[2] - p1[2]));
+            Assert.Equal(0, n ^ Vec(c[0] - p1[0], c[1] - p1[1], c[2] - p1[2]), 6);
+
+            // Collinear points make the matrix singular.
+            Assert.Throws<MatrixCsException>(() => api.GetCircleCenter(new double[] { 0, 0, 0 }, new double[] { 1, 1, 1 }, new double[] { 2, 2, 2 }));
+        }
+
+        [Fact]
+        public void Operators_CrossOnlyForTwoVectors()
+        {
+            SameMatrix(Vec(0, 0, 1), Vec(1, 0, 0) * Vec(0, 1, 0));
+            Assert.Equal(32, Vec(1, 2, 3) ^ Vec(4, 5, 6), 9);
+            MatrixCS Rz90 = MatrixCS.getRfH(MatrixCS.ConvertTSFtoH(new double[] { 0, 0, 0, 0, 0, 90 }));
+            SameMatrix(Vec(-2, 1, 3), Rz90 * Vec(1, 2, 3));
+            SameMatrix(Vec(3, -1, 0), Vec(4, 1, 2) - 0.5 * Vec(2, 4, 4));
+        }
+
+        [Fact]
+        public void SlerpInterp_TakesTheShortWayUnlessFlipped()
+        {
+            Quaternion a = new Quaternion(0, 0, 170), b = new Quaternion(0, 0, -170);
+            SameAngle(170, api.SlerpInterp(ref a, ref b, 0, 0.5, false).toEulerVec().getElement(2, 0));
+            SameAngle(-170, api.SlerpInterp(ref a, ref b, 1, 0.5, false).toEulerVec().getElement(2, 0));
+            // 20 degrees apart through 180, or 340 degrees the other way through 0.
+            SameAngle(180, api.SlerpInterp(ref a, ref b, 0.5, 0.5, false).toEulerVec().getElement(2, 0));
+            SameAngle(0, api.SlerpInterp(ref a, ref b, 0.5, 0.5, true).toEulerVec().getElement(2, 0));
+            SameAngle(-170, api.SlerpInterp(ref a, ref b, 1, 0.5, true).toEulerVec().getElement(2, 0));
+        }
+
+        [Fact]
+        public void GetZigzag_Line_SwingsAmpAcrossTheLineAtHalfPitch()
+        {
+            List<double[]> path = api.GetZigzag_Line(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 50, 0, 0, 180, 0, 0 }, 2, 8, 0);
+            // round(50*2/8) = 12 points, point i at i*freq/2 along the line and ±amp/2 across it.
+            Assert.Equal(12, path.Count);
+            for (int i = 0; i < path.Count; i++)
+            {
+                Assert.Equal(i * 4.0, path[i][0], 6);
+                Assert.Equal(1, Math.Abs(path[i][1]), 6);
+                Assert.Equal(0, path[i][2], 6);
+                SameAngle(180, path[i][3]);
+                if (i > 0) Assert.True(path[i][1] * path[i - 1][1] < 0);
+            }
+
+            // A tilt beta shifts odd points forward by delta_L; point 0 is clamped at p1.
+            path = api.GetZigzag_Line(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 50, 0, 0, 180, 0, 0 }, 2, 8, 0.1);
+            double deltaL = 2 * (1 / Math.Tan(Math.PI / 4 - 0.1) - 1);
+            Assert.Equal(0, path[0][0], 6);
+            Assert.Equal(4 + deltaL, path[1][0], 6);
+            Assert.Equal(8 - deltaL, path[2][0], 6);
+        }
+
+        [Fact]
+        public void GetZigzag_Arc_SwingsAmplitudeAroundTheArc()
+        {
+            // Half circle of radius 10 about the origin; amp 4 swings 2 in and out.
+            List<double[]> path = api.GetZigzag_Arc(new double[] { 10, 0, 0, 180, 0, 0 }, new double[] { 0, 10, 0, 180, 0, 0 }, new double[] { -10, 0, 0, 180, 0, 0 }, 4, 2);
+            Assert.True(path.Count > 10);
+            double lastAngle = -1;
+            for (int i = 0; i < path.Count; i++)
+            {
+                double r = Math.Sqrt(path[i][0] * path[i][0] + path[i][1] * path[i][1]);
+                Assert.Equal(2, Math.Abs(r - 10), 6);
+                Assert.Equal(0, path[i][2], 6);
+                if (i > 0) Assert.NotEqual(r > 10, Math.Sqrt(path[i - 1][0] * path[i - 1][0] + path[i - 1][1] * path[i - 1][1]) > 10);
+                double angle = Math.Atan2(path[i][1], path[i][0]);
+                Assert.True(angle > lastAngle);
+                lastAngle = angle;
+            }
+            Assert.True(lastAngle > Math.PI - 0.1);
+        }
+
+        [Fact]
+        public void MultiLayer_Zigzag_Line_ShiftsTheLayerAndWeavesAroundIt()
+        {
+            double[] p1 = { 100, 100, 0, 180, 0, 0 }, p2 = { 160, 180, 0, 180, 0, 0 };
+            // CC = 2: the layer moves 2 off the seam, split 45 degrees between the side and back
+            // up the tool z axis (0, 0, -1).
+            List<double[]> path = api.MultiLayer_Zigzag_Line(p1, p2, 2, 10, new double[] { 2, 0, 0, 0, 0 });
+            Assert.Equal(21, path.Count);
+            double[] last = path[path.Count - 1];
+            MatrixCS seam = Vec(0.6, 0.8, 0);
+            MatrixCS shift = Vec(last[0] - p2[0], last[1] - p2[1], last[2] - p2[2]);
+            Assert.Equal(2, MatrixCS.Norm(shift, 2), 6);
+            Assert.Equal(0, shift ^ seam, 6);
+            Assert.Equal(-Math.Sqrt(2), shift ^ Vec(0, 0, -1), 6);
+            for (int i = 0; i < path.Count - 1; i++)
+            {
+                // Half a pitch apart along the seam, amp/2 off the shifted line.
+                MatrixCS d = Vec(path[i][0] - p1[0], path[i][1] - p1[1], path[i][2] - p1[2]) - shift;
+                Assert.Equal(i * 5.0, d ^ seam, 6);
+                Assert.Equal(1, MatrixCS.Norm(d - (d ^ seam) * seam, 2), 6);
+            }
+        }
+
+        [Fact]
+        public void MultiLayer_Zigzag_Line_Teach_KeepsEveryCornersOrientation()
+        {
+            double[] o = { 180, 0, 30 };
+            List<double[]> path = api.MultiLayer_Zigzag_Line_Teach(
+                new double[] { 0, 0, 0, 180, 0, 30 }, new double[] { 2, 3, 0, 180, 0, 30 },
+                new double[] { 6, -3, 0, 180, 0, 30 }, new double[] { 50, 0, 0, 180, 0, 30 }, new double[] { 1, 0, 0, 0 });
+            Assert.True(path.Count > 2);
+            foreach (double[] p in path)
+                for (int i = 0; i < 3; i++) SameAngle(o[i], p[i + 3]);
+        }
+
+        [Fact]
+        public void Blend_Line_Percentage_CutsTheCornerAtBpPercent()
+        {
+            double[] p1 = { 0, 0, 0, 180, 0, 0 }, p2 = { 100, 0, 0, 180, 0, 0 }, p3 = { 100, 0, 100, 180, 0, 0 };
+            List<double[]> path = api.Blend_Line_Percentage(p1, p2, p3, 2, 8, 20);
+            // Bp = 20 starts the blend 20 before p2 (p11 = (80, 0, 0)) and ends it 20 after.
+            Assert.Contains(path, p => api.GetTwoPointDistance(p, new double[] { 80, 0, 0 }) < 1e-6);
+            Assert.Equal(0, api.GetTwoPointDistance(path[path.Count - 1], p3), 6);
+            Assert.All(path, p => Assert.True(api.GetTwoPointDistance(p, p2) > 5));
+            Assert.Contains(path, p => p[0] > 90 && p[2] > 5 && p[2] < 20);
+        }
+    }
+}

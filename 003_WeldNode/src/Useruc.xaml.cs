@@ -754,7 +754,8 @@ namespace WeldNode
             btnSettingFile.Click += btnSettingFile_Click;
             gFileManagement.Children.Add(btnSettingFile);
             OtherPage.Children.Add(gFileManagement);
-            // Numpad_Check has no handler here. Its state is read where numeric entry is opened.
+            // Numpad_Check has no handler here. On load it is bound to Variables[33], which is read
+            // where numeric entry is opened.
             OtherPage.Children.Add(Numpad_Check);
 
             // The only way back from the detail pages to the shortcut tiles, which matters because

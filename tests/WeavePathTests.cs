@@ -155,6 +155,27 @@ namespace Tests
         }
 
         [Fact]
+        public void MultiLayer_Zigzag_Arc_WeavesAroundTheLayersArc()
+        {
+            // Quarter circle of radius 10 about the origin, torch pointing down; amp 2 swings 1
+            // in and out. The layer offset [2, 1, ...] moves the arc 2 outwards and 1 up.
+            double[] p1 = { 10, 0, 0, 180, 0, 0 }, p2 = { 10 * Math.Sqrt(0.5), 10 * Math.Sqrt(0.5), 0, 180, 0, 0 }, p3 = { 0, 10, 0, 180, 0, 0 };
+            foreach ((double lift, double up) in new[] { (0.0, 0.0), (2.0, 1.0) })
+            {
+                List<double[]> path = api.MultiLayer_Zigzag_Arc(p1, p2, p3, 2, 2, new double[] { lift, up, 0, 0, 0 });
+                Assert.True(path.Count > 10);
+                foreach (double[] p in path)
+                {
+                    Assert.InRange(Math.Sqrt(p[0] * p[0] + p[1] * p[1]), 10 + lift - 1 - 1e-6, 10 + lift + 1 + 1e-6);
+                    Assert.Equal(up, p[2], 6);
+                }
+                double[] end = path[path.Count - 1];
+                Assert.Equal(0, end[0], 6);
+                Assert.Equal(10 + lift, end[1], 6);
+            }
+        }
+
+        [Fact]
         public void MultiLayer_Zigzag_Line_ShiftsTheLayerAndWeavesAroundIt()
         {
             double[] p1 = { 100, 100, 0, 180, 0, 0 }, p2 = { 160, 180, 0, 180, 0, 0 };

@@ -493,12 +493,12 @@ namespace WeavePath
             double twoAmp = amp / 2;
 
             // The lifted arc is rebuilt through the start, the middle and the end of the layer.
-            double[] swingCircleCenter = GetCircleCenter(p1_lay, p2_lay, p4_lay);
+            double[] swingCircleCenter = GetCircleCenter(p2_lay, p3_lay, p4_lay);
 
-            double swingLength_A = GetTwoPointDistance(swingCircleCenter, p1_lay);
-            double swingLength_B = GetTwoPointDistance(p1_lay, p4_lay);
-            double swingLength_C = GetTwoPointDistance(p1_lay, p2_lay);
-            double swingLength_D = GetTwoPointDistance(p2_lay, p4_lay);
+            double swingLength_A = GetTwoPointDistance(swingCircleCenter, p2_lay);
+            double swingLength_B = GetTwoPointDistance(p2_lay, p4_lay);
+            double swingLength_C = GetTwoPointDistance(p2_lay, p3_lay);
+            double swingLength_D = GetTwoPointDistance(p3_lay, p4_lay);
 
             double angle_P = Math.Acos((Math.Pow(swingLength_C, 2) + Math.Pow(swingLength_B, 2) - Math.Pow(swingLength_D, 2)) / (2 * swingLength_C * swingLength_B));
 
@@ -521,8 +521,8 @@ namespace WeavePath
 
             for (int i = 0; i < 3; i++)
             {
-                temp_vec_LA.setElement(i, 0, p1_lay[i] - swingCircleCenter[i]);
-                lift_pointA[i] = p1_lay[i] - swingCircleCenter[i];
+                temp_vec_LA.setElement(i, 0, p2_lay[i] - swingCircleCenter[i]);
+                lift_pointA[i] = p2_lay[i] - swingCircleCenter[i];
             }
 
             temp_vec_LA = MatrixCS.normlize_vector(temp_vec_LA);
@@ -622,21 +622,21 @@ namespace WeavePath
                 Arch_and_Tool_Y_Axle = false;
             }
 
-            double[,] L1 = ArcOffset(p1_lay, p2_lay, p4_lay, Z1, Y1, Arch_and_Tool_Y_Axle);//1
-            double[,] L2 = ArcOffset(p1_lay, p2_lay, p4_lay, Z2, Y2, Arch_and_Tool_Y_Axle);//-1
-            double[,] L3 = ArcOffset(p1_lay, p2_lay, p4_lay, Z1_1, Y1_1, Arch_and_Tool_Y_Axle);//1
-            double[,] L4 = ArcOffset(p1_lay, p2_lay, p4_lay, Z2_1, Y2_1, Arch_and_Tool_Y_Axle);//-1
+            double[,] L1 = ArcOffset(p2_lay, p3_lay, p4_lay, Z1, Y1, Arch_and_Tool_Y_Axle);//1
+            double[,] L2 = ArcOffset(p2_lay, p3_lay, p4_lay, Z2, Y2, Arch_and_Tool_Y_Axle);//-1
+            double[,] L3 = ArcOffset(p2_lay, p3_lay, p4_lay, Z1_1, Y1_1, Arch_and_Tool_Y_Axle);//1
+            double[,] L4 = ArcOffset(p2_lay, p3_lay, p4_lay, Z2_1, Y2_1, Arch_and_Tool_Y_Axle);//-1
 
 
-            Quaternion slep1 = new Quaternion(p1_lay[3], p1_lay[4], p1_lay[5]);
-            Quaternion slep2 = new Quaternion(p2_lay[3], p2_lay[4], p2_lay[5]);
+            Quaternion slep1 = new Quaternion(p2_lay[3], p2_lay[4], p2_lay[5]);
+            Quaternion slep2 = new Quaternion(p3_lay[3], p3_lay[4], p3_lay[5]);
             Quaternion slep4 = new Quaternion(p4_lay[3], p4_lay[4], p4_lay[5]);
 
             Quaternion slepR = new Quaternion();
 
             MatrixCS slepP = new MatrixCS(3, L1.Length);
 
-            double ratio1 = GetCircleRatio(p1_lay, p2_lay, p4_lay);
+            double ratio1 = GetCircleRatio(p2_lay, p3_lay, p4_lay);
 
             double ratio2 = ratio1;
             double ratio3 = 1 - ratio1;

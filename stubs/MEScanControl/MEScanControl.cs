@@ -1,4 +1,4 @@
-// Stand-in for the laser line scanner's vendor SDK (a native device library with a .NET wrapper),
+// Stand-in for the laser line scanner's vendor SDK (a device library),
 // which no registry serves. It holds only the members ScanControlManager uses and stands for one
 // scanner found on this machine at 127.0.0.1, so the connect sequence runs through. It measures
 // nothing: no profile data is produced.
@@ -27,12 +27,12 @@ namespace MEScanControl
     }
 
     /// <summary>
-    /// The SDK's static call interface. As in the SDK, a device is a non-zero handle and a return
-    /// value of 1 or more means success.
+    /// The SDK's static call interface. As ScanControlManager reads it, a device is a non-zero
+    /// handle and a return value of 1 or more means success.
     /// </summary>
     public static class CLLTI
     {
-        // The one scanner: 127.0.0.1 packed as the SDK packs an IPv4 interface (first octet highest).
+        // The one scanner: 127.0.0.1 packed as ScanControlManager unpacks an interface (first octet highest).
         private const uint LoopbackInterface = 0x7F000001;
         private static uint _lastHandle = 0;
 

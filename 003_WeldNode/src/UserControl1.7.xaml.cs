@@ -725,7 +725,7 @@ namespace WeldNode
         /// <summary>
         /// Rebuilds the whole pose from the six overwrite fields on every text change. A blank or
         /// partial entry throws, and the error is shown, for each keystroke that fails to parse.
-        /// Coord_withoutOffset is replaced by a new array rather than modified in place.
+        /// The typed pose is set as the point's new pose through SetPointPose.
         /// </summary>
         private void WeldingPosition_TextChanged(object sender, EventArgs e)
         {
@@ -738,8 +738,7 @@ namespace WeldNode
                 NewPoint[4] = Convert.ToSingle(Overwrite_RY.Text);
                 NewPoint[2] = Convert.ToSingle(Overwrite_Z.Text);
                 NewPoint[5] = Convert.ToSingle(Overwrite_RZ.Text);
-                weldpointCollection[curr_Index].Coord_withoutOffset = NewPoint;
-                DisplayWeldPointData();
+                SetPointPose(NewPoint);
 
 
             }
@@ -863,26 +862,36 @@ namespace WeldNode
             {
                 float[] Coord_temp = new float[6];
                 TMNodeEditor.RobotStatusProvider.GetCurrentPoseByCurrentBase(ref Coord_temp);
-                float[] temp_offset = new float[6];
-                for (int i = curr_Index - 1; i >= 0; i--)
-                {
-                    if (weldpointCollection[i].Function == 6)
-                    {
-                        temp_offset = weldpointCollection[i].Offset;
-                        break;
-                    }
-                }
-                float[] NewPoint = new float[6];
-                for (int j = 0; j < 6; j++) { NewPoint[j] = Coord_temp[j] + temp_offset[j]; }
-                WeldPoints point = weldpointCollection[curr_Index];
-                point.Coord_withoutOffset = Coord_temp;
-                point.Coord = NewPoint;
-                DisplayWeldPointData();
+                SetPointPose(Coord_temp);
             }
             catch (Exception Except_)
             {
                 MessageBox.Show("Overwrite Point Error: \n" + Except_.Message);
             }
+        }
+
+        /// <summary>
+        /// Gives the point in the editor a new raw pose, as for a new point: it is kept in
+        /// Coord_withoutOffset and shifted in Coord by the Offset of the nearest earlier offset
+        /// point (Function 6), or by nothing when there is none.
+        /// </summary>
+        private void SetPointPose(float[] rawPose)
+        {
+            float[] temp_offset = new float[6];
+            for (int i = curr_Index - 1; i >= 0; i--)
+            {
+                if (weldpointCollection[i].Function == 6)
+                {
+                    temp_offset = weldpointCollection[i].Offset;
+                    break;
+                }
+            }
+            float[] NewPoint = new float[6];
+            for (int j = 0; j < 6; j++) { NewPoint[j] = rawPose[j] + temp_offset[j]; }
+            WeldPoints point = weldpointCollection[curr_Index];
+            point.Coord_withoutOffset = rawPose;
+            point.Coord = NewPoint;
+            DisplayWeldPointData();
         }
 
     }

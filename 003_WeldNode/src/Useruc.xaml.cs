@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Controls.Ribbon;
 using System.Windows.Data;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using System.Windows.Shapes;
@@ -632,12 +633,25 @@ namespace WeldNode
             pathGrid.Children.Add(Mode_Select_Display);
 
             // The five error banners are added last so they draw above every other panel in
-            // pathGrid.
+            // pathGrid. Each flashed one states the rule behind the check that flashes it.
+            SetErrorText(MoveLine_Error_Text, "The first and the last point cannot be weld points (functions 1 to 4).");
+            SetErrorText(WeldArc_Error_Text, "A Weld Arc point needs its arc end (Weld Arc2) right after it; an arc end must follow a Weld Arc point.");
+            SetErrorText(Spline_Error_Text, "A Weld Spline needs at least two Weld Spline points in a row.");
+            SetErrorText(MidPoint_Error_Text, "ML MidPoint points come in pairs.");
             pathGrid.Children.Add(MoveLine_Error_Text);
             pathGrid.Children.Add(WeldArc_Error_Text);
             pathGrid.Children.Add(Spline_Error_Text);
             pathGrid.Children.Add(MidPoint_Error_Text);
             pathGrid.Children.Add(WEnd_Error_Text);
+        }
+
+        /// <summary>
+        /// Puts one line of warning text, on a plain background, into an error banner.
+        /// </summary>
+        private static void SetErrorText(Border banner, string text)
+        {
+            banner.Background = Brushes.White;
+            banner.Child = new TextBlock { Text = text, Foreground = Brushes.Red };
         }
 
         /// <summary>

@@ -465,18 +465,14 @@ namespace WeldNode
                 }
 
                 // The arc end takes the Offset of the nearest earlier function 6 point, as in
-                // Add_Click.
-                for (int i = curr_Index - 1; i >= 0; i--)
-                {
-                    if (weldpointCollection[i].Function == 6)
-                    {
-                        for (int j = 0; j < 6; j++) { temp_point.Coord[j] = temp_point.Coord_withoutOffset[j] + weldpointCollection[i].Offset[j]; }
-                        break;
-                    }
-                }
+                // Add_Click; SetPointPose also shows it.
+                SetPointPose(temp_point.Coord_withoutOffset);
             }
-            catch (Exception ee) { MessageBox.Show("Create Arc Point Error: \n" + ee.Message); }
-            DisplayWeldPointData();
+            catch (Exception ee)
+            {
+                MessageBox.Show("Create Arc Point Error: \n" + ee.Message);
+                DisplayWeldPointData();
+            }
         }
 
         /// <summary>

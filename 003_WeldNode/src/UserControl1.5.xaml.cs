@@ -18,11 +18,12 @@ namespace WeldNode
         /// </summary>
         private void TestWireBackward_Modbus()
         {
+            ModbusTcpNet modbusTcpNet = null;
             try
             {
                 // Port 502 is the standard Modbus TCP port. The address comes from regIP, which
                 // the click handler copies from the text box before starting the thread.
-                ModbusTcpNet modbusTcpNet = new ModbusTcpNet(regIP, 502);
+                modbusTcpNet = new ModbusTcpNet(regIP, 502);
                 // The loop is entered only if the first connect succeeds. The connection is not
                 // retried inside the loop.
                 bool connected = modbusTcpNet.ConnectServer().IsSuccess;
@@ -31,7 +32,7 @@ namespace WeldNode
                 if (connected)
                 {
                     // bTestModbus is the only exit condition. The loop runs until other code sets
-                    // it to false, and the handle from ConnectClose is released only on that exit.
+                    // it to false; the connection is closed on that exit or in the catch.
                     while (bTestModbus)
                     {
                         // "-1" marks an unmapped slot, which is skipped. Any other Var_Name must
@@ -97,8 +98,10 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
-                // Any failure in a write or a conversion ends the resend loop for good. Pressing
-                // the test button again starts a new thread and a new connection.
+                // Any failure in a write or a conversion ends the resend loop for good and closes
+                // its connection. Pressing the test button again starts a new thread and a new
+                // connection.
+                modbusTcpNet?.ConnectClose();
                 MessageBox.Show("Test WireBackward Alive Error: \n" + ex.Message);
             }
         }
@@ -168,9 +171,10 @@ namespace WeldNode
         /// </summary>
         private void TestGas_Modbus()
         {
+            ModbusTcpNet modbusTcpNet = null;
             try
             {
-                ModbusTcpNet modbusTcpNet = new ModbusTcpNet(regIP, 502);
+                modbusTcpNet = new ModbusTcpNet(regIP, 502);
                 bool connected = modbusTcpNet.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
                 // On a failed connect, nothing is written and no retry is made.
@@ -234,6 +238,7 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
+                modbusTcpNet?.ConnectClose();
                 MessageBox.Show("Test Gas Alive Error: \n" + ex.Message);
             }
         }
@@ -294,9 +299,10 @@ namespace WeldNode
         /// </summary>
         private void TestArcA_Modbus()
         {
+            ModbusTcpNet modbusTcpNet = null;
             try
             {
-                ModbusTcpNet modbusTcpNet = new ModbusTcpNet(regIP, 502);
+                modbusTcpNet = new ModbusTcpNet(regIP, 502);
                 bool connected = modbusTcpNet.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
                 if (connected)
@@ -358,7 +364,8 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
-                // Any exception stops this thread's resend loop and closes no connection.
+                // Any exception stops this thread's resend loop and closes its connection.
+                modbusTcpNet?.ConnectClose();
                 MessageBox.Show("Test ArcA Alive Error: \n" + ex.Message);
             }
         }
@@ -414,9 +421,10 @@ namespace WeldNode
         /// </summary>
         private void TestArcB_Modbus()
         {
+            ModbusTcpNet modbusTcpNet = null;
             try
             {
-                ModbusTcpNet modbusTcpNet = new ModbusTcpNet(regIP, 502);
+                modbusTcpNet = new ModbusTcpNet(regIP, 502);
                 bool connected = modbusTcpNet.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
                 if (connected)
@@ -479,6 +487,7 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
+                modbusTcpNet?.ConnectClose();
                 MessageBox.Show("Test ArcB Alive Error: \n" + ex.Message);
             }
         }

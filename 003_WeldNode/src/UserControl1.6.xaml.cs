@@ -33,6 +33,7 @@ namespace WeldNode
             // work starts.
             Thread.Sleep(80);
            
+            HslCommunication.ModBus.ModbusTcpNet modbus = null;
             try
             {
                 if (TMNodeEditor != null)
@@ -97,7 +98,7 @@ namespace WeldNode
                 }
                 // The controller address is read from TB_Modbus text each time the button is
                 // pressed, and a new client is built for every test.
-                HslCommunication.ModBus.ModbusTcpNet modbus = new ModbusTcpNet(TB_Modbus.Text);
+                modbus = new ModbusTcpNet(TB_Modbus.Text);
                 
                 // Only the success flag is kept. The failure message from HslCommunication is not
                 // shown to the user.
@@ -216,6 +217,7 @@ namespace WeldNode
             {
                 // Catches formula, parse, index and Modbus errors from every step. Work done
                 // before the failure stays in effect.
+                modbus?.ConnectClose();
                 MessageBox.Show("Test WireForward Error: \n" + ex.Message);
             }
         }
@@ -229,6 +231,7 @@ namespace WeldNode
             // Clears the flag and waits 80 ms before doing any work, as in the forward test.
             bTestModbus = false;
             Thread.Sleep(80);
+            HslCommunication.ModBus.ModbusTcpNet modbus = null;
             try
             {
                 if (TMNodeEditor != null)
@@ -280,7 +283,7 @@ namespace WeldNode
                 }
 
                 // A new client is built from the TB_Modbus text for this press only.
-                HslCommunication.ModBus.ModbusTcpNet modbus = new ModbusTcpNet(TB_Modbus.Text);
+                modbus = new ModbusTcpNet(TB_Modbus.Text);
                 
                 bool bconnectRobot = modbus.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
@@ -382,6 +385,7 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
+                modbus?.ConnectClose();
                 MessageBox.Show("Test WireBackward Error: \n" + ex.Message);
             }
         }
@@ -394,6 +398,7 @@ namespace WeldNode
             bTestModbus = false;
             Thread.Sleep(80);
 
+            HslCommunication.ModBus.ModbusTcpNet modbus = null;
             try
             {
                 if (TMNodeEditor != null)
@@ -443,7 +448,7 @@ namespace WeldNode
                    
                 }
                 // A per-press client is built from the TB_Modbus address text.
-                HslCommunication.ModBus.ModbusTcpNet modbus = new ModbusTcpNet(TB_Modbus.Text);
+                modbus = new ModbusTcpNet(TB_Modbus.Text);
                 
                 bool bconnectRobot = modbus.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
@@ -543,6 +548,7 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
+                modbus?.ConnectClose();
                 MessageBox.Show("Test Gas Error: \n" + ex.Message);
             }
         }
@@ -556,6 +562,7 @@ namespace WeldNode
             bTestModbus = false;
             Thread.Sleep(80);
 
+            HslCommunication.ModBus.ModbusTcpNet modbus = null;
             try
             {
                 if (TMNodeEditor != null)
@@ -603,7 +610,7 @@ namespace WeldNode
                    
                 }
                 // A new Modbus client per press, addressed by the TB_Modbus text.
-                HslCommunication.ModBus.ModbusTcpNet modbus = new ModbusTcpNet(TB_Modbus.Text);
+                modbus = new ModbusTcpNet(TB_Modbus.Text);
                 
                 bool bconnectRobot = modbus.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
@@ -690,7 +697,8 @@ namespace WeldNode
                     }
                     #endregion
 
-                    // Closed only after all five slots have been processed without an exception.
+                    // Closed here after all five slots have been processed without an exception;
+                    // on an exception the catch closes it.
                     modbus.ConnectClose();
                 }
                 else
@@ -703,6 +711,7 @@ namespace WeldNode
             catch (Exception ex)
             {
                 // Any failure stops the remaining steps. Outputs already written stay set.
+                modbus?.ConnectClose();
                 MessageBox.Show("Test ArcA Error: \n" + ex.Message);
             }            
         }

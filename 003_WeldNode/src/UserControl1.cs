@@ -278,12 +278,13 @@ namespace WeldNode
         /// </summary>
         private void TestWireForward_Modbus()
         {
+            ModbusTcpNet modbusTcpNet = null;
             try
             {
                 // Port 502 and station 1 are fixed here; only the host comes from regIP, which the
                 // click handler copies from TB_Modbus before the thread starts, so this thread
                 // never reads the text box itself.
-                ModbusTcpNet modbusTcpNet = new ModbusTcpNet(regIP, 502, 1);
+                modbusTcpNet = new ModbusTcpNet(regIP, 502, 1);
                 bool flag = modbusTcpNet.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
                 if (flag)
@@ -369,8 +370,8 @@ namespace WeldNode
                         // test runs.
                         Thread.Sleep(50);
                     }
-                    // The connection is closed only when the loop ends normally. If a write
-                    // throws, the catch shows the error and leaves the connection open.
+                    // The connection is closed here when the loop ends normally. If a write
+                    // throws, the catch closes it and shows the error.
                     modbusTcpNet.ConnectClose();
                 }
                 else
@@ -382,6 +383,7 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
+                modbusTcpNet?.ConnectClose();
                 MessageBox.Show("Test WireForward Alive Error: \n" + ex.Message);
             }
         }

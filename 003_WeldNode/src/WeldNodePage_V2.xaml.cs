@@ -41,6 +41,7 @@ namespace WeldNode
             bTestModbus = false;
             Thread.Sleep(80);
 
+            ModbusTcpNet modbusTcp = null;
             try
             {
                 /*  Set OFF IO  */
@@ -84,7 +85,7 @@ namespace WeldNode
 
                 // Port 502 with station 1 is fixed, and only the IP address comes from TB_Modbus.
                 // A new client is built on every press.
-                ModbusTcpNet modbusTcp = new ModbusTcpNet(TB_Modbus.Text, 502, 1);
+                modbusTcp = new ModbusTcpNet(TB_Modbus.Text, 502, 1);
                 bool connflag = modbusTcp.ConnectServer().IsSuccess;
                 // The short pause after connecting blocks the UI thread before the first write.
                 Thread.Sleep(30);
@@ -98,7 +99,7 @@ namespace WeldNode
                     {
                         // Convert.ToInt16 throws on text that is not an integer or lies outside
                         // -32768..32767. Either failure lands in the catch, which skips the
-                        // remaining writes and also the ConnectClose call.
+                        // remaining writes and closes the connection.
                         int temp = Convert.ToInt16(Variables_ArcB[10].Var_Name);
                         if (ModbusSetting[temp].Modbus_Type == 0)
                         {
@@ -164,8 +165,8 @@ namespace WeldNode
                             modbusTcp.Write(ModbusSetting[temp].Modbus_Address.ToString(), Convert.ToBoolean(Math.Round(Convert.ToSingle(Variables_ArcB[14].Var_Data))));
                         }
                     }
-                    // The connection is closed only on the success path. An exception in any write
-                    // skips this line.
+                    // The connection is closed here on the success path. An exception in any write
+                    // skips this line, and the catch closes it instead.
                     modbusTcp.ConnectClose();
 
                 }
@@ -177,6 +178,7 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
+                modbusTcp?.ConnectClose();
                 MessageBox.Show("Test ArcB Error: \n" + ex.Message);
             }
 

@@ -13,8 +13,14 @@ namespace WeldNode
     public partial class UserControl1 : UserControl, TMcraft.ITMcraftNodeEntry
     {
         /// <summary>
+        /// The resend thread started last. A resend loop runs only while it is this thread, so a
+        /// new test press ends the loop of the one before.
+        /// </summary>
+        static volatile Thread thTestModbus;
+
+        /// <summary>
         /// Runs on a worker thread. It rewrites up to five wire-backward values to the welder every
-        /// 50 ms until bTestModbus is cleared.
+        /// 50 ms until bTestModbus is cleared or another resend thread starts.
         /// </summary>
         private void TestWireBackward_Modbus()
         {
@@ -31,9 +37,10 @@ namespace WeldNode
                 Thread.Sleep(30);
                 if (connected)
                 {
-                    // bTestModbus is the only exit condition. The loop runs until other code sets
-                    // it to false; the connection is closed on that exit or in the catch.
-                    while (bTestModbus)
+                    // The loop runs until other code sets bTestModbus to false or a later press
+                    // starts another resend thread; the connection is closed on that exit or in
+                    // the catch.
+                    while (bTestModbus && thTestModbus == Thread.CurrentThread)
                     {
                         // "-1" marks an unmapped slot, which is skipped. Any other Var_Name must
                         // parse as a short index into ModbusSetting, or the exception ends the
@@ -160,9 +167,10 @@ namespace WeldNode
             regIP = TB_Modbus.Text;
             th = new Thread(TestGas_Modbus);
             // The flag must be true before Start; otherwise the loop could see false and exit at
-            // once. Each press starts another thread with its own connection, and every running
-            // loop shares this one flag.
+            // once. Each press starts another thread with its own connection; recording it in
+            // thTestModbus ends the loop of any thread started before.
             bTestModbus = true;
+            thTestModbus = th;
             th.Start();
         }
 
@@ -180,7 +188,7 @@ namespace WeldNode
                 // On a failed connect, nothing is written and no retry is made.
                 if (connected)
                 {
-                    while (bTestModbus)
+                    while (bTestModbus && thTestModbus == Thread.CurrentThread)
                     {
                         // "-1" means the slot is unmapped. Otherwise Var_Name is the ModbusSetting
                         // index.
@@ -291,6 +299,7 @@ namespace WeldNode
             regIP = TB_Modbus.Text;
             th = new Thread(TestArcA_Modbus);
             bTestModbus = true;
+            thTestModbus = th;
             th.Start();
         }
 
@@ -307,7 +316,7 @@ namespace WeldNode
                 Thread.Sleep(30);
                 if (connected)
                 {
-                    while (bTestModbus)
+                    while (bTestModbus && thTestModbus == Thread.CurrentThread)
                     {
                         // A slot is skipped when its Var_Name is "-1"; otherwise the name is
                         // parsed as a ModbusSetting index.
@@ -414,6 +423,7 @@ namespace WeldNode
             regIP = TB_Modbus.Text;
             th = new Thread(TestArcB_Modbus);
             bTestModbus = true;
+            thTestModbus = th;
             th.Start();
         }
         /// <summary>
@@ -429,7 +439,7 @@ namespace WeldNode
                 Thread.Sleep(30);
                 if (connected)
                 {
-                    while (bTestModbus)
+                    while (bTestModbus && thTestModbus == Thread.CurrentThread)
                     {
                         // "-1" leaves the slot out. Any other name must parse as a short
                         // ModbusSetting index.

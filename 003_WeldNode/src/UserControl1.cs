@@ -268,6 +268,7 @@ namespace WeldNode
             regIP = this.TB_Modbus.Text;
             Thread thread = new Thread(new ThreadStart(TestWireForward_Modbus));
             bTestModbus = true;
+            thTestModbus = thread;
             thread.Start();
         }
 
@@ -290,9 +291,9 @@ namespace WeldNode
                 if (flag)
                 {
                     // The loop runs until bTestModbus is set false from elsewhere; the click
-                    // handler sets it true just before starting the thread, so a second click
-                    // starts another writer thread that shares the same flag and target.
-                    while (bTestModbus)
+                    // handler sets it true just before starting the thread, and a second click
+                    // ends this loop by making its new writer thread thTestModbus.
+                    while (bTestModbus && thTestModbus == Thread.CurrentThread)
                     {
                         // A Var_Name of "-1" marks an unmapped slot and skips the write. Any other
                         // value must parse as an index into ModbusSetting, or the catch below ends
@@ -450,6 +451,7 @@ namespace WeldNode
             // when that flag is cleared.
             Thread thread = new Thread(new ThreadStart(TestWireBackward_Modbus));
             bTestModbus = true;
+            thTestModbus = thread;
             thread.Start();
         }
     }

@@ -79,6 +79,8 @@ namespace Tests
 
         [Theory]
         [InlineData("GetSplinePoint${0,0,0,180,0,90}${50,x,0,180,0,90}${100,0,0,180,0,90}$2$4$10${0,0,1}", "Function GetSplinePoint error!")]
+        // Coincident points leave one, written as it is; without its orientation it cannot be.
+        [InlineData("GetSplinePoint${5,0,0}${5,0,0}$2$4$10${0,0,1}", "Function GetSplinePoint error!")]
         [InlineData("TCPCalibration${876,-175,-106,-162,2,91}${7.3,0,26x}${58,-75,127,-3,0,89}", "Function CaculateTCPCoord error!")]
         // A pose without its laser point.
         [InlineData("TCPCalibration${876,-175,-106,-162,2,91}${58,-75,127,-3,0,89}", "Function CaculateTCPCoord error!")]

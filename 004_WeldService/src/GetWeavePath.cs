@@ -77,6 +77,10 @@ namespace WeldService
                 //寫入Path List txt
                 string result = WritePathFile(weavingPathPoint, wdSpeed);
                 Logger.Log(classname, "GetSplinePoint Result = " + result);
+                if (result == "Function WritePathFile error!")
+                {
+                    return string.Format("Function GetSplinePoint error!");
+                }
                 return "OK$";
             }
             catch (Exception ex)

@@ -216,17 +216,26 @@ namespace WeldService
                         // because the resolution may have changed.
                         MEScanControl.CLLTI.Disconnect(_hLLT);
                         System.Threading.Thread.Sleep(200);
-                        // If the reconnect fails, nothing is reported and ConnectAsync still sets
-                        // _isConnected to true, since every exception here is swallowed.
-                        if (MEScanControl.CLLTI.Connect(_hLLT) >= 1)
+                        // A failed import or reconnect is thrown to ConnectAsync, which counts the
+                        // attempt as failed and leaves _isConnected false.
+                        if ((result = MEScanControl.CLLTI.Connect(_hLLT)) >= 1)
                         {
                             InitializeProfileResources();
                             StartStreaming();
                         }
+                        else
+                        {
+                            throw new Exception("Error during Connect: " + result);
+                        }
+                    }
+                    else
+                    {
+                        throw new Exception("Error during ImportLLTConfig: " + result);
                     }
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             });
         }

@@ -176,7 +176,8 @@ namespace WeldService
             try
             {
                 uint[] p = new uint[MAX_RESOULUTIONS];
-                if (MEScanControl.CLLTI.GetResolutions(_hLLT, p, p.GetLength(0)) >= 1)
+                int iRetValue;
+                if ((iRetValue = MEScanControl.CLLTI.GetResolutions(_hLLT, p, p.GetLength(0))) >= 1)
                 {
                     uiResolution = p[0]; // Get longest profile resolution
                     // When the reported resolution is 0 the existing arrays stay as they are, null
@@ -195,9 +196,15 @@ namespace WeldService
                         _profileBuffer = new byte[PROFILE_BUFFER_SIZE];
                     }
                 }
+                else
+                {
+                    throw new Exception("Error during GetResolutions: " + iRetValue);
+                }
             }
             catch (Exception)
             {
+                // Errors go on to the connect attempt, which then fails.
+                throw;
             }
         }
 

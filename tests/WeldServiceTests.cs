@@ -116,6 +116,12 @@ namespace Tests
                 stream.Write(data, 0, data.Length);
                 Assert.Equal(reply, Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
             }
+            // A request that comes over two reads is answered once, whole.
+            string spline = "GetSplinePoint${0,0,0,180,0,90}${50,20,0,180,0,90}${100,0,0,180,0,90}$2$4$10${0,0,1}";
+            stream.Write(Encoding.UTF8.GetBytes(spline[..40]));
+            Thread.Sleep(200);
+            stream.Write(Encoding.UTF8.GetBytes(spline[40..]));
+            Assert.Equal("OK$", Encoding.UTF8.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length)));
 
             // The scanner manager the program started runs its connect sequence in the background.
             string log = "";

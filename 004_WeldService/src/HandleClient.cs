@@ -26,12 +26,20 @@ namespace WeldService
             try
             {
                 int length;
-                // Each Read is handled as one complete request. Nothing joins a request split over
-                // reads or separates two requests sent together. The loop ends when the peer
-                // closes and Read returns 0.
+                // A request has no terminator: the client sends one and waits for its reply, so
+                // what comes in before the reply belongs to it. A request split over reads is
+                // joined from what has already come in and, while it has fields but not yet the
+                // "}" that closes the last one, from what comes within a second. Nothing
+                // separates two requests sent together. The loop ends when the peer closes and
+                // Read returns 0.
                 while ((length = stream.Read(bytes, 0, bytes.Length)) > 0)
                 {
                     string s = Encoding.UTF8.GetString(bytes, 0, length);
+                    while ((stream.DataAvailable || (s.Contains('$') && !s.TrimEnd().EndsWith('}') && client.Client.Poll(1000000, SelectMode.SelectRead)))
+                        && (length = stream.Read(bytes, 0, bytes.Length)) > 0)
+                    {
+                        s += Encoding.UTF8.GetString(bytes, 0, length);
+                    }
                     string response = JudgeRecieveData(s);
                     Logger.Log(classname, "tcp recieve request is " + response);
                     byte[] responseData = Encoding.UTF8.GetBytes(response);

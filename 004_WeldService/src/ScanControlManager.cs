@@ -176,7 +176,8 @@ namespace WeldService
             try
             {
                 uint[] p = new uint[MAX_RESOULUTIONS];
-                if (MEScanControl.CLLTI.GetResolutions(_hLLT, p, p.GetLength(0)) >= 1)
+                int iRetValue;
+                if ((iRetValue = MEScanControl.CLLTI.GetResolutions(_hLLT, p, p.GetLength(0))) >= 1)
                 {
                     uiResolution = p[0]; // Get longest profile resolution
                     // When the reported resolution is 0 the existing arrays stay as they are, null
@@ -195,9 +196,15 @@ namespace WeldService
                         _profileBuffer = new byte[PROFILE_BUFFER_SIZE];
                     }
                 }
+                else
+                {
+                    throw new Exception("Error during GetResolutions: " + iRetValue);
+                }
             }
             catch (Exception)
             {
+                // Errors go on to the connect attempt, which then fails.
+                throw;
             }
         }
 
@@ -216,17 +223,26 @@ namespace WeldService
                         // because the resolution may have changed.
                         MEScanControl.CLLTI.Disconnect(_hLLT);
                         System.Threading.Thread.Sleep(200);
-                        // If the reconnect fails, nothing is reported and ConnectAsync still sets
-                        // _isConnected to true, since every exception here is swallowed.
-                        if (MEScanControl.CLLTI.Connect(_hLLT) >= 1)
+                        // A failed import or reconnect is thrown to ConnectAsync, which counts the
+                        // attempt as failed and leaves _isConnected false.
+                        if ((result = MEScanControl.CLLTI.Connect(_hLLT)) >= 1)
                         {
                             InitializeProfileResources();
                             StartStreaming();
                         }
+                        else
+                        {
+                            throw new Exception("Error during Connect: " + result);
+                        }
+                    }
+                    else
+                    {
+                        throw new Exception("Error during ImportLLTConfig: " + result);
                     }
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             });
         }

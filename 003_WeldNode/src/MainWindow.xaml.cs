@@ -623,11 +623,11 @@ namespace WeldNode
                         }
                     }
                     //tool --------------------------
-                    if (IO_ArcA_On[16].IO_Value == true) //HIGH
+                    if (IO_ArcB_On[16].IO_Value == true) //HIGH
                     {
                         cmd_list.Add("modbus_write(\"localhost\",1,\"DO\", 7206, 1)");
                     }
-                    else if (IO_ArcA_On[16].IO_Value == null)
+                    else if (IO_ArcB_On[16].IO_Value == null)
                     {
                         cmd_list.Add("modbus_write(\"localhost\",1,\"DO\", 7206, 0)");
                     }

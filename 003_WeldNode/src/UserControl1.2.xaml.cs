@@ -105,8 +105,9 @@ namespace WeldNode
         //---------- Menu Functions ----------
         /// <summary>
         /// Adds a point after the current one. Its function is chosen from the current point's
-        /// function and current_mode. Circle mode may first insert an arc midpoint. An empty or
-        /// out-of-range curr_Index starts a new list whose first point has function 0 and label 1.
+        /// function and current_mode. Circle mode may first insert an arc midpoint. An empty list
+        /// starts with a point of function 0 and label 1; an out-of-range curr_Index with points
+        /// appends a function 0 point.
         /// </summary>
         void Add_Click(object sender, RoutedEventArgs e)
         {
@@ -396,15 +397,17 @@ namespace WeldNode
                 else
                 {
                     // First point of a list always gets function 0 and label 1. Label 1 is removed
-                    // from del_Label so it is not handed out twice.
+                    // from del_Label so it is not handed out twice. With points but no current one,
+                    // the new point goes last and takes the smallest free label, as an appended one.
                     func_type = 0;
                     weldpointCollection.Add(new WeldPoints(func_type, Coord_temp));
-                    WeldPoints temp_point = weldpointCollection[0];
-                    temp_point.Index = 1;
-                    del_Label.RemoveAll(x => x == 1);
-                    curr_Index = 0;
+                    curr_Index = weldpointCollection.Count - 1;
+                    WeldPoints temp_point = weldpointCollection[curr_Index];
+                    if (curr_Index == 0) temp_point.Index = 1;
+                    else if (del_Label.Count > 0) temp_point.Index = del_Label.Min();
+                    del_Label.RemoveAll(x => x == temp_point.Index);
                     curr_WeldImg = "";
-                    curr_added_index = 1;
+                    curr_added_index = temp_point.Index;
 
                 }
             }
@@ -894,14 +897,16 @@ namespace WeldNode
                 }
                 else
                 {
-                    // Empty or out-of-range index: the list restarts with this point labelled 1.
+                    // Empty list: the list restarts with this point labelled 1. Out-of-range index
+                    // with points: the point goes last with the smallest free label, as in Add_Click.
                     weldpointCollection.Add(new WeldPoints(func_type, Coord_temp));
-                    WeldPoints temp_point = weldpointCollection[0];
-                    temp_point.Index = 1;
-                    del_Label.RemoveAll(x => x == 1);
+                    curr_Index = weldpointCollection.Count - 1;
+                    WeldPoints temp_point = weldpointCollection[curr_Index];
+                    if (curr_Index == 0) temp_point.Index = 1;
+                    else if (del_Label.Count > 0) temp_point.Index = del_Label.Min();
+                    del_Label.RemoveAll(x => x == temp_point.Index);
                     curr_WeldImg = "";
-                    curr_Index = 0;
-                    curr_added_index = 1;
+                    curr_added_index = temp_point.Index;
 
                 }
 

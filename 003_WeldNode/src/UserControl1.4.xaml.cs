@@ -129,15 +129,15 @@ namespace WeldNode
                         }
 
                         // Before_Code and After_Code start as indexes and then hold the Function
-                        // of the neighbouring point, or -1 at the list ends. A neighbour of 11
-                        // looking back, or 6 (path offset) looking ahead, is skipped one step, so
-                        // an offset node does not break a weld run. For example, with functions
-                        // [1,6,1], After_Code at index 0 is 1, not 6.
+                        // of the neighbouring point, or -1 at the list ends. A neighbour of 6
+                        // (path offset), looking back or ahead, is skipped one step, so an offset
+                        // node does not break a weld run. For example, with functions [1,6,1],
+                        // After_Code at index 0 and Before_Code at index 2 are 1, not 6.
                         Before_Code = m - 1;
                         After_Code = m + 1;
                         if (Before_Code >= 0) {
                             Before_Code = weldpointCollection[Before_Code].Function;
-                            if (Before_Code == 11 && m > 1) {
+                            if (Before_Code == 6 && m > 1) {
                                 Before_Code = weldpointCollection[m - 2].Function;
                             }
                         } else {

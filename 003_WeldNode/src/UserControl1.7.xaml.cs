@@ -164,14 +164,16 @@ namespace WeldNode
         {
             try
             {
+                // All six fields are parsed before any point moves, so a parse error leaves every
+                // point unchanged.
+                float[] temp_offset = { float.Parse(OffsetT_X.Text), float.Parse(OffsetT_Y.Text), float.Parse(OffsetT_Z.Text),
+                    float.Parse(OffsetT_RX.Text), float.Parse(OffsetT_RY.Text), float.Parse(OffsetT_RZ.Text) };
                 foreach (int i in selectedIndex)
                 {
 
                     // Each entered value is added to the current coordinate, so the offset is
-                    // relative rather than absolute. A parse error on one field can leave earlier
-                    // points in the selection already shifted, because the loop updates in place.
-                    weldpointCollection[i].Coord[0] += float.Parse(OffsetT_X.Text); weldpointCollection[i].Coord[1] += float.Parse(OffsetT_Y.Text); weldpointCollection[i].Coord[2] += float.Parse(OffsetT_Z.Text);
-                    weldpointCollection[i].Coord[3] += float.Parse(OffsetT_RX.Text); weldpointCollection[i].Coord[4] += float.Parse(OffsetT_RY.Text); weldpointCollection[i].Coord[5] += float.Parse(OffsetT_RZ.Text);
+                    // relative rather than absolute.
+                    for (int j = 0; j < 6; j++) { weldpointCollection[i].Coord[j] += temp_offset[j]; }
 
                 }
                 

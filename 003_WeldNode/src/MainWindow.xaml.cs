@@ -117,7 +117,8 @@ namespace WeldNode
         {
             // Order matters here. The path is validated first, then data is saved, then the script
             // is rebuilt, and only then is the editor closed. If validation fails, nothing is
-            // saved and the window stays open.
+            // saved and the window stays open; if the script cannot be built, the error is shown
+            // and the window stays open as well.
             int check_Result = 0;
             try
             {
@@ -513,7 +514,7 @@ namespace WeldNode
             }
             catch(Exception ex)
             {
-                MessageBox.Show("WeldLine Error: \n" + ex.Message);
+                throw new InvalidOperationException("WeldLine Error: \n" + ex.Message, ex);
             }
             return cmd_list;
         }
@@ -676,9 +677,8 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
-                // On any error the commands built so far are still returned, so the list may be
-                // partial.
-                MessageBox.Show("WeldStart Error: \n" + ex.Message);
+                // Any error is passed on, so no partial arc-on sequence is returned.
+                throw new InvalidOperationException("WeldStart Error: \n" + ex.Message, ex);
             }
             return cmd_list;
         }

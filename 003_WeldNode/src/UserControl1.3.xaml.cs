@@ -21,7 +21,7 @@ namespace WeldNode
         /// Builds the arc-end sequence for one weld point. The crater-fill stage runs only when the
         /// point's device has an end time above zero. The arc-off stage always runs. Toggle_AB
         /// picks the ArcA or ArcB tables, and both branches follow the same steps. Any exception is
-        /// shown in a message box, and the lines built so far are still returned.
+        /// passed on to the caller, as a partial sequence could leave the arc on.
         /// </summary>
         public List<string> WeldEndIO(int index)
         {
@@ -88,7 +88,7 @@ namespace WeldNode
                                 int set_m = Convert.ToInt16(Variables_ArcA[7].Var_Name);
                                 // Entries 7 to 9 take their value from the entry's own Var_Data,
                                 // not from the weld device. Var_Data must parse as a number, or
-                                // the conversion throws and the rest of the sequence is lost.
+                                // the conversion throws and no script is built.
                                 script.Add($"modbus_write(" + $"\"{Variables_Modbus[0].Var_Data}\"," + $"\"preset_UserDefine" + $"{set_m + 1}" + $"\", " + $"{(ushort)Math.Round(Convert.ToDouble(Variables_ArcA[7].Var_Data) * ModbusSetting[set_m].Modbus_ScaleMul + ModbusSetting[set_m].Modbus_ScaleAdd)})");
                             }
                             if (Variables_ArcA[8].Var_Name != "-1")
@@ -278,7 +278,7 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
-                MessageBox.Show("WeldEnd Error: \n" + ex.Message);
+                throw new InvalidOperationException("WeldEnd Error: \n" + ex.Message, ex);
             }
             return script;
         }
@@ -361,7 +361,7 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
-                MessageBox.Show("WeldArc Script Error: \n" + ex.Message);
+                throw new InvalidOperationException("WeldArc Script Error: \n" + ex.Message, ex);
             }
 
             return script;
@@ -443,7 +443,7 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
-                MessageBox.Show("WeldSpline Script Error: \n" + ex.Message);
+                throw new InvalidOperationException("WeldSpline Script Error: \n" + ex.Message, ex);
             }
 
             return script;

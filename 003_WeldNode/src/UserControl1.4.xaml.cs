@@ -19,9 +19,9 @@ namespace WeldNode
     public partial class UserControl1 : UserControl, ITMcraftNodeEntry
     {
         /// <summary>
-        /// Builds the robot script for the whole weld point list in list order. Any exception stops
-        /// generation and shows a message, but the commands built so far are still written to
-        /// SavedLists.txt one folder up and returned, so a failed run can yield a partial script.
+        /// Builds the robot script for the whole weld point list in list order and writes it to
+        /// SavedLists.txt one folder up. Any exception stops generation and is passed on to the
+        /// caller, so no partial script is written or returned.
         /// </summary>
         public List<string> ScriptCommand()
         {
@@ -312,7 +312,7 @@ namespace WeldNode
                     }
                 }
             } catch(Exception e) {
-                MessageBox.Show("ScriptCommand Error: \n" + e.Message);
+                throw new InvalidOperationException("ScriptCommand Error: \n" + e.Message, e);
             }
             File.WriteAllLines("..\\SavedLists.txt", scriptCommand);
 

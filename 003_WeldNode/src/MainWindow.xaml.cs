@@ -366,6 +366,8 @@ namespace WeldNode
                     // once. This reads index i + 1, so an offset point must not be the last item.
                     if (i == index_display)
                     {
+                        if (user_command != "Display(")
+                            user_command += " + newline + ";
                         user_command += "\" --------\" + newline + \"|    P" + weldpointCollection[i + 1].Index.ToString() + "    |\" + newline + \" --------\"";
                         i++;
                     }
@@ -374,7 +376,10 @@ namespace WeldNode
                 else if (weldpointCollection[i].Function == 5) //是中心線銲接點
                     continue;
                 
-                
+                // A newline joiner goes before every entry but the first, so none is left after
+                // the last entry when points 5 or 6 end the list.
+                if (user_command != "Display(")
+                    user_command += " + newline + ";
                 if (i != index_display)
                 {
                     user_command += "\"     P" + weldpointCollection[i].Index.ToString() + "     \"";
@@ -383,9 +388,6 @@ namespace WeldNode
                 {
                     user_command += "\" --------\" + newline + \"|    P" + weldpointCollection[i].Index.ToString() + "    |\" + newline + \" --------\"";
                 }
-                // Adds a newline joiner after every entry except the one at the final index.
-                if(i < weldpointCollection.Count - 1)
-                    user_command += " + newline + ";
             }
             user_command += ")";
 

@@ -420,7 +420,7 @@ namespace WeldNode
         }
         /// <summary>
         /// Builds a Line move to a point shifted by the multi-layer offset MLArray. With a negative
-        /// index the weld device is taken from the next point.
+        /// index the move is built for the next point, whose weld device it takes.
         /// </summary>
         public string MoveLineScript_Offset(int index, double[] MLArray)
         {
@@ -428,7 +428,11 @@ namespace WeldNode
             int index_next = index + 1;
             int wd;
             if (index < 0)
+            {
                 wd = weldpointCollection[index_next].WD;
+                index = index_next;
+                index_next = index + 1;
+            }
             else
                 wd = weldpointCollection[index].WD;
             WeavePath.WeavePathAPI WP = new WeavePathAPI();

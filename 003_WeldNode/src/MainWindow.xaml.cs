@@ -218,7 +218,7 @@ namespace WeldNode
                     if (next_wp.Function == 6) //下一個是平移點
                     {
                         if (remove_index == 0)
-                            next_wp.Coord = next_wp.Coord_withoutOffset;
+                            next_wp.Coord = (float[])next_wp.Coord_withoutOffset.Clone();
                         else //前一個點資料改成下一個平移點資料
                         {
                             for (int i = 0; i < 6; i++)

@@ -56,11 +56,11 @@ namespace WeldNode
         {
             try
             {
-                // One buffer is reused on every poll. BeginInvoke reads it later on the UI thread,
-                // so the text can show values from a later poll than the one that queued it.
-                float[] Point = new float[6];
+                // Each poll gets its own buffer, since BeginInvoke reads it later on the UI thread
+                // while the next poll is already being taken.
                 while (true)
                 {
+                    float[] Point = new float[6];
                     try
                     {
                         if (TMNodeEditor != null)

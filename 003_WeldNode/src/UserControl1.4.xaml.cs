@@ -439,7 +439,7 @@ namespace WeldNode
         /// <summary>
         /// Fills the panel for the selected point: it resets the diagram labels, then sets the
         /// combo boxes, pose fields and the function choices allowed after the previous point. It
-        /// also adds curr_Index to selectedIndex on each call.
+        /// also adds curr_Index to selectedIndex when it is not there yet.
         /// </summary>
         private void DisplayWeldPointData()
         {
@@ -468,9 +468,9 @@ namespace WeldNode
                 FunctionImage.Source = null;
 
                 selectWeldPoint.isSelected = true;
-                // Nothing here removes entries, so repeated calls can add the same index more than
-                // once.
-                selectedIndex.Add(curr_Index);
+                // Added once however often the point is shown, so an offset applied to the
+                // selection moves the point once.
+                if (!selectedIndex.Contains(curr_Index)) selectedIndex.Add(curr_Index);
 
                 CB_Functon.SelectedIndex = selectWeldPoint.Function;
                 CB_WD.SelectedIndex = selectWeldPoint.WD;

@@ -349,12 +349,11 @@ namespace WeldNode
             if (Toggle_Path.IsChecked != true) {
                 if (selectWeldPoint != null) {
                     if (selectWeldPoint.Function == 6) {
-                        selectWeldPoint.Offset[0] = float.Parse(OffsetNode_X.Text);
-                        selectWeldPoint.Offset[1] = float.Parse(OffsetNode_Y.Text);
-                        selectWeldPoint.Offset[2] = float.Parse(OffsetNode_Z.Text);
-                        selectWeldPoint.Offset[3] = float.Parse(OffsetNode_RX.Text);
-                        selectWeldPoint.Offset[4] = float.Parse(OffsetNode_RY.Text);
-                        selectWeldPoint.Offset[5] = float.Parse(OffsetNode_RZ.Text);
+                        // All six fields are parsed before the Offset changes, so a parse error
+                        // leaves it as the points after it were built from.
+                        float[] temp_offset = { float.Parse(OffsetNode_X.Text), float.Parse(OffsetNode_Y.Text), float.Parse(OffsetNode_Z.Text),
+                            float.Parse(OffsetNode_RX.Text), float.Parse(OffsetNode_RY.Text), float.Parse(OffsetNode_RZ.Text) };
+                        temp_offset.CopyTo(selectWeldPoint.Offset, 0);
 
                         // Changing an offset node shifts every later point up to the next offset
                         // node. Each of those points becomes its raw pose (Coord_withoutOffset)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -27,10 +26,6 @@ namespace WeldNode
         public List<string> ScriptCommand()
         {
             var scriptCommand = new List<string>();
-            // The script takes '.' as its decimal separator, so numbers are written and read in
-            // the invariant culture while it is built, and the caller's culture is put back after.
-            CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
             try {
                 if (weldpointCollection.Count > 0) {
@@ -318,8 +313,6 @@ namespace WeldNode
                 }
             } catch(Exception e) {
                 throw new InvalidOperationException("ScriptCommand Error: \n" + e.Message, e);
-            } finally {
-                CultureInfo.CurrentCulture = culture;
             }
             File.WriteAllLines("..\\SavedLists.txt", scriptCommand);
 

@@ -117,7 +117,8 @@ namespace WeldNode
         {
             // Order matters here. The path is validated first, then data is saved, then the script
             // is rebuilt, and only then is the editor closed. If validation fails, nothing is
-            // saved and the window stays open.
+            // saved and the window stays open; if the script cannot be built, the error is shown
+            // and the window stays open as well.
             int check_Result = 0;
             try
             {
@@ -217,7 +218,7 @@ namespace WeldNode
                     if (next_wp.Function == 6) //下一個是平移點
                     {
                         if (remove_index == 0)
-                            next_wp.Coord = next_wp.Coord_withoutOffset;
+                            next_wp.Coord = (float[])next_wp.Coord_withoutOffset.Clone();
                         else //前一個點資料改成下一個平移點資料
                         {
                             for (int i = 0; i < 6; i++)
@@ -365,6 +366,8 @@ namespace WeldNode
                     // once. This reads index i + 1, so an offset point must not be the last item.
                     if (i == index_display)
                     {
+                        if (user_command != "Display(")
+                            user_command += " + newline + ";
                         user_command += "\" --------\" + newline + \"|    P" + weldpointCollection[i + 1].Index.ToString() + "    |\" + newline + \" --------\"";
                         i++;
                     }
@@ -373,7 +376,10 @@ namespace WeldNode
                 else if (weldpointCollection[i].Function == 5) //是中心線銲接點
                     continue;
                 
-                
+                // A newline joiner goes before every entry but the first, so none is left after
+                // the last entry when points 5 or 6 end the list.
+                if (user_command != "Display(")
+                    user_command += " + newline + ";
                 if (i != index_display)
                 {
                     user_command += "\"     P" + weldpointCollection[i].Index.ToString() + "     \"";
@@ -382,9 +388,6 @@ namespace WeldNode
                 {
                     user_command += "\" --------\" + newline + \"|    P" + weldpointCollection[i].Index.ToString() + "    |\" + newline + \" --------\"";
                 }
-                // Adds a newline joiner after every entry except the one at the final index.
-                if(i < weldpointCollection.Count - 1)
-                    user_command += " + newline + ";
             }
             user_command += ")";
 
@@ -417,7 +420,7 @@ namespace WeldNode
         }
         /// <summary>
         /// Builds a Line move to a point shifted by the multi-layer offset MLArray. With a negative
-        /// index the weld device is taken from the next point.
+        /// index the move is built for the next point, whose weld device it takes.
         /// </summary>
         public string MoveLineScript_Offset(int index, double[] MLArray)
         {
@@ -425,7 +428,11 @@ namespace WeldNode
             int index_next = index + 1;
             int wd;
             if (index < 0)
+            {
                 wd = weldpointCollection[index_next].WD;
+                index = index_next;
+                index_next = index + 1;
+            }
             else
                 wd = weldpointCollection[index].WD;
             WeavePath.WeavePathAPI WP = new WeavePathAPI();
@@ -513,7 +520,7 @@ namespace WeldNode
             }
             catch(Exception ex)
             {
-                MessageBox.Show("WeldLine Error: \n" + ex.Message);
+                throw new InvalidOperationException("WeldLine Error: \n" + ex.Message, ex);
             }
             return cmd_list;
         }
@@ -623,11 +630,11 @@ namespace WeldNode
                         }
                     }
                     //tool --------------------------
-                    if (IO_ArcA_On[16].IO_Value == true) //HIGH
+                    if (IO_ArcB_On[16].IO_Value == true) //HIGH
                     {
                         cmd_list.Add("modbus_write(\"localhost\",1,\"DO\", 7206, 1)");
                     }
-                    else if (IO_ArcA_On[16].IO_Value == null)
+                    else if (IO_ArcB_On[16].IO_Value == null)
                     {
                         cmd_list.Add("modbus_write(\"localhost\",1,\"DO\", 7206, 0)");
                     }
@@ -676,9 +683,8 @@ namespace WeldNode
             }
             catch (Exception ex)
             {
-                // On any error the commands built so far are still returned, so the list may be
-                // partial.
-                MessageBox.Show("WeldStart Error: \n" + ex.Message);
+                // Any error is passed on, so no partial arc-on sequence is returned.
+                throw new InvalidOperationException("WeldStart Error: \n" + ex.Message, ex);
             }
             return cmd_list;
         }

@@ -19,9 +19,9 @@ namespace WeldNode
     public partial class UserControl1 : UserControl, ITMcraftNodeEntry
     {
         /// <summary>
-        /// Builds the robot script for the whole weld point list in list order. Any exception stops
-        /// generation and shows a message, but the commands built so far are still written to
-        /// SavedLists.txt one folder up and returned, so a failed run can yield a partial script.
+        /// Builds the robot script for the whole weld point list in list order and writes it to
+        /// SavedLists.txt one folder up. Any exception stops generation and is passed on to the
+        /// caller, so no partial script is written or returned.
         /// </summary>
         public List<string> ScriptCommand()
         {
@@ -129,15 +129,15 @@ namespace WeldNode
                         }
 
                         // Before_Code and After_Code start as indexes and then hold the Function
-                        // of the neighbouring point, or -1 at the list ends. A neighbour of 11
-                        // looking back, or 6 (path offset) looking ahead, is skipped one step, so
-                        // an offset node does not break a weld run. For example, with functions
-                        // [1,6,1], After_Code at index 0 is 1, not 6.
+                        // of the neighbouring point, or -1 at the list ends. A neighbour of 6
+                        // (path offset), looking back or ahead, is skipped one step, so an offset
+                        // node does not break a weld run. For example, with functions [1,6,1],
+                        // After_Code at index 0 and Before_Code at index 2 are 1, not 6.
                         Before_Code = m - 1;
                         After_Code = m + 1;
                         if (Before_Code >= 0) {
                             Before_Code = weldpointCollection[Before_Code].Function;
-                            if (Before_Code == 11 && m > 1) {
+                            if (Before_Code == 6 && m > 1) {
                                 Before_Code = weldpointCollection[m - 2].Function;
                             }
                         } else {
@@ -312,7 +312,7 @@ namespace WeldNode
                     }
                 }
             } catch(Exception e) {
-                MessageBox.Show("ScriptCommand Error: \n" + e.Message);
+                throw new InvalidOperationException("ScriptCommand Error: \n" + e.Message, e);
             }
             File.WriteAllLines("..\\SavedLists.txt", scriptCommand);
 
@@ -342,12 +342,11 @@ namespace WeldNode
             if (Toggle_Path.IsChecked != true) {
                 if (selectWeldPoint != null) {
                     if (selectWeldPoint.Function == 6) {
-                        selectWeldPoint.Offset[0] = float.Parse(OffsetNode_X.Text);
-                        selectWeldPoint.Offset[1] = float.Parse(OffsetNode_Y.Text);
-                        selectWeldPoint.Offset[2] = float.Parse(OffsetNode_Z.Text);
-                        selectWeldPoint.Offset[3] = float.Parse(OffsetNode_RX.Text);
-                        selectWeldPoint.Offset[4] = float.Parse(OffsetNode_RY.Text);
-                        selectWeldPoint.Offset[5] = float.Parse(OffsetNode_RZ.Text);
+                        // All six fields are parsed before the Offset changes, so a parse error
+                        // leaves it as the points after it were built from.
+                        float[] temp_offset = { float.Parse(OffsetNode_X.Text), float.Parse(OffsetNode_Y.Text), float.Parse(OffsetNode_Z.Text),
+                            float.Parse(OffsetNode_RX.Text), float.Parse(OffsetNode_RY.Text), float.Parse(OffsetNode_RZ.Text) };
+                        temp_offset.CopyTo(selectWeldPoint.Offset, 0);
 
                         // Changing an offset node shifts every later point up to the next offset
                         // node. Each of those points becomes its raw pose (Coord_withoutOffset)
@@ -432,7 +431,7 @@ namespace WeldNode
         /// <summary>
         /// Fills the panel for the selected point: it resets the diagram labels, then sets the
         /// combo boxes, pose fields and the function choices allowed after the previous point. It
-        /// also adds curr_Index to selectedIndex on each call.
+        /// also adds curr_Index to selectedIndex when it is not there yet.
         /// </summary>
         private void DisplayWeldPointData()
         {
@@ -461,9 +460,9 @@ namespace WeldNode
                 FunctionImage.Source = null;
 
                 selectWeldPoint.isSelected = true;
-                // Nothing here removes entries, so repeated calls can add the same index more than
-                // once.
-                selectedIndex.Add(curr_Index);
+                // Added once however often the point is shown, so an offset applied to the
+                // selection moves the point once.
+                if (!selectedIndex.Contains(curr_Index)) selectedIndex.Add(curr_Index);
 
                 CB_Functon.SelectedIndex = selectWeldPoint.Function;
                 CB_WD.SelectedIndex = selectWeldPoint.WD;

@@ -221,5 +221,63 @@ namespace Tests
             Assert.All(path, p => Assert.True(api.GetTwoPointDistance(p, p2) > 5));
             Assert.Contains(path, p => p[0] > 90 && p[2] > 5 && p[2] < 20);
         }
+
+        [Fact]
+        public void Get_Crescent_Sample_KeepsEveryPointOnOneOfTheTwoCircles()
+        {
+            // (a1, b1, r1, a2, b2, r2): circle 2 up-right of, below, and smaller than circle 1.
+            foreach (double[] c in new[]
+            {
+                new double[] { 0, 0, 1, Math.Sqrt(0.5), Math.Sqrt(0.5), 1 },
+                new double[] { 0, 0, 1, 0, -1, 1 },
+                new double[] { 0, 0, 3, 1, 2.8, 2 },
+            })
+            {
+                double[,] s = api.Get_Crescent_Sample(c[0], c[1], c[2], c[3], c[4], c[5]);
+                for (int i = 0; i < s.GetLength(1); i++)
+                {
+                    // Undo the shift by half the first x and by r1/2.
+                    double x = s[0, i] + s[0, 0], y = s[1, i] + c[2] / 2;
+                    double e1 = Math.Abs(Math.Sqrt(Math.Pow(x - c[0], 2) + Math.Pow(y - c[1], 2)) - c[2]);
+                    double e2 = Math.Abs(Math.Sqrt(Math.Pow(x - c[3], 2) + Math.Pow(y - c[4], 2)) - c[5]);
+                    Assert.True(Math.Min(e1, e2) < 1e-9);
+                }
+            }
+
+            // A radius off the 0.05 grid samples x just past circle 1.
+            double[,] t = api.Get_Crescent_Sample(0, 0, 1.02, Math.Sqrt(0.5), Math.Sqrt(0.5), 1.02);
+            foreach (double v in t) Assert.False(double.IsNaN(v));
+        }
+
+        [Fact]
+        public void GetIntersectionPoints_ThrowsWhenOneCircleLiesInsideTheOther()
+        {
+            Assert.Throws<MatrixCsException>(() => api.GetIntersectionPoints(0, 0, 5, 1, 0, 1));
+        }
+
+        [Fact]
+        public void Circle_R_IsInfiniteForCollinearPoints()
+        {
+            Assert.Equal(1, api.Circle_R(new double[] { 1, 0, 0 }, new double[] { -1, 0, 0 }, new double[] { 0, 1, 0 }), 9);
+            // Here cosA rounds to just past -1.
+            Assert.Equal(double.PositiveInfinity, api.Circle_R(new double[] { 0, 0, 0 }, new double[] { 3, 3, 3 }, new double[] { 1, 1, 1 }));
+        }
+
+        [Fact]
+        public void GetCrescent_Line_PutsTheSecondCircleAStepAwayAt45Degrees()
+        {
+            // amp 1, step 1.5 along x: 4 crescents of 99 samples, crescent k shifted 1.5 k. Each
+            // sample lies on circle 1 about (0.5, -0.5) or circle 2 about (0.5, -0.5) + 1.5 (cos
+            // 45, sin 45), both of radius 1.
+            List<double[]> path = api.GetCrescent_Line(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 6, 0, 0, 180, 0, 0 }, 1, 1.5f);
+            Assert.Equal(4 * 99 + 2, path.Count);
+            double c = 1.5 * Math.Sqrt(0.5);
+            for (int i = 1; i < path.Count - 1; i++)
+            {
+                double x = path[i][0] - 0.5 - 1.5 * ((i - 1) / 99), y = path[i][1] + 0.5;
+                double e1 = Math.Abs(Math.Sqrt(x * x + y * y) - 1), e2 = Math.Abs(Math.Sqrt(Math.Pow(x - c, 2) + Math.Pow(y - c, 2)) - 1);
+                Assert.True(Math.Min(e1, e2) < 1e-6);
+            }
+        }
     }
 }

@@ -627,7 +627,7 @@ namespace WeavePath
                 {
                     A1x_vec2[i] = A1x_vec[i];
                 }
-                else if (i > j)
+                else if (i >= j)
                 {
                     A1x_vec2[i] = A1x_vec[j - a - 1];
                     a++;
@@ -642,7 +642,7 @@ namespace WeavePath
                 {
                     A2x_vec2[i] = A2x_vec[i];
                 }
-                else if (i > j)
+                else if (i >= j)
                 {
                     A2x_vec2[i] = A2x_vec[j - a - 1];
                     a++;
@@ -659,7 +659,7 @@ namespace WeavePath
             {
                 // This is the y offset of the circle (x - a1)^2 + (y - b1)^2 = r1^2 at each
                 // sampled x.
-                double sq_var = Math.Sqrt(Math.Pow(r1, 2) - Math.Pow(A1x_vec[i], 2) + 2 * A1x_vec[i] * a1 - Math.Pow(a1, 2));    //sqrt
+                double sq_var = Math.Sqrt(Math.Max(0, Math.Pow(r1, 2) - Math.Pow(A1x_vec[i], 2) + 2 * A1x_vec[i] * a1 - Math.Pow(a1, 2)));    //sqrt
                 TempSquareRota_Y[i] = b1 - sq_var;
                 TempSquareRota_Y2[A1x_vec.Length - i - 1] = b1 + sq_var;
             }
@@ -732,9 +732,9 @@ namespace WeavePath
                 }
                 b++;
             }
-            int size_3 = A1x_vec2.Length - c1;
+            int size_3 = A2x_vec2.Length - c1;
 
-            for (int i = 0; i < A1x_vec2.Length; i++)
+            for (int i = 0; i < A2x_vec2.Length; i++)
             {
                 size_3++;
                 if (A2_[i] < gap_2) break;
@@ -793,9 +793,9 @@ namespace WeavePath
         }
         /// <summary>
         /// Returns the two crossing points of circle (a1, b1, r1) and circle (a2, b2, r2) as rows
-        /// [x, y]. It throws when the centers are farther apart than r1 + r2, or when both points
-        /// are equal. Example: unit circles at (0,0) and (1,0) give k0 = sqrt(3)/4 and points (0.5,
-        /// -0.866) and (0.5, 0.866).
+        /// [x, y]. It throws when the centers are farther apart than r1 + r2, when one circle lies
+        /// inside the other, or when both points are equal. Example: unit circles at (0,0) and
+        /// (1,0) give k0 = sqrt(3)/4 and points (0.5, -0.866) and (0.5, 0.866).
         /// </summary>
         public double[,] GetIntersectionPoints(double a1, double b1, double r1, double a2, double b2, double r2)
         {
@@ -803,8 +803,9 @@ namespace WeavePath
             double r1r2_dist = Math.Pow(r1 + r2, 2);
             // k0 is one quarter of the Heron-form product of the center distance and the two
             // radii. It equals the area of the triangle formed by the two centers and one crossing
-            // point.
-            Complex k0 = new Complex(Math.Pow((r1r2_dist - b1b2_dist) * (b1b2_dist - (Math.Pow(r1 - r2, 2))), 0.5) / 4, 0);
+            // point. A negative product, when the circles do not cross, gives an imaginary k0.
+            double k0_sq = (r1r2_dist - b1b2_dist) * (b1b2_dist - (Math.Pow(r1 - r2, 2)));
+            Complex k0 = new Complex(Math.Sqrt(Math.Max(k0_sq, 0)) / 4, Math.Sqrt(Math.Max(-k0_sq, 0)) / 4);
             double[,] InterSectionPoint_pt = new double[2, 2];
             if (k0.Im == 0)
             {
@@ -845,8 +846,8 @@ namespace WeavePath
             double cc = Math.Sqrt(c);
 
             double cosA = (b + c - a) / (2 * bb * cc);
-            // cosA can leave [-1, 1] by rounding, and then Math.Sqrt returns NaN.
-            double sinA = Math.Sqrt(1 - Math.Pow(cosA, 2));
+            // cosA can leave [-1, 1] by rounding; sinA is then taken as 0 rather than NaN.
+            double sinA = Math.Sqrt(Math.Max(0, 1 - Math.Pow(cosA, 2)));
             double dd = aa / (2 * sinA);
 
             return dd;

@@ -51,7 +51,7 @@ namespace WeavePath
             double X_0 = 0;
             double Y_0 = 0;
             double X_1 = amp;
-            double X_2 = X_0 + step_distance - Math.Cos(MatrixCS.ToRadians(45));
+            double X_2 = X_0 + step_distance * Math.Cos(MatrixCS.ToRadians(45));
             double Y_2 = step_distance * Math.Cos(MatrixCS.ToRadians(45));
             double X_3 = amp;
             // The crescent count is the distance divided by the step, rounded to the nearest

@@ -279,5 +279,33 @@ namespace Tests
                 Assert.True(Math.Min(e1, e2) < 1e-6);
             }
         }
+
+        [Fact]
+        public void ArcOffset_EndsAtP3AndCarriesTheOrientation()
+        {
+            // Two radians of a radius 10 circle, p2 halfway; the radial mode widens it by 1.
+            double[] p1 = { 10, 0, 0, 180, 0, 0 }, p2 = { 10 * Math.Cos(1.0), 10 * Math.Sin(1.0), 0, 170, 10, 20 }, p3 = { 10 * Math.Cos(2.0), 10 * Math.Sin(2.0), 0, 160, 0, 40 };
+            foreach ((double[,] arc, double r) in new[] { (api.ArcOffset(p1, p2, p3, 0, 0, true), 10.0), (api.ArcOffset(p1, p2, p3, 1, 0, false), 11.0) })
+            {
+                int n = arc.GetLength(1);
+                Assert.Equal(r * Math.Cos(2.0), arc[0, n - 1], 6);
+                Assert.Equal(r * Math.Sin(2.0), arc[1, n - 1], 6);
+                for (int i = 0; i < 3; i++)
+                {
+                    SameAngle(p1[i + 3], arc[i + 3, 0]);
+                    SameAngle(p2[i + 3], arc[i + 3, n / 2]);
+                }
+            }
+        }
+
+        [Fact]
+        public void GetCircleRatio_SeesAnArcOfMoreThanHalfACircle()
+        {
+            // 200 degrees of a radius 10 circle, p2 halfway.
+            double a = 100 * Math.PI / 180;
+            double[] p1 = { 10, 0, 0 }, p2 = { 10 * Math.Cos(a), 10 * Math.Sin(a), 0 }, p3 = { 10 * Math.Cos(2 * a), 10 * Math.Sin(2 * a), 0 };
+            Assert.Equal(2 * a, api.GetTotalDegree(p1, p2, p3), 6);
+            Assert.Equal(0.5, api.GetCircleRatio(p1, p2, p3), 6);
+        }
     }
 }

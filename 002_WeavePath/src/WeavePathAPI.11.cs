@@ -148,9 +148,9 @@ namespace WeavePath
             px1 = new double[4, ZT.Length];
             for (int i = 0; i < ZT.Length; i++)
             {
-                // Dividing by jw1, not jw1 - 1, leaves the last sample one step short of angle1.
-                // For example, with angle1 = π/2 and jw1 = 1001, ZT[1000] = 1000·π/2002.
-                ZT[i] = i * angle1 / jw1;
+                // Dividing by jw1 - 1 puts the last sample on angle1, at p3. For example, with
+                // angle1 = π/2 and jw1 = 1001, ZT[1000] = π/2.
+                ZT[i] = i * angle1 / (jw1 - 1);
             }
             int k = 0;
             while (k < ZT.Length)
@@ -234,6 +234,9 @@ namespace WeavePath
                 // tran_offset shifts every point along world z, after the transform to world
                 // coordinates.
                 setRes[2, i] = last[2, 0] * px1[0, i] + last[2, 1] * px1[1, i] + last[2, 2] * px1[2, i] + last[2, 3] * px1[3, i]+tran_offset;
+                setRes[3, i] = sb.getElement(0, i);
+                setRes[4, i] = sb.getElement(1, i);
+                setRes[5, i] = sb.getElement(2, i);
 
             }
 
@@ -374,7 +377,7 @@ namespace WeavePath
                 px1 = new double[4, ZT.Length];
                 for (int i = 0; i < ZT.Length; i++)
                 {
-                    ZT[i] = i * angle1 / jw1;
+                    ZT[i] = i * angle1 / (jw1 - 1);
                 }
                 int k = 0;
                 while (k < ZT.Length)
@@ -449,6 +452,9 @@ namespace WeavePath
                     setRes[1, i] = last[1, 0] * px1[0, i] + last[1, 1] * px1[1, i] + last[1, 2] * px1[2, i] + last[1, 3] * px1[3, i];
                     // incline here is a world z shift, unlike its role in ArcParallelOffset.
                     setRes[2, i] = last[2, 0] * px1[0, i] + last[2, 1] * px1[1, i] + last[2, 2] * px1[2, i] + last[2, 3] * px1[3, i] + incline;
+                    setRes[3, i] = sb.getElement(0, i);
+                    setRes[4, i] = sb.getElement(1, i);
+                    setRes[5, i] = sb.getElement(2, i);
 
                 }
 
@@ -883,7 +889,7 @@ namespace WeavePath
             totalAngle = Math.Acos(cosao);
 
             //圆弧总角度
-            if (cos1 + cos11 - totalAngle >= 1)
+            if (cos1 + cos11 - totalAngle > 0.0001)
             {
                 totalAngle = 2 * Math.PI - totalAngle;
             }

@@ -307,5 +307,15 @@ namespace Tests
             Assert.Equal(2 * a, api.GetTotalDegree(p1, p2, p3), 6);
             Assert.Equal(0.5, api.GetCircleRatio(p1, p2, p3), 6);
         }
+
+        [Fact]
+        public void Get_Circular_Line_New_LinksEachLoopFromItsLastKeptSample()
+        {
+            // amp 3 over pitch 2: the loop before last is cut at Dist = 20 while the last one
+            // still starts inside it. Samples and link arcs are about one unit apart.
+            List<double[]> path = api.Get_Circular_Line_New(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 20, 0, 0, 180, 0, 0 }, 3, 2, new double[] { 0, 0, 0, 0 });
+            for (int i = 1; i < path.Count - 1; i++)
+                Assert.True(api.GetTwoPointDistance(path[i - 1], path[i]) < 1.1);
+        }
     }
 }

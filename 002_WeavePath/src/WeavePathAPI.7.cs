@@ -618,6 +618,11 @@ namespace WeavePath
                     offset = temp_m2.getContent();
                 }
 
+                // x grows along the half-circle, so the samples kept by the x <= Dist filter below
+                // are the first ones of the loop; lastKept is the index of the last of them.
+                int lastKept = Npoints - 1;
+                while (lastKept > 0 && iori * freq + TP.getElement(0, lastKept) > Dist) lastKept--;
+
                 for (int idx = 0; idx < Npoints; idx++)
                 {
                     x[iori * idx + idx] = iori * freq + TP.getElement(0, idx); // x-axis coordinate after deformation
@@ -655,14 +660,14 @@ namespace WeavePath
 
                         // These records are updated only for samples that passed the x <= Dist
                         // filter.
-                        if (idx == Npoints - 1)
+                        if (idx == lastKept)
                         {
                             point_a[0] = temp[0];
                             point_a[1] = temp[1];
                             point_a[2] = temp[2];
                         }
 
-                        if (idx == Npoints - 2)
+                        if (idx == lastKept - 1)
                         {
                             point_b[0] = temp[0];
                             point_b[1] = temp[1];

@@ -152,6 +152,10 @@ namespace Tests
                 lastAngle = angle;
             }
             Assert.True(lastAngle > Math.PI - 0.1);
+
+            // An odd amp keeps its half: amp 5 swings 2.5 in and out.
+            path = api.GetZigzag_Arc(new double[] { 10, 0, 0, 180, 0, 0 }, new double[] { 0, 10, 0, 180, 0, 0 }, new double[] { -10, 0, 0, 180, 0, 0 }, 5, 2);
+            Assert.All(path, p => Assert.Equal(2.5, Math.Abs(Math.Sqrt(p[0] * p[0] + p[1] * p[1]) - 10), 6));
         }
 
         [Fact]

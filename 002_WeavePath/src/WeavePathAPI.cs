@@ -573,9 +573,8 @@ namespace WeavePath
                 p3[5]=p1[5];
             }
             
-            // Integer division happens before the conversion to double, so amp = 5 gives an
-            // amplitude of 2, not 2.5.
-            double amplitude=amp/2;
+            // Halved in double, so amp = 5 gives an amplitude of 2.5.
+            double amplitude=amp/2.0;
             double[] center=GetCircleCenter(p1,p2,p3);
             double centerTopoint1 = GetTwoPointDistance(center, p1);    //半徑
             double point1Topoint3 = GetTwoPointDistance(p1, p3);        //弦長

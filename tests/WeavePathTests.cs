@@ -152,6 +152,10 @@ namespace Tests
                 lastAngle = angle;
             }
             Assert.True(lastAngle > Math.PI - 0.1);
+
+            // An odd amp keeps its half: amp 5 swings 2.5 in and out.
+            path = api.GetZigzag_Arc(new double[] { 10, 0, 0, 180, 0, 0 }, new double[] { 0, 10, 0, 180, 0, 0 }, new double[] { -10, 0, 0, 180, 0, 0 }, 5, 2);
+            Assert.All(path, p => Assert.Equal(2.5, Math.Abs(Math.Sqrt(p[0] * p[0] + p[1] * p[1]) - 10), 6));
         }
 
         [Fact]
@@ -220,6 +224,102 @@ namespace Tests
             Assert.Equal(0, api.GetTwoPointDistance(path[path.Count - 1], p3), 6);
             Assert.All(path, p => Assert.True(api.GetTwoPointDistance(p, p2) > 5));
             Assert.Contains(path, p => p[0] > 90 && p[2] > 5 && p[2] < 20);
+        }
+
+        [Fact]
+        public void Get_Crescent_Sample_KeepsEveryPointOnOneOfTheTwoCircles()
+        {
+            // (a1, b1, r1, a2, b2, r2): circle 2 up-right of, below, and smaller than circle 1.
+            foreach (double[] c in new[]
+            {
+                new double[] { 0, 0, 1, Math.Sqrt(0.5), Math.Sqrt(0.5), 1 },
+                new double[] { 0, 0, 1, 0, -1, 1 },
+                new double[] { 0, 0, 3, 1, 2.8, 2 },
+            })
+            {
+                double[,] s = api.Get_Crescent_Sample(c[0], c[1], c[2], c[3], c[4], c[5]);
+                for (int i = 0; i < s.GetLength(1); i++)
+                {
+                    // Undo the shift by half the first x and by r1/2.
+                    double x = s[0, i] + s[0, 0], y = s[1, i] + c[2] / 2;
+                    double e1 = Math.Abs(Math.Sqrt(Math.Pow(x - c[0], 2) + Math.Pow(y - c[1], 2)) - c[2]);
+                    double e2 = Math.Abs(Math.Sqrt(Math.Pow(x - c[3], 2) + Math.Pow(y - c[4], 2)) - c[5]);
+                    Assert.True(Math.Min(e1, e2) < 1e-9);
+                }
+            }
+
+            // A radius off the 0.05 grid samples x just past circle 1.
+            double[,] t = api.Get_Crescent_Sample(0, 0, 1.02, Math.Sqrt(0.5), Math.Sqrt(0.5), 1.02);
+            foreach (double v in t) Assert.False(double.IsNaN(v));
+        }
+
+        [Fact]
+        public void GetIntersectionPoints_ThrowsWhenOneCircleLiesInsideTheOther()
+        {
+            Assert.Throws<MatrixCsException>(() => api.GetIntersectionPoints(0, 0, 5, 1, 0, 1));
+        }
+
+        [Fact]
+        public void Circle_R_IsInfiniteForCollinearPoints()
+        {
+            Assert.Equal(1, api.Circle_R(new double[] { 1, 0, 0 }, new double[] { -1, 0, 0 }, new double[] { 0, 1, 0 }), 9);
+            // Here cosA rounds to just past -1.
+            Assert.Equal(double.PositiveInfinity, api.Circle_R(new double[] { 0, 0, 0 }, new double[] { 3, 3, 3 }, new double[] { 1, 1, 1 }));
+        }
+
+        [Fact]
+        public void GetCrescent_Line_PutsTheSecondCircleAStepAwayAt45Degrees()
+        {
+            // amp 1, step 1.5 along x: 4 crescents of 99 samples, crescent k shifted 1.5 k. Each
+            // sample lies on circle 1 about (0.5, -0.5) or circle 2 about (0.5, -0.5) + 1.5 (cos
+            // 45, sin 45), both of radius 1.
+            List<double[]> path = api.GetCrescent_Line(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 6, 0, 0, 180, 0, 0 }, 1, 1.5f);
+            Assert.Equal(4 * 99 + 2, path.Count);
+            double c = 1.5 * Math.Sqrt(0.5);
+            for (int i = 1; i < path.Count - 1; i++)
+            {
+                double x = path[i][0] - 0.5 - 1.5 * ((i - 1) / 99), y = path[i][1] + 0.5;
+                double e1 = Math.Abs(Math.Sqrt(x * x + y * y) - 1), e2 = Math.Abs(Math.Sqrt(Math.Pow(x - c, 2) + Math.Pow(y - c, 2)) - 1);
+                Assert.True(Math.Min(e1, e2) < 1e-6);
+            }
+        }
+
+        [Fact]
+        public void ArcOffset_EndsAtP3AndCarriesTheOrientation()
+        {
+            // Two radians of a radius 10 circle, p2 halfway; the radial mode widens it by 1.
+            double[] p1 = { 10, 0, 0, 180, 0, 0 }, p2 = { 10 * Math.Cos(1.0), 10 * Math.Sin(1.0), 0, 170, 10, 20 }, p3 = { 10 * Math.Cos(2.0), 10 * Math.Sin(2.0), 0, 160, 0, 40 };
+            foreach ((double[,] arc, double r) in new[] { (api.ArcOffset(p1, p2, p3, 0, 0, true), 10.0), (api.ArcOffset(p1, p2, p3, 1, 0, false), 11.0) })
+            {
+                int n = arc.GetLength(1);
+                Assert.Equal(r * Math.Cos(2.0), arc[0, n - 1], 6);
+                Assert.Equal(r * Math.Sin(2.0), arc[1, n - 1], 6);
+                for (int i = 0; i < 3; i++)
+                {
+                    SameAngle(p1[i + 3], arc[i + 3, 0]);
+                    SameAngle(p2[i + 3], arc[i + 3, n / 2]);
+                }
+            }
+        }
+
+        [Fact]
+        public void GetCircleRatio_SeesAnArcOfMoreThanHalfACircle()
+        {
+            // 200 degrees of a radius 10 circle, p2 halfway.
+            double a = 100 * Math.PI / 180;
+            double[] p1 = { 10, 0, 0 }, p2 = { 10 * Math.Cos(a), 10 * Math.Sin(a), 0 }, p3 = { 10 * Math.Cos(2 * a), 10 * Math.Sin(2 * a), 0 };
+            Assert.Equal(2 * a, api.GetTotalDegree(p1, p2, p3), 6);
+            Assert.Equal(0.5, api.GetCircleRatio(p1, p2, p3), 6);
+        }
+
+        [Fact]
+        public void Get_Circular_Line_New_LinksEachLoopFromItsLastKeptSample()
+        {
+            // amp 3 over pitch 2: the loop before last is cut at Dist = 20 while the last one
+            // still starts inside it. Samples and link arcs are about one unit apart.
+            List<double[]> path = api.Get_Circular_Line_New(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 20, 0, 0, 180, 0, 0 }, 3, 2, new double[] { 0, 0, 0, 0 });
+            for (int i = 1; i < path.Count - 1; i++)
+                Assert.True(api.GetTwoPointDistance(path[i - 1], path[i]) < 1.1);
         }
     }
 }

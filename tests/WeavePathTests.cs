@@ -221,5 +221,30 @@ namespace Tests
             Assert.All(path, p => Assert.True(api.GetTwoPointDistance(p, p2) > 5));
             Assert.Contains(path, p => p[0] > 90 && p[2] > 5 && p[2] < 20);
         }
+
+        [Fact]
+        public void ArcNorm_SwingsHalfTheAmplitudeAboveAndBelowTheArc()
+        {
+            // Quarter circle of radius 10 about the origin, torch pointing down; amp 5 swings 2.5
+            // either side. Step 6 ends on the half-step fallback.
+            double s = Math.Sqrt(0.5);
+            double[] p1 = { 10, 0, 0, 180, 0, 0 }, p2 = { 10 * s, 10 * s, 0, 180, 0, 0 }, p3 = { 0, 10, 0, 180, 0, 0 };
+            foreach (int step in new[] { 2, 6 })
+                foreach (List<double[]> path in new[] { api.GetZigzag_Arc_Norm(p1, p2, p3, 5, step), api.MultiLayer_Zigzag_Arc_Norm(p1, p2, p3, 5, step, new double[4]) })
+                {
+                    Assert.True(path.Count > 2);
+                    foreach (double[] p in path)
+                    {
+                        Assert.Equal(10, Math.Sqrt(p[0] * p[0] + p[1] * p[1]), 3);
+                        Assert.Equal(2.5, Math.Abs(p[2]), 6);
+                        SameAngle(180, p[3]);
+                    }
+                }
+
+            // A step shorter than one sample of a long arc.
+            double[] q1 = { 2000, 0, 0, 180, 0, 0 }, q2 = { 2000 * s, 2000 * s, 0, 180, 0, 0 }, q3 = { 0, 2000, 0, 180, 0, 0 };
+            Assert.True(api.GetZigzag_Arc_Norm(q1, q2, q3, 4, 1).Count > 1000);
+            Assert.True(api.MultiLayer_Zigzag_Arc_Norm(q1, q2, q3, 4, 1, new double[4]).Count > 1000);
+        }
     }
 }

@@ -346,9 +346,7 @@ namespace WeavePath
                                 for (int l = 0; l < 3; l++)
                                 {
                                     tempAngle[l] = returnArc.getElement(l, seqPath);
-                                    // This branch reads the orientation from the next column,
-                                    // seqPath + 1, unlike the other branches.
-                                    tempAngle[3 + l] = helpArc1_Euler.getElement(l, seqPath + 1);
+                                    tempAngle[3 + l] = helpArc1_Euler.getElement(l, seqPath);
                                 }
                                 outPath.Add(tempAngle);
                             }
@@ -431,9 +429,7 @@ namespace WeavePath
         {
             bool isHeightEnable = false; // true: the path should fit the height, 3rd points are the height of the first two points;false: transverse the path.
             bool isATEnable = false; // true: the AT of path is inherited from the first point; false: customized for target in-between first and second point.
-            // amp / 2 is integer division before the conversion to double. For example, amp = 5
-            // gives 2, not 2.5.
-            double Amp = amp / 2;
+            double Amp = amp / 2.0;
 
             // Set the attitude of the arc with the first point
             if (isHeightEnable)
@@ -542,9 +538,8 @@ namespace WeavePath
             double slerpWeight2 = slerpWeight1;
             double slerpWeight3 = 1 - slerpWeight1;
             // equalPart1 is the number of samples per step. For example, 200 samples × 0.032
-            // rounds to 6. If it rounds to 0, the integer divisions that follow throw
-            // DivideByZeroException.
-            int equalPart1 = (int)Math.Round(arcParallel.Length / 6 * angleRatio);
+            // rounds to 6. A step shorter than one sample still takes one sample.
+            int equalPart1 = Math.Max(1, (int)Math.Round(arcParallel.Length / 6 * angleRatio));
             int twoPeaks = (int)Math.Round(arcParallel.Length / 3 / equalPart1 * slerpWeight2) + 1;
             int threePeaks = (int)Math.Round(arcParallel.Length / 3 / equalPart1 * slerpWeight3) + 1;
             int Sequence = 0;
@@ -645,7 +640,7 @@ namespace WeavePath
                             for (int l = 0; l < 3; l++)
                             {
                                 tempAngle[l] = returnArc.getElement(l, seqPath);
-                                tempAngle[3 + l] = helpArc1_Euler.getElement(l, seqPath + 1);
+                                tempAngle[3 + l] = helpArc1_Euler.getElement(l, seqPath);
                             }
                             outPath.Add(tempAngle);
                         }
@@ -964,7 +959,7 @@ namespace WeavePath
                                 for (int l = 0; l < 3; l++)
                                 {
                                     tempAngle[l] = returnArc.getElement(l, seqPath);
-                                    tempAngle[3 + l] = helpArc1_Euler.getElement(l, seqPath + 1);
+                                    tempAngle[3 + l] = helpArc1_Euler.getElement(l, seqPath);
                                 }
                                 outPath.Add(tempAngle);
                             }

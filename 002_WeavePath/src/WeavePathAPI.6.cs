@@ -106,7 +106,7 @@ namespace WeavePath
             cur_P3_offset[3] = p3[3];
             cur_P3_offset[4] = p3[4];
             cur_P3_offset[5] = p3[5];
-            double Radius = (amp / 2);
+            double Radius = (amp / 2.0);
             double[] O = GetCircleCenter(cur_P1_offset, cur_P2_offset, cur_P3_offset);
             double OP1 = GetTwoPointDistance(O, cur_P1_offset);
             double P1P3 = GetTwoPointDistance(cur_P1_offset, cur_P3_offset);
@@ -207,8 +207,8 @@ namespace WeavePath
 
             // This is the number of arc samples per zigzag period. path1.Length / 6 is the column
             // count, since there are 6 rows. The integer division happens before the multiply, so
-            // the column count is truncated first.
-            int Divideding = (int)Math.Round(path1.Length / 6 * Zigzag_Couts1);//一个弧的份数
+            // the column count is truncated first. A period shorter than one sample takes one.
+            int Divideding = Math.Max(1, (int)Math.Round(path1.Length / 6 * Zigzag_Couts1));//一个弧的份数
 
             // D1 and D2 are the orientation sample counts for the two sub-arcs. The +1 on D1,
             // together with the loop bound D1 + D2 + 1, makes the first segment reach t = 1
@@ -333,9 +333,7 @@ namespace WeavePath
                             for (int n = 0; n < 3; n++)
                             {
                                 path_temp[n] = arcPath.getElement(n, count_path);
-                                // This branch reads the orientation one column further on than the
-                                // position index it emits.
-                                path_temp[n + 3] = Inserted_Euljer.getElement(n, count_path + 1);
+                                path_temp[n + 3] = Inserted_Euljer.getElement(n, count_path);
                             }
                             path_temp[4] += C;
                             path_temp[5] += D;

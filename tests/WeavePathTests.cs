@@ -196,6 +196,15 @@ namespace Tests
                 Assert.Equal(i * 5.0, d ^ seam, 6);
                 Assert.Equal(1, MatrixCS.Norm(d - (d ^ seam) * seam, 2), 6);
             }
+
+            // Seams of under one and of two and a half steps, and a short corner, with the torch
+            // turning about z: every point is finite and turns no further than the end.
+            foreach (double[] end in new[] { new double[] { 4, 0, 0, 180, 0, 20 }, new double[] { 15, 0, 0, 180, 0, 20 }, new double[] { 20, 0, 0, 180, 0, 90 } })
+                foreach (double[] p in api.MultiLayer_Zigzag_Line(new double[] { 0, 0, 0, 180, 0, 0 }, end, 2, 6, new double[5]))
+                {
+                    Assert.InRange(p[0], -1e-6, end[0]);
+                    Assert.InRange(p[5], -1e-6, end[5] + 1e-6);
+                }
         }
 
         [Fact]
@@ -245,6 +254,31 @@ namespace Tests
             double[] q1 = { 2000, 0, 0, 180, 0, 0 }, q2 = { 2000 * s, 2000 * s, 0, 180, 0, 0 }, q3 = { 0, 2000, 0, 180, 0, 0 };
             Assert.True(api.GetZigzag_Arc_Norm(q1, q2, q3, 4, 1).Count > 1000);
             Assert.True(api.MultiLayer_Zigzag_Arc_Norm(q1, q2, q3, 4, 1, new double[4]).Count > 1000);
+        }
+
+        [Fact]
+        public void MultiLayer_Zigzag_Line_2_GivesEverySampleAFinitePair()
+        {
+            // A seam of 100 and one of half a step, the torch turning 20 degrees about z.
+            foreach (double[] end in new[] { new double[] { 60, 80, 0, 180, 0, 20 }, new double[] { 4, 3, 0, 180, 0, 20 } })
+                foreach (double[] p in api.MultiLayer_Zigzag_Line_2(new double[] { 0, 0, 0, 180, 0, 0 }, end, 2, 10, new double[5]))
+                {
+                    for (int i = 0; i < 3; i++) Assert.False(double.IsNaN(p[i]));
+                    Assert.InRange(p[5], -1e-6, 20 + 1e-6);
+                }
+        }
+
+        [Fact]
+        public void Corner_Zigzags_StartWithTheStartOrientation()
+        {
+            // A seam of half a step gives one sample, at p1 with p1's orientation.
+            double[] p1 = { 0, 0, 0, 180, 0, 0 }, p2 = { 3, 0, 0, 180, 0, 20 };
+            foreach (List<double[]> path in new[] { api.MultiLayer_Zigzag_Corner_TMCraft(p1, p2, null, null, 2, 6, null), api.MultiLayer_Zigzag_Line_Corner(p1, p2, 2, 6, null) })
+            {
+                Assert.Equal(2, path.Count);
+                Assert.Equal(0, path[0][0], 6);
+                for (int i = 3; i < 6; i++) SameAngle(p1[i], path[0][i]);
+            }
         }
     }
 }

@@ -170,10 +170,9 @@ namespace WeavePath
                     // Even samples sit at +amp/2 and odd samples at -amp/2. For example, amp = 4
                     // gives +2, -2, +2, and so on across the seam.
                     cosW[i] = amplitudeoffset + amplitude / 2.0;    //given amplitude and frequency, calculate the side offset
-                    // The orientation fraction divides by n-2, so it reaches 1 before the last
-                    // sample, and the last sample's fraction is just above 1.
-                    tempq0 = SlerpInterp(ref q1, ref qend, Convert.ToDouble(i) / Convert.ToDouble(numberofsample - 2), 1 / Convert.ToDouble(numberofsample - 2), false);
-                    tempq0b = SlerpInterp(ref q1b, ref q1bend, Convert.ToDouble(i) / Convert.ToDouble(numberofsample - 2), 1 / Convert.ToDouble(numberofsample - 2), false);
+                    // The orientation fraction runs from 0 at the first sample to 1 at the last.
+                    tempq0 = SlerpInterp(ref q1, ref qend, Convert.ToDouble(i) / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), 1 / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), false);
+                    tempq0b = SlerpInterp(ref q1b, ref q1bend, Convert.ToDouble(i) / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), 1 / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), false);
                     backl[0] = p1offsetMov[0];
                     backl[1] = p1offsetMov[1];
                     backl[2] = p1offsetMov[2];
@@ -383,7 +382,7 @@ namespace WeavePath
                     // Positions are blended linearly with i/n and orientations with i/(n-1). The
                     // last loop sample therefore carries the full end orientation but stops one
                     // step short in position.
-                    tempq0 = SlerpInterp(ref q1, ref qend, Convert.ToDouble(i) / Convert.ToDouble(numberofsample - 1), 1 / Convert.ToDouble(numberofsample - 1), false);
+                    tempq0 = SlerpInterp(ref q1, ref qend, Convert.ToDouble(i) / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), 1 / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), false);
 
                     for (int j = 0; j < 3; j++)
                     {
@@ -413,9 +412,9 @@ namespace WeavePath
                         posi[k] = tempBackwp[i][k];
                     }
 
-                    // The local frame is built from each sample toward the end point. At the end
-                    // point itself, the two points coincide in direction.
-                    double[,] morienA = GetRotationMatrix5(posi, p2offsetMov);
+                    // The local frame takes each sample's orientation and the direction from the
+                    // start toward the end point, so the end point itself gets a frame too.
+                    double[,] morienA = GetRotationMatrix5(new double[] { p1offsetMov[0], p1offsetMov[1], p1offsetMov[2], posi[3], posi[4], posi[5] }, p2offsetMov);
                     double[] waypoint1 = new double[6], waypoint2 = new double[6];
                     waypoint1[0] = -halfFreq * morienA[0, 0] + halfAmp * morienA[0, 1] + posi[0];
                     waypoint1[1] = -halfFreq * morienA[1, 0] + halfAmp * morienA[1, 1] + posi[1];
@@ -502,7 +501,7 @@ namespace WeavePath
                     posi[k] = tempBackwp[i][k];
                 }
 
-                double[,] morienA = GetRotationMatrix5(posi, p2);
+                double[,] morienA = GetRotationMatrix5(new double[] { p1[0], p1[1], p1[2], posi[3], posi[4], posi[5] }, p2);
                 double[] waypoint1 = new double[6], waypoint2 = new double[6];
                 waypoint1[0] = -halfFreq * morienA[0, 0] + halfAmp * morienA[0, 1] + posi[0];
                 waypoint1[1] = -halfFreq * morienA[1, 0] + halfAmp * morienA[1, 1] + posi[1];
@@ -610,8 +609,8 @@ namespace WeavePath
 
                 // The orientation fraction runs from 0 at the first sample to 1 at the last
                 // sample.
-                tempq0 = SlerpInterp(ref q1, ref qend, Convert.ToDouble(i) / Convert.ToDouble(numberofsample - 1), 1 / Convert.ToDouble(numberofsample - 1), false);
-                tempq2a = SlerpInterp(ref tempq2, ref temp_q2end, Convert.ToDouble(i) / Convert.ToDouble(numberofsample - 1), 1 / Convert.ToDouble(numberofsample - 1), false);
+                tempq0 = SlerpInterp(ref q1, ref qend, Convert.ToDouble(i) / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), 1 / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), false);
+                tempq2a = SlerpInterp(ref tempq2, ref temp_q2end, Convert.ToDouble(i) / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), 1 / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), false);
 
                 elements_mv.setElement(0, 0, index_prepare[i] * rotationmatrix[0, 0] + cosW[i] * rotationmatrix[0, 1] + sinW[i] * rotationmatrix[0, 2] + p1[0]);     //X
                 elements_mv.setElement(1, 0, index_prepare[i] * rotationmatrix[1, 0] + cosW[i] * rotationmatrix[1, 1] + sinW[i] * rotationmatrix[1, 2] + p1[1]);   //Y
@@ -705,8 +704,8 @@ namespace WeavePath
                 sinW[i] = 0;
                 // Fractions of i/(n-1) make the first sample use p1's orientation and the last
                 // sample use p2's.
-                tempq0 = SlerpInterp(ref q1, ref qend, Convert.ToDouble(i) / Convert.ToDouble(numberofsample - 1), 1 / Convert.ToDouble(numberofsample - 1), false);
-                temp_q2a = SlerpInterp(ref q2, ref q2end, Convert.ToDouble(i) / Convert.ToDouble(numberofsample - 1), 1 / Convert.ToDouble(numberofsample - 1), false);
+                tempq0 = SlerpInterp(ref q1, ref qend, Convert.ToDouble(i) / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), 1 / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), false);
+                temp_q2a = SlerpInterp(ref q2, ref q2end, Convert.ToDouble(i) / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), 1 / Convert.ToDouble(Math.Max(numberofsample - 1, 1)), false);
 
                 elements_mv.setElement(0, 0, index_prepare[i] * rotationmatrix[0, 0] + cosW[i] * rotationmatrix[0, 1] + sinW[i] * rotationmatrix[0, 2] + p1[0]);     //X
                 elements_mv.setElement(1, 0, index_prepare[i] * rotationmatrix[1, 0] + cosW[i] * rotationmatrix[1, 1] + sinW[i] * rotationmatrix[1, 2] + p1[1]);   //Y

@@ -280,5 +280,18 @@ namespace Tests
                 for (int i = 3; i < 6; i++) SameAngle(p1[i], path[0][i]);
             }
         }
+
+        [Fact]
+        public void MultiLayer_Trapezoid_Line_EndsOnTheLayersEndPoint()
+        {
+            // CC = 2 with the torch pointing down moves the layer up; the path ends on p2 moved
+            // as the first point is moved from p1.
+            List<double[]> path = api.MultiLayer_Trapezoid_Line(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 100, 0, 0, 180, 0, 0 }, 4, 10, 2, new double[] { 2, 0, 0, 0 });
+            double[] first = path[0], last = path[path.Count - 1];
+            Assert.True(first[2] > 1);
+            Assert.All(path, p => Assert.Equal(first[2], p[2], 6));
+            Assert.Equal(100 + first[0], last[0], 6);
+            Assert.Equal(0, last[1], 6);
+        }
     }
 }

@@ -986,13 +986,14 @@ namespace WeavePath
             {
                 p2temp[j] = p2[j];
             }
-            // The end pose is shifted by the same unrotated CC/CD offset and angle offsets that
-            // were added to posi on the first sample.
-            p2temp[0] = p2temp[0] + moffsetz[0, 0];
-            p2temp[1] = p2temp[1] + moffsetz[1, 0];
-            p2temp[2] = p2temp[2] + moffsetz[2, 0];
+            // The end pose is shifted by the same layer offset and angle offsets as the
+            // waypoints, and closes the path.
+            p2temp[0] = p2temp[0] + moffsetvec[0, 0];
+            p2temp[1] = p2temp[1] + moffsetvec[1, 0];
+            p2temp[2] = p2temp[2] + moffsetvec[2, 0];
             p2temp[4] = p2temp[4] + CL;
             p2temp[5] = p2temp[5] + AL;
+            backlist.Add(p2temp);
             return backlist;
         }
     }

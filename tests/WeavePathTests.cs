@@ -293,5 +293,18 @@ namespace Tests
             Assert.Equal(100 + first[0], last[0], 6);
             Assert.Equal(0, last[1], 6);
         }
+
+        [Fact]
+        public void MultiLayer_Zigzag_Circle_ArcShorterThanAStepGivesItsEnd()
+        {
+            // A quarter circle of radius 1 is 1.57 long; a step of 5 leaves only the end pose.
+            double s = Math.Sqrt(0.5);
+            double[] p1 = { 1, 0, 0, 180, 0, 0 }, p2 = { s, s, 0, 180, 0, 0 }, p3 = { 0, 1, 0, 180, 0, 0 };
+            foreach (List<double[]> path in new[] { api.MultiLayer_Zigzag_Circle(p1, p2, p3, 2, 5, new double[5]), api.MultiLayer_Zigzag_Circle_new(p1, p2, p3, 2, 5, new double[5]) })
+            {
+                Assert.Single(path);
+                Assert.Equal(0, api.GetTwoPointDistance(p3, path[0]), 6);
+            }
+        }
     }
 }

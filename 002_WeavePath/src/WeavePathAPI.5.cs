@@ -243,8 +243,8 @@ namespace WeavePath
             // Convert.ToInt16 rounds half to even and throws OverflowException above 32767.
             // Example: r = 100, step = 2, angle_13 = 2PI/3 gives angle ≈ 1.047 and seta = 0.02.
             // Then 52.36 rounds to 52, so num_step = 103, and 103 * 0.02 = 2.06 rad of the 2.094
-            // rad arc.
-            int num_step = Convert.ToInt16(angle / seta) * 2 - 1;
+            // rad arc. An arc shorter than a step gets no weave points.
+            int num_step = Math.Max(Convert.ToInt16(angle / seta) * 2 - 1, 0);
 
             double t2 = angle_23 * 2;
             double t1 = angle_12 * 2;
@@ -562,8 +562,9 @@ namespace WeavePath
             // Radians per point, chosen so the arc length per point equals step1.
             double seta = step1 / r;
             // Half the sweep divided by seta is rounded by Convert.ToInt16 and then doubled less
-            // one, so num_step is always odd. The count throws past 32767.
-            int num_step = Convert.ToInt16(angle / seta) * 2 - 1;
+            // one, so num_step is odd, or 0 for an arc shorter than a step. The count throws past
+            // 32767.
+            int num_step = Math.Max(Convert.ToInt16(angle / seta) * 2 - 1, 0);
 
             double t2 = angle_23 * 2;
             double t1 = angle_12 * 2;

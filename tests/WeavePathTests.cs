@@ -306,5 +306,24 @@ namespace Tests
                 Assert.Equal(0, api.GetTwoPointDistance(p3, path[0]), 6);
             }
         }
+
+        [Fact]
+        public void Blend_Line_Radius_ArcMeetsBothLegsAtTheTangentPoints()
+        {
+            // A right-angle corner at (100, 0) with legs of 100 and 50: R = 10 puts the arc centre
+            // at (90, 10), and the weave near the corner stays within amp/2 = 1 of that radius.
+            List<double[]> path = api.Blend_Line_Radius(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 100, 0, 0, 180, 0, 0 }, new double[] { 100, 50, 0, 180, 0, 0 }, 2, 8, 10);
+            List<double[]> corner = path.FindAll(p => p[0] > 90.5 && p[1] < 9.5);
+            Assert.NotEmpty(corner);
+            Assert.All(corner, p => Assert.InRange(api.GetTwoPointDistance(p, new double[] { 90, 10, 0 }), 9 - 1e-6, 11 + 1e-6));
+        }
+
+        [Fact]
+        public void Line_Line_Line_EndsWithTheRetreatAboveP4()
+        {
+            List<double[]> path = api.Line_Line_Line(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 50, 0, 0, 180, 0, 0 },
+                new double[] { 50, 50, 0, 180, 0, 0 }, new double[] { 100, 50, 0, 180, 0, 0 }, 2, 10, new double[5]);
+            Assert.Equal(new double[] { 100, 250, 200, 180, 0, 0 }, path[path.Count - 1]);
+        }
     }
 }

@@ -718,7 +718,7 @@ namespace WeavePath
             double S = R / Math.Tan(Pi2 / 2);
             double SRatio = S / GetTwoPointDistance(p1, p2);
             double[] p11 = VectAddition(p2, VectScalarMultiplication(VectSubtraction(p1, p2), SRatio));
-            double[] p22 = VectAddition(p2, VectScalarMultiplication(VectSubtraction(p3, p2),SRatio));
+            double[] p22 = VectAddition(p2, VectScalarMultiplication(VectSubtraction(p3, p2), S / GetTwoPointDistance(p2, p3)));
             double[] pe1 = VectScalarMultiplication(VectAddition(p11,p22), 0.5);
             double CHM_CM = S / GetTwoPointDistance(p2, pe1) / Math.Cos(Pi2 / 2);
             double[] p33 = VectAddition(p2,VectScalarMultiplication(VectSubtraction(pe1,p2), CHM_CM));
@@ -796,6 +796,7 @@ namespace WeavePath
                 arcSafePos[i] = p4[i];
             }
             arcSafePos[1] += 200; arcSafePos[2] += 200;
+            Path.Add(arcSafePos);
 
             Path = Check_Points(Path);
             return Path;

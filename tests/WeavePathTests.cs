@@ -200,6 +200,15 @@ namespace Tests
                 Assert.Equal(i * 5.0, d ^ seam, 6);
                 Assert.Equal(1, MatrixCS.Norm(d - (d ^ seam) * seam, 2), 6);
             }
+
+            // Seams of under one and of two and a half steps, and a short corner, with the torch
+            // turning about z: every point is finite and turns no further than the end.
+            foreach (double[] end in new[] { new double[] { 4, 0, 0, 180, 0, 20 }, new double[] { 15, 0, 0, 180, 0, 20 }, new double[] { 20, 0, 0, 180, 0, 90 } })
+                foreach (double[] p in api.MultiLayer_Zigzag_Line(new double[] { 0, 0, 0, 180, 0, 0 }, end, 2, 6, new double[5]))
+                {
+                    Assert.InRange(p[0], -1e-6, end[0]);
+                    Assert.InRange(p[5], -1e-6, end[5] + 1e-6);
+                }
         }
 
         [Fact]
@@ -303,6 +312,56 @@ namespace Tests
         }
 
         [Fact]
+        public void ArcNorm_SwingsHalfTheAmplitudeAboveAndBelowTheArc()
+        {
+            // Quarter circle of radius 10 about the origin, torch pointing down; amp 5 swings 2.5
+            // either side. Step 6 ends on the half-step fallback.
+            double s = Math.Sqrt(0.5);
+            double[] p1 = { 10, 0, 0, 180, 0, 0 }, p2 = { 10 * s, 10 * s, 0, 180, 0, 0 }, p3 = { 0, 10, 0, 180, 0, 0 };
+            foreach (int step in new[] { 2, 6 })
+                foreach (List<double[]> path in new[] { api.GetZigzag_Arc_Norm(p1, p2, p3, 5, step), api.MultiLayer_Zigzag_Arc_Norm(p1, p2, p3, 5, step, new double[4]) })
+                {
+                    Assert.True(path.Count > 2);
+                    foreach (double[] p in path)
+                    {
+                        Assert.Equal(10, Math.Sqrt(p[0] * p[0] + p[1] * p[1]), 3);
+                        Assert.Equal(2.5, Math.Abs(p[2]), 6);
+                        SameAngle(180, p[3]);
+                    }
+                }
+
+            // A step shorter than one sample of a long arc.
+            double[] q1 = { 2000, 0, 0, 180, 0, 0 }, q2 = { 2000 * s, 2000 * s, 0, 180, 0, 0 }, q3 = { 0, 2000, 0, 180, 0, 0 };
+            Assert.True(api.GetZigzag_Arc_Norm(q1, q2, q3, 4, 1).Count > 1000);
+            Assert.True(api.MultiLayer_Zigzag_Arc_Norm(q1, q2, q3, 4, 1, new double[4]).Count > 1000);
+        }
+
+        [Fact]
+        public void MultiLayer_Zigzag_Line_2_GivesEverySampleAFinitePair()
+        {
+            // A seam of 100 and one of half a step, the torch turning 20 degrees about z.
+            foreach (double[] end in new[] { new double[] { 60, 80, 0, 180, 0, 20 }, new double[] { 4, 3, 0, 180, 0, 20 } })
+                foreach (double[] p in api.MultiLayer_Zigzag_Line_2(new double[] { 0, 0, 0, 180, 0, 0 }, end, 2, 10, new double[5]))
+                {
+                    for (int i = 0; i < 3; i++) Assert.False(double.IsNaN(p[i]));
+                    Assert.InRange(p[5], -1e-6, 20 + 1e-6);
+                }
+        }
+
+        [Fact]
+        public void Corner_Zigzags_StartWithTheStartOrientation()
+        {
+            // A seam of half a step gives one sample, at p1 with p1's orientation.
+            double[] p1 = { 0, 0, 0, 180, 0, 0 }, p2 = { 3, 0, 0, 180, 0, 20 };
+            foreach (List<double[]> path in new[] { api.MultiLayer_Zigzag_Corner_TMCraft(p1, p2, null, null, 2, 6, null), api.MultiLayer_Zigzag_Line_Corner(p1, p2, 2, 6, null) })
+            {
+                Assert.Equal(2, path.Count);
+                Assert.Equal(0, path[0][0], 6);
+                for (int i = 3; i < 6; i++) SameAngle(p1[i], path[0][i]);
+            }
+        }
+
+        [Fact]
         public void GetCircleRatio_SeesAnArcOfMoreThanHalfACircle()
         {
             // 200 degrees of a radius 10 circle, p2 halfway.
@@ -320,6 +379,51 @@ namespace Tests
             List<double[]> path = api.Get_Circular_Line_New(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 20, 0, 0, 180, 0, 0 }, 3, 2, new double[] { 0, 0, 0, 0 });
             for (int i = 1; i < path.Count - 1; i++)
                 Assert.True(api.GetTwoPointDistance(path[i - 1], path[i]) < 1.1);
+        }
+
+        [Fact]
+        public void MultiLayer_Trapezoid_Line_EndsOnTheLayersEndPoint()
+        {
+            // CC = 2 with the torch pointing down moves the layer up; the path ends on p2 moved
+            // as the first point is moved from p1.
+            List<double[]> path = api.MultiLayer_Trapezoid_Line(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 100, 0, 0, 180, 0, 0 }, 4, 10, 2, new double[] { 2, 0, 0, 0 });
+            double[] first = path[0], last = path[path.Count - 1];
+            Assert.True(first[2] > 1);
+            Assert.All(path, p => Assert.Equal(first[2], p[2], 6));
+            Assert.Equal(100 + first[0], last[0], 6);
+            Assert.Equal(0, last[1], 6);
+        }
+
+        [Fact]
+        public void MultiLayer_Zigzag_Circle_ArcShorterThanAStepGivesItsEnd()
+        {
+            // A quarter circle of radius 1 is 1.57 long; a step of 5 leaves only the end pose.
+            double s = Math.Sqrt(0.5);
+            double[] p1 = { 1, 0, 0, 180, 0, 0 }, p2 = { s, s, 0, 180, 0, 0 }, p3 = { 0, 1, 0, 180, 0, 0 };
+            foreach (List<double[]> path in new[] { api.MultiLayer_Zigzag_Circle(p1, p2, p3, 2, 5, new double[5]), api.MultiLayer_Zigzag_Circle_new(p1, p2, p3, 2, 5, new double[5]) })
+            {
+                Assert.Single(path);
+                Assert.Equal(0, api.GetTwoPointDistance(p3, path[0]), 6);
+            }
+        }
+
+        [Fact]
+        public void Blend_Line_Radius_ArcMeetsBothLegsAtTheTangentPoints()
+        {
+            // A right-angle corner at (100, 0) with legs of 100 and 50: R = 10 puts the arc centre
+            // at (90, 10), and the weave near the corner stays within amp/2 = 1 of that radius.
+            List<double[]> path = api.Blend_Line_Radius(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 100, 0, 0, 180, 0, 0 }, new double[] { 100, 50, 0, 180, 0, 0 }, 2, 8, 10);
+            List<double[]> corner = path.FindAll(p => p[0] > 90.5 && p[1] < 9.5);
+            Assert.NotEmpty(corner);
+            Assert.All(corner, p => Assert.InRange(api.GetTwoPointDistance(p, new double[] { 90, 10, 0 }), 9 - 1e-6, 11 + 1e-6));
+        }
+
+        [Fact]
+        public void Line_Line_Line_EndsWithTheRetreatAboveP4()
+        {
+            List<double[]> path = api.Line_Line_Line(new double[] { 0, 0, 0, 180, 0, 0 }, new double[] { 50, 0, 0, 180, 0, 0 },
+                new double[] { 50, 50, 0, 180, 0, 0 }, new double[] { 100, 50, 0, 180, 0, 0 }, 2, 10, new double[5]);
+            Assert.Equal(new double[] { 100, 250, 200, 180, 0, 0 }, path[path.Count - 1]);
         }
     }
 }

@@ -1,5 +1,5 @@
 // Replacement for the PLC communication library the node uses, which no registry serves: only
-// what 003_WeldNode calls, written from its call sites.
+// what WeldNode calls, written from its call sites.
 namespace HslCommunication
 {
     /// <summary>The outcome of a connect or a request.</summary>

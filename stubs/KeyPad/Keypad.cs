@@ -1,5 +1,5 @@
 // Replacement for the on-screen numeric keypad dialog the node uses, which no registry serves:
-// a small working dialog with only what 003_WeldNode calls (the constructor, Result, ShowDialog).
+// a small working dialog with only what WeldNode calls (the constructor, Result, ShowDialog).
 using System;
 using System.Windows;
 using System.Windows.Controls;

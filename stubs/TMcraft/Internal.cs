@@ -1,5 +1,5 @@
 // Stand-in for the robot host's plug-in API, which no registry serves. Written from the call
-// sites in 001_TMWeldNodev10062: the shell's link to the host.
+// sites in TM_WeldNode_v10062: the shell's link to the host.
 namespace TMcraft
 {
     /// <summary>The shell's link to the host: opening the editor, and handing back the node's script.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the robot host's plug-in API, which no registry serves. Written from the call
-// sites in 003_WeldNode and 001_TMWeldNodev10062; no robot is attached, so the providers only
+// sites in WeldNode and TM_WeldNode_v10062; no robot is attached, so the providers only
 // keep in memory what they are handed.
 using System;
 using System.Collections.Generic;

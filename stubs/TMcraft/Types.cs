@@ -1,5 +1,5 @@
 // Stand-in for the robot host's plug-in API, which no registry serves. Written from the call
-// sites in 003_WeldNode and 001_TMWeldNodev10062: only the members and values they use.
+// sites in WeldNode and TM_WeldNode_v10062: only the members and values they use.
 namespace TMcraft
 {
     /// <summary>A project or global variable: its name and its value as text.</summary>

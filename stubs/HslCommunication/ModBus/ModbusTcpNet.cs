@@ -1,5 +1,5 @@
 // Replacement for the PLC communication library the node uses, which no registry serves: a small
-// working Modbus TCP client with only what 003_WeldNode calls (connect, close, write one holding
+// working Modbus TCP client with only what WeldNode calls (connect, close, write one holding
 // register, write one coil), written from its call sites.
 using System;
 using System.IO;

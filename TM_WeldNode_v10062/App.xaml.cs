@@ -15,8 +15,7 @@ namespace TM_WeldNode_v10062
 
         private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
-            Application app = System.Windows.Application.Current;
-            app.Dispatcher.Invoke(() =>
+            Current.Dispatcher.Invoke(() =>
             {
                 MessageBox.Show("App Dispatcher UnhandledException:" + Environment.NewLine + e.Exception.Message);
             });
@@ -25,10 +24,9 @@ namespace TM_WeldNode_v10062
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             Exception ex = (Exception)e.ExceptionObject;
-            Application app = System.Windows.Application.Current;
             // This event may be raised on any thread, so the message box is shown through the UI
             // dispatcher.
-            app.Dispatcher.Invoke(()=> {
+            Current.Dispatcher.Invoke(()=> {
                 MessageBox.Show("CurrentDomanin UnhandledException:" + Environment.NewLine + ex.Message);
             });
         }

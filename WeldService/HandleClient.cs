@@ -16,10 +16,10 @@ namespace WeldService
             Logger.Log(classname, "Setup gRPC_Handler");
         }
 
-        public void handler(object obj)
+        public void handler(object acceptedClient)
         {
 
-            TcpClient client = (TcpClient)obj;
+            TcpClient client = (TcpClient)acceptedClient;
             NetworkStream stream = client.GetStream();
 
             byte[] bytes = new byte[65535];
@@ -62,21 +62,21 @@ namespace WeldService
                 Logger.Log(classname, "Wait Connect...");
             }
         }
-        public string JudgeRecieveData(string _Recieve)
+        public string JudgeRecieveData(string request)
         {
             // The whole split array, name included, goes to the handler, so handler fields start
             // at index 1. Names must match exactly after trimming.
-            string[] result = _Recieve.Split("$");
-            string name = result[0].Trim();
+            string[] fields = request.Split("$");
+            string name = fields[0].Trim();
             string response = string.Empty;
             Logger.Log(classname, "tcp recieve request is " + name);
             if (name == "TCPCalibration")
             {
-                response = tCPCalibration.CaculateTCPCoord(result);
+                response = tCPCalibration.CaculateTCPCoord(fields);
             }
             else if (name == "GetSplinePoint")
             {
-                response = GetWeavePath.GetSplinePoint(result);
+                response = GetWeavePath.GetSplinePoint(fields);
             }
             else if (name == "ClearPathFile")
             {

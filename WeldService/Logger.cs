@@ -57,9 +57,8 @@ namespace WeldService
                     }
                 }
 
-                var _className = className;
-                string logLine = string.Format("{0} [{1}] {2} {3}", DateTime.Now.ToString("yy-MM-dd_HH:mm:ss.fff"), _className, logMessage, Environment.NewLine);
-                Console.WriteLine(string.Format("{0} [{1}] {2}", DateTime.Now.ToString("yy-MM-dd_HH:mm:ss.fff"), _className, logMessage));
+                string logLine = string.Format("{0} [{1}] {2} {3}", DateTime.Now.ToString("yy-MM-dd_HH:mm:ss.fff"), className, logMessage, Environment.NewLine);
+                Console.WriteLine(string.Format("{0} [{1}] {2}", DateTime.Now.ToString("yy-MM-dd_HH:mm:ss.fff"), className, logMessage));
                 File.AppendAllText(_logName, logLine, Encoding.UTF8);
             }
             catch (Exception ex)

@@ -175,11 +175,11 @@ namespace WeldService
         {
             try
             {
-                uint[] p = new uint[MAX_RESOULUTIONS];
+                uint[] auiResolutions = new uint[MAX_RESOULUTIONS];
                 int iRetValue;
-                if ((iRetValue = MEScanControl.CLLTI.GetResolutions(_hLLT, p, p.GetLength(0))) >= 1)
+                if ((iRetValue = MEScanControl.CLLTI.GetResolutions(_hLLT, auiResolutions, auiResolutions.GetLength(0))) >= 1)
                 {
-                    uiResolution = p[0]; // Get longest profile resolution
+                    uiResolution = auiResolutions[0]; // Get longest profile resolution
                     // When the reported resolution is 0 the existing arrays stay as they are, null
                     // on a first connect.
                     if (uiResolution > 0)

@@ -98,14 +98,14 @@ namespace WeldService
                 // rounded to 2 places, so every point needs at least six values.
                 using (StreamWriter writer = new StreamWriter(filePath, false, Encoding.UTF8))
                 {
-                    foreach (var arr in PLine)
+                    foreach (var pose in PLine)
                     {
-                        string x = Math.Round(arr[0], 2).ToString();
-                        string y = Math.Round(arr[1], 2).ToString();
-                        string z = Math.Round(arr[2], 2).ToString();
-                        string a = Math.Round(arr[3], 2).ToString();
-                        string b = Math.Round(arr[4], 2).ToString();
-                        string c = Math.Round(arr[5], 2).ToString();
+                        string x = Math.Round(pose[0], 2).ToString();
+                        string y = Math.Round(pose[1], 2).ToString();
+                        string z = Math.Round(pose[2], 2).ToString();
+                        string a = Math.Round(pose[3], 2).ToString();
+                        string b = Math.Round(pose[4], 2).ToString();
+                        string c = Math.Round(pose[5], 2).ToString();
                         result += "{" + x + "," + y + "," + z + "," + a + "," + b + "," + c + "}" + "$" + _WdSpeed.ToString();
                         writer.WriteLine("{" + x + "," + y + "," + z + "," + a + "," + b + "," + c + "}" + "$" + _WdSpeed.ToString());
                     }

@@ -29,7 +29,7 @@ namespace WeldNode
 
             try {
                 if (weldpointCollection.Count > 0) {
-                    WeldPoints i = weldpointCollection[0];
+                    WeldPoints point = weldpointCollection[0];
                     int Next_Code = 0;
                     int Before_Code;
                     int After_Code;
@@ -43,88 +43,88 @@ namespace WeldNode
 
                     // ########################################## ModbusTCP(Service Program) commands
                     if (!string.IsNullOrEmpty(Variables_Modbus[0].Var_Data) && Variables_Modbus[0].Var_Data != "N/A") {
-                        string vv3 = "";
+                        string modbusIP = "";
                         for (int v = 1; v < 6; v++) {
                             if (Variables_Modbus[v].Var_Name == Variables_Modbus[0].Var_Data) {
-                                vv3 = Variables_Modbus[v].Var_Data;
+                                modbusIP = Variables_Modbus[v].Var_Data;
                                 break;
                             }
                         }
-                        string vv4 = ModbusSetting[0].Modbus_Address.ToString();
-                        string vv5 = ModbusSetting[1].Modbus_Address.ToString();
-                        string vv6 = ModbusSetting[2].Modbus_Address.ToString();
-                        string vv7 = ModbusSetting[3].Modbus_Address.ToString();
-                        string vv8 = ModbusSetting[4].Modbus_Address.ToString();
-                        string vv9 = ModbusSetting[5].Modbus_Address.ToString();
-                        string vv10 = ModbusSetting[6].Modbus_Address.ToString();
-                        string vv11 = ModbusSetting[7].Modbus_Address.ToString();
-                        string vv12 = ModbusSetting[8].Modbus_Address.ToString();
-                        string vv13 = ModbusSetting[9].Modbus_Address.ToString();
+                        string address1 = ModbusSetting[0].Modbus_Address.ToString();
+                        string address2 = ModbusSetting[1].Modbus_Address.ToString();
+                        string address3 = ModbusSetting[2].Modbus_Address.ToString();
+                        string address4 = ModbusSetting[3].Modbus_Address.ToString();
+                        string address5 = ModbusSetting[4].Modbus_Address.ToString();
+                        string address6 = ModbusSetting[5].Modbus_Address.ToString();
+                        string address7 = ModbusSetting[6].Modbus_Address.ToString();
+                        string address8 = ModbusSetting[7].Modbus_Address.ToString();
+                        string address9 = ModbusSetting[8].Modbus_Address.ToString();
+                        string address10 = ModbusSetting[9].Modbus_Address.ToString();
 
                         // A Modbus_Type of 0 maps to an int16 register output ("RO"). Any other
                         // value maps to a bool digital output ("DO"). The ten settings become
                         // preset_UserDefine1 to preset_UserDefine10 in order.
-                        string vv14 = ModbusSetting[0].Modbus_Type.ToString() == "0" ? "int16" : "bool";
-                        string vv15 = ModbusSetting[1].Modbus_Type.ToString() == "0" ? "int16" : "bool";
-                        string vv16 = ModbusSetting[2].Modbus_Type.ToString() == "0" ? "int16" : "bool";
-                        string vv17 = ModbusSetting[3].Modbus_Type.ToString() == "0" ? "int16" : "bool";
-                        string vv18 = ModbusSetting[4].Modbus_Type.ToString() == "0" ? "int16" : "bool";
-                        string vv19 = ModbusSetting[5].Modbus_Type.ToString() == "0" ? "int16" : "bool";
-                        string vv20 = ModbusSetting[6].Modbus_Type.ToString() == "0" ? "int16" : "bool";
-                        string vv21 = ModbusSetting[7].Modbus_Type.ToString() == "0" ? "int16" : "bool";
-                        string vv22 = ModbusSetting[8].Modbus_Type.ToString() == "0" ? "int16" : "bool";
-                        string vv23 = ModbusSetting[9].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType1 = ModbusSetting[0].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType2 = ModbusSetting[1].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType3 = ModbusSetting[2].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType4 = ModbusSetting[3].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType5 = ModbusSetting[4].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType6 = ModbusSetting[5].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType7 = ModbusSetting[6].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType8 = ModbusSetting[7].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType9 = ModbusSetting[8].Modbus_Type.ToString() == "0" ? "int16" : "bool";
+                        string dataType10 = ModbusSetting[9].Modbus_Type.ToString() == "0" ? "int16" : "bool";
 
-                        string vv24 = ModbusSetting[0].Modbus_Type.ToString() == "0" ? "RO" : "DO";
-                        string vv25 = ModbusSetting[1].Modbus_Type.ToString() == "0" ? "RO" : "DO";
-                        string vv26 = ModbusSetting[2].Modbus_Type.ToString() == "0" ? "RO" : "DO";
-                        string vv27 = ModbusSetting[3].Modbus_Type.ToString() == "0" ? "RO" : "DO";
-                        string vv28 = ModbusSetting[4].Modbus_Type.ToString() == "0" ? "RO" : "DO";
-                        string vv29 = ModbusSetting[5].Modbus_Type.ToString() == "0" ? "RO" : "DO";
-                        string vv30 = ModbusSetting[6].Modbus_Type.ToString() == "0" ? "RO" : "DO";
-                        string vv31 = ModbusSetting[7].Modbus_Type.ToString() == "0" ? "RO" : "DO";
-                        string vv32 = ModbusSetting[8].Modbus_Type.ToString() == "0" ? "RO" : "DO";
-                        string vv33 = ModbusSetting[9].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType1 = ModbusSetting[0].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType2 = ModbusSetting[1].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType3 = ModbusSetting[2].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType4 = ModbusSetting[3].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType5 = ModbusSetting[4].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType6 = ModbusSetting[5].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType7 = ModbusSetting[6].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType8 = ModbusSetting[7].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType9 = ModbusSetting[8].Modbus_Type.ToString() == "0" ? "RO" : "DO";
+                        string ioType10 = ModbusSetting[9].Modbus_Type.ToString() == "0" ? "RO" : "DO";
 
                         // For "localhost" no ModbusTCP declaration is emitted, and the presets are
                         // added to the name as written. For any other name, the IP is taken from
                         // the first of Variables_Modbus[1..5] whose Var_Name matches. If none
                         // matches, the IP is an empty string.
                         if (Variables_Modbus[0].Var_Data != "localhost") {
-                            scriptCommand.Add("ModbusTCP " + Variables_Modbus[0].Var_Data + " = \"" + vv3 + "\"");
+                            scriptCommand.Add("ModbusTCP " + Variables_Modbus[0].Var_Data + " = \"" + modbusIP + "\"");
                         }
 
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine1\", 1, \"" + vv24 + "\", " + vv4 + ", \"" + vv14 + "\")");
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine2\", 1, \"" + vv25 + "\", " + vv5 + ", \"" + vv15 + "\")");
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine3\", 1, \"" + vv26 + "\", " + vv6 + ", \"" + vv16 + "\")");
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine4\", 1, \"" + vv27 + "\", " + vv7 + ", \"" + vv17 + "\")");
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine5\", 1, \"" + vv28 + "\", " + vv8 + ", \"" + vv18 + "\")");
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine6\", 1, \"" + vv29 + "\", " + vv9 + ", \"" + vv19 + "\")");
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine7\", 1, \"" + vv30 + "\", " + vv10 + ", \"" + vv20 + "\")");
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine8\", 1, \"" + vv31 + "\", " + vv11 + ", \"" + vv21 + "\")");
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine9\", 1, \"" + vv32 + "\", " + vv12 + ", \"" + vv22 + "\")");
-                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine10\", 1, \"" + vv33 + "\", " + vv13 + ", \"" + vv23 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine1\", 1, \"" + ioType1 + "\", " + address1 + ", \"" + dataType1 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine2\", 1, \"" + ioType2 + "\", " + address2 + ", \"" + dataType2 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine3\", 1, \"" + ioType3 + "\", " + address3 + ", \"" + dataType3 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine4\", 1, \"" + ioType4 + "\", " + address4 + ", \"" + dataType4 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine5\", 1, \"" + ioType5 + "\", " + address5 + ", \"" + dataType5 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine6\", 1, \"" + ioType6 + "\", " + address6 + ", \"" + dataType6 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine7\", 1, \"" + ioType7 + "\", " + address7 + ", \"" + dataType7 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine8\", 1, \"" + ioType8 + "\", " + address8 + ", \"" + dataType8 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine9\", 1, \"" + ioType9 + "\", " + address9 + ", \"" + dataType9 + "\")");
+                        scriptCommand.Add(Variables_Modbus[0].Var_Data + ".Preset(\"preset_UserDefine10\", 1, \"" + ioType10 + "\", " + address10 + ", \"" + dataType10 + "\")");
                     }
 
 
                     // ########################################## Weld Point setting commands
-                    double Temp_Speed = 0;
+                    double Last_Speed = 0;
                     double Next_Speed = 0;
                     int Next_WD_num = 0;
                     bool MLT_OnOff = false;
                     int SplinePosB_Index = 0;
                     int SplinePos_Index = 0;
                     for (int m = 0; m < weldpointCollection.Count; m++) {
-                        i = weldpointCollection[m];
+                        point = weldpointCollection[m];
                         // Function 0=MoveL, 1=WeldL, 2=Weld Circular, 3=Weld Circular End, 4 = Weld Spline, 5 = Move Line Table, 6 = Path Offset
-                        Next_Code = i.Function;
-                        Next_Speed = WeldDevice[i.WD].WD_RWSpeed;
-                        Next_WD_num = i.WD;
+                        Next_Code = point.Function;
+                        Next_Speed = WeldDevice[point.WD].WD_RWSpeed;
+                        Next_WD_num = point.WD;
                         // A SetTCPSpeed command is emitted only when the weld device speed changes
-                        // from the last one emitted. Temp_Speed starts at 0, so a speed of 0 never
+                        // from the last one emitted. Last_Speed starts at 0, so a speed of 0 never
                         // produces a command.
-                        if (Next_Speed != Temp_Speed) {
-                            Temp_Speed = Next_Speed;
+                        if (Next_Speed != Last_Speed) {
+                            Last_Speed = Next_Speed;
                             scriptCommand.Add("SetTCPSpeed(" + Next_Speed.ToString() + ")");
                         }
 
@@ -344,9 +344,9 @@ namespace WeldNode
                     if (selectWeldPoint.Function == 6) {
                         // All six fields are parsed before the Offset changes, so a parse error
                         // leaves it as the points after it were built from.
-                        float[] temp_offset = { float.Parse(OffsetNode_X.Text), float.Parse(OffsetNode_Y.Text), float.Parse(OffsetNode_Z.Text),
+                        float[] offset = { float.Parse(OffsetNode_X.Text), float.Parse(OffsetNode_Y.Text), float.Parse(OffsetNode_Z.Text),
                             float.Parse(OffsetNode_RX.Text), float.Parse(OffsetNode_RY.Text), float.Parse(OffsetNode_RZ.Text) };
-                        temp_offset.CopyTo(selectWeldPoint.Offset, 0);
+                        offset.CopyTo(selectWeldPoint.Offset, 0);
 
                         // Changing an offset node shifts every later point up to the next offset
                         // node. Each of those points becomes its raw pose (Coord_withoutOffset)

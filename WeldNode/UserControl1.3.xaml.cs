@@ -460,23 +460,23 @@ namespace WeldNode
             try
             {
                 //check for moveml transition action
-                WeldPoints nextpoint = weldpointCollection.Where(x => x.Function == ToolBox.Transition).FirstOrDefault();
+                WeldPoints transitionPoint = weldpointCollection.Where(x => x.Function == ToolBox.Transition).FirstOrDefault();
                 int transitionMoveCount = 0;
                 int weldDevice = weldpointCollection[wsindex].WD;
                 int weaveProgram = weldpointCollection[wsindex].WP;
 
-                if (nextpoint != null)
+                if (transitionPoint != null)
                 {
-                    weldDevice = nextpoint.WD;
-                    weaveProgram = nextpoint.WP;
+                    weldDevice = transitionPoint.WD;
+                    weaveProgram = transitionPoint.WP;
 
                     // Moving to the transition point uses WD_MSpeed of the transition point's own
                     // device.
-                    script.Add($"Line(\"CPP\", {nextpoint.Coord[0]}, {nextpoint.Coord[1]}, {nextpoint.Coord[2]}, {nextpoint.Coord[3]}, {nextpoint.Coord[4]}, {nextpoint.Coord[5]}, {WeldDevice[weldDevice].WD_MSpeed}, 100, {WeldDevice[weldDevice].WD_Blending}, false)");
+                    script.Add($"Line(\"CPP\", {transitionPoint.Coord[0]}, {transitionPoint.Coord[1]}, {transitionPoint.Coord[2]}, {transitionPoint.Coord[3]}, {transitionPoint.Coord[4]}, {transitionPoint.Coord[5]}, {WeldDevice[weldDevice].WD_MSpeed}, 100, {WeldDevice[weldDevice].WD_Blending}, false)");
                     // If the transition point is the last point, no further moves follow.
-                    if (weldpointCollection.IndexOf(nextpoint) < weldpointCollection.Count - 1)
+                    if (weldpointCollection.IndexOf(transitionPoint) < weldpointCollection.Count - 1)
                     {
-                        int loopIterator = weldpointCollection.IndexOf(nextpoint) + 1;
+                        int loopIterator = weldpointCollection.IndexOf(transitionPoint) + 1;
                         WeldPoints secondpoint = weldpointCollection[loopIterator];
 
                         // At most 20 points after the transition are emitted, and fewer if the

@@ -145,8 +145,8 @@ namespace WeldNode
 
                     // Toggle_AB.IsChecked is a nullable bool. ToString gives "True" or "False",
                     // and an empty string when it is null.
-                    string[] str = new string[2] { "var_Arc_Mode", Toggle_AB.IsChecked.ToString() };
-                    varlist.Add(str);
+                    string[] arcMode = new string[2] { "var_Arc_Mode", Toggle_AB.IsChecked.ToString() };
+                    varlist.Add(arcMode);
                     TMNodeEditor.VariableProvider.ChangeProjectVariableValue(varlist);
 
                     TMNodeEditor.Close();
@@ -162,20 +162,20 @@ namespace WeldNode
         {
             // Starts from the clicked row's data. A selected point in the collection takes
             // precedence over it.
-            WeldPoints btn = ((FrameworkElement)sender).DataContext as WeldPoints;
+            WeldPoints remove_wp = ((FrameworkElement)sender).DataContext as WeldPoints;
             if (weldpointCollection.Count != 0)
             {
                 foreach (WeldPoints wp in weldpointCollection)
                 {
                     if (wp.isSelected == true) //選中銲接點
                     {
-                        btn = wp;
+                        remove_wp = wp;
                         break;
                     }
                 }
-                // IndexOf returns -1 if btn is not in the collection. Every index computed below
+                // IndexOf returns -1 if remove_wp is not in the collection. Every index computed below
                 // relies on this value.
-                int remove_index = weldpointCollection.IndexOf(btn);
+                int remove_index = weldpointCollection.IndexOf(remove_wp);
 
                 if (remove_index < weldpointCollection.Count - 1)
                 {
@@ -185,7 +185,7 @@ namespace WeldNode
                     // earlier offset. If there is no earlier offset point, Offset_replace stays
                     // all zeros, so those points go back to Coord_withoutOffset. Example: raw X =
                     // 100, earlier offset X = 5, gives new X = 105.
-                    if (btn.Function == 6) //是平移點
+                    if (remove_wp.Function == 6) //是平移點
                     {
                         float[] Offset_replace = new float[6];
                         for (int i = remove_index - 1; i >= 0; i--)
@@ -232,13 +232,13 @@ namespace WeldNode
                     }
                     // Relinks the prev_Index/next_Index chain around the removed point before it
                     // leaves the list.
-                    next_wp.prev_Index = btn.prev_Index;
+                    next_wp.prev_Index = remove_wp.prev_Index;
                 }
 
                 if (remove_index > 0)
                 {
                     WeldPoints prev_wp = weldpointCollection[remove_index - 1];
-                    prev_wp.next_Index = btn.next_Index;
+                    prev_wp.next_Index = remove_wp.next_Index;
                 }
                 foreach (WeldPoints wp in weldpointCollection)
                 {
@@ -247,8 +247,8 @@ namespace WeldNode
                 selectedIndex.Clear();
                 // The removed label is recorded in del_Label so its Index is not treated as live
                 // after removal.
-                del_Label.Add(btn.Index);
-                weldpointCollection.Remove(btn);
+                del_Label.Add(remove_wp.Index);
+                weldpointCollection.Remove(remove_wp);
                 if (curr_Index > 0)
                 {
                     // Keeps curr_Index pointing at the same logical point after the list shifts
@@ -435,7 +435,7 @@ namespace WeldNode
             }
             else
                 wd = weldpointCollection[index].WD;
-            WeavePath.WeavePathAPI WP = new WeavePathAPI();
+            WeavePath.WeavePathAPI weaveAPI = new WeavePathAPI();
             double[] cpp_offset = new double[6];
             double[] cpp_rep = new double[6];
             double[] dir_rep = new double[6];
@@ -449,13 +449,13 @@ namespace WeldNode
                     double[] prev_pp = Array.ConvertAll(weldpointCollection[index].Coord, x => (double)x);
                     double[] pp = Array.ConvertAll(weldpointCollection[index_next].Coord, x => (double)x);
                     double[] next_pp = Array.ConvertAll(weldpointCollection[index_next + 1].Coord, x => (double)x);
-                    (cpp_offset, cpp_rep, dir_rep) = WP.Offset_Point_Arc(prev_pp, pp, next_pp, MLArray);
+                    (cpp_offset, cpp_rep, dir_rep) = weaveAPI.Offset_Point_Arc(prev_pp, pp, next_pp, MLArray);
                 }
                 else
                 {
                     double[] pp = Array.ConvertAll(weldpointCollection[index].Coord, x => (double)x);
                     double[] next_pp = Array.ConvertAll(weldpointCollection[index_next].Coord, x => (double)x);
-                    (cpp_offset, cpp_rep) = WP.Offset_Point_Line(pp, next_pp, MLArray);
+                    (cpp_offset, cpp_rep) = weaveAPI.Offset_Point_Line(pp, next_pp, MLArray);
                 }
                 str = "Line(\"CPP\", " + cpp_offset[0].ToString() + ", " + cpp_offset[1].ToString() + ", " + cpp_offset[2].ToString() + ", " +
                               cpp_offset[3].ToString() + ", " + cpp_offset[4].ToString() + ", " + cpp_offset[5].ToString() + ", " +
@@ -487,13 +487,13 @@ namespace WeldNode
                               WeldDevice[wd].WD_LWSpeed.ToString() + ", 100, " + WeldDevice[wd].WD_Blending.ToString() + ", false)");
                     return cmd_list;
                 }
-                WeavePathAPI WP = new WeavePathAPI();
+                WeavePathAPI weaveAPI = new WeavePathAPI();
                 List<double[]> front_pp = new List<double[]>();
                 double[] pp1 = Array.ConvertAll(weldpointCollection[index_prev].Coord, x => (double)x);
                 double[] pp2 = Array.ConvertAll(weldpointCollection[index].Coord, x => (double)x);
                 // The zigzag points between the previous and current point come from the weave
                 // width and step of the point's weave program, shifted by MLArray.
-                front_pp.AddRange(WP.MultiLayer_Zigzag_Line(pp1, pp2, WeaveProgram[wp].WP_Width, WeaveProgram[wp].WP_Step, MLArray));
+                front_pp.AddRange(weaveAPI.MultiLayer_Zigzag_Line(pp1, pp2, WeaveProgram[wp].WP_Width, WeaveProgram[wp].WP_Step, MLArray));
                 float pp_1, pp_2, pp_3, pp_4, pp_5, pp_6;
                 for (int i = 0; i < front_pp.Count; i++)
                 {

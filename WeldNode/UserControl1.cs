@@ -210,10 +210,9 @@ namespace WeldNode
                     for (int i = 0; i < this.IO_WireForward.Count; i++)
                     {
                         bool? iO_Value = this.IO_WireForward[i].IO_Value;
-                        bool flag = true;
                         // Only an IO_Value of true drives the output high, and only null drives it
                         // low. A false value leaves that output as it was.
-                        if (iO_Value.GetValueOrDefault() == flag & iO_Value != null)
+                        if (iO_Value.GetValueOrDefault() == true & iO_Value != null)
                         {
                             // List position i is used directly as the DO channel on module 0, so
                             // the order of IO_WireForward must match the controller's channel
@@ -243,22 +242,22 @@ namespace WeldNode
                     string exprCurrent = this.Variables[21].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
                     string valCurrent = new DataTable().Compute(exprCurrent, null).ToString();
                     fWeld_CurrentOutput1 = float.Parse(valCurrent);
-                    List<string[]> list = new List<string[]>();
-                    string[] array = new string[]
+                    List<string[]> outputVars = new List<string[]>();
+                    string[] voltageOut = new string[]
                     {
                         "var_Weld_VoltageOutput1",
                         fWeld_VoltageOutput1.ToString()
                     };
-                    string[] item = new string[]
+                    string[] currentOut = new string[]
                     {
                         "var_Weld_CurrentOutput1",
                         fWeld_CurrentOutput1.ToString()
                     };
-                    list.Add(array);
-                    list.Add(item);
+                    outputVars.Add(voltageOut);
+                    outputVars.Add(currentOut);
                     // Voltage and current are sent in one call, as name/value pairs, after both
                     // have been computed.
-                    this.TMNodeEditor.VariableProvider.ChangeProjectVariableValue(list);
+                    this.TMNodeEditor.VariableProvider.ChangeProjectVariableValue(outputVars);
                 }
                 catch (Exception ex)
                 {
@@ -286,9 +285,9 @@ namespace WeldNode
                 // click handler copies from TB_Modbus before the thread starts, so this thread
                 // never reads the text box itself.
                 modbusTcpNet = new ModbusTcpNet(regIP, 502, 1);
-                bool flag = modbusTcpNet.ConnectServer().IsSuccess;
+                bool connected = modbusTcpNet.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
-                if (flag)
+                if (connected)
                 {
                     // The loop runs until bTestModbus is set false from elsewhere; the click
                     // handler sets it true just before starting the thread, and a second click
@@ -402,8 +401,7 @@ namespace WeldNode
                     for (int i = 0; i < this.IO_WireBackward.Count; i++)
                     {
                         bool? iO_Value = this.IO_WireBackward[i].IO_Value;
-                        bool flag = true;
-                        if (iO_Value.GetValueOrDefault() == flag & iO_Value != null)
+                        if (iO_Value.GetValueOrDefault() == true & iO_Value != null)
                         {
                             this.TMNodeEditor.IOProvider.WriteDigitOutput(IO_TYPE.DO, 0, i, true);
                         }
@@ -425,20 +423,20 @@ namespace WeldNode
                     string exprCurrent = this.Variables[5].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
                     string valCurrent = new DataTable().Compute(exprCurrent, null).ToString();
                     fWeld_CurrentOutput1 = float.Parse(valCurrent);
-                    List<string[]> list = new List<string[]>();
-                    string[] array = new string[]
+                    List<string[]> outputVars = new List<string[]>();
+                    string[] voltageOut = new string[]
                     {
                         "var_Weld_VoltageOutput1",
                         fWeld_VoltageOutput1.ToString()
                     };
-                    string[] item = new string[]
+                    string[] currentOut = new string[]
                     {
                         "var_Weld_CurrentOutput1",
                         fWeld_CurrentOutput1.ToString()
                     };
-                    list.Add(array);
-                    list.Add(item);
-                    this.TMNodeEditor.VariableProvider.ChangeProjectVariableValue(list);
+                    outputVars.Add(voltageOut);
+                    outputVars.Add(currentOut);
+                    this.TMNodeEditor.VariableProvider.ChangeProjectVariableValue(outputVars);
                 }
                 catch (Exception ex)
                 {

@@ -215,7 +215,7 @@ namespace WeldNode
                     else
                     {
                         WeldPoints temp_point;
-                        double[] temp_offset;
+                        double[] offset;
                         // After a function 5 or 6 point, the new point has function 0 and no weld
                         // icon, whatever the mode.
                         if (curr_point.Function == 5 || curr_point.Function == 6)
@@ -382,16 +382,16 @@ namespace WeldNode
                         // The new point takes the Offset of the nearest earlier function 6 point.
                         // With none, the offset is zero. Coord = Coord_withoutOffset + offset; for
                         // example, 100 + 5 gives 105.
-                        temp_offset = new double[6] { 0, 0, 0, 0, 0, 0 };
+                        offset = new double[6] { 0, 0, 0, 0, 0, 0 };
                         for (int i = curr_Index - 1; i >= 0; i--)
                         {
                             if (weldpointCollection[i].Function == 6)
                             {
-                                for (int j = 0; j < 6; j++) { temp_offset[j] = weldpointCollection[i].Offset[j]; }
+                                for (int j = 0; j < 6; j++) { offset[j] = weldpointCollection[i].Offset[j]; }
                                 break;
                             }
                         }
-                        for (int j = 0; j < 6; j++) { temp_point.Coord[j] = temp_point.Coord_withoutOffset[j] + (float)temp_offset[j]; }
+                        for (int j = 0; j < 6; j++) { temp_point.Coord[j] = temp_point.Coord_withoutOffset[j] + (float)offset[j]; }
                     }
                 }
                 else
@@ -569,13 +569,13 @@ namespace WeldNode
         void RobotStatusProvider_EndButtonClickEvent(RobotEventType type, object data)
         {
             // data is compared as text with "True" to tell a press from a release.
-            string temp = "True";
+            string pressedText = "True";
             int function = 0;
             // Point button. A press starts a 1 s countdown. A short release creates a function 0
             // point. A release after the countdown only clears the hold.
             if (type == RobotEventType.Custom1)
             {
-                if (string.Equals(data.ToString(), temp))
+                if (string.Equals(data.ToString(), pressedText))
                 {
                     if (!pointbutton_pressed && !gripbutton_pressed && !visionbutton_pressed)
                     {
@@ -612,7 +612,7 @@ namespace WeldNode
                 // Grip button. A press creates a point whose type follows current_mode. In circle
                 // mode, after a function 2 point it closes the arc (function 3) through
                 // Add_ArcPoint.
-                if (string.Equals(data.ToString(), temp))
+                if (string.Equals(data.ToString(), pressedText))
                 {
                     if (!pointbutton_pressed && !gripbutton_pressed && !visionbutton_pressed)
                     {
@@ -736,7 +736,7 @@ namespace WeldNode
             {
                 // Third button opens mode selection, only while no other button action is in
                 // progress.
-                if (string.Equals(data.ToString(), temp))
+                if (string.Equals(data.ToString(), pressedText))
                 {
                     if (!pointbutton_pressed && !gripbutton_pressed && !visionbutton_pressed)
                     {
@@ -749,7 +749,7 @@ namespace WeldNode
         }
 
         //-----------------------------------
-        public void EB_CreatePoint(int function_temp)
+        public void EB_CreatePoint(int function)
         {
             // Creates a point of the given function at the live pose. There is no synthetic
             // fallback, so a null editor ends in the catch below. The same spline and arc rules as
@@ -770,13 +770,13 @@ namespace WeldNode
                             WeldPoints prev_point = weldpointCollection[curr_Index - 1];
                             if (prev_point.Function == 4)
                             {
-                                func_type = function_temp;
+                                func_type = function;
                             }
                             else
                             {
-                                if (function_temp == 4)
+                                if (function == 4)
                                 {
-                                    func_type = function_temp;
+                                    func_type = function;
                                 }
                                 else
                                 {
@@ -790,7 +790,7 @@ namespace WeldNode
                         }
                         else
                         {
-                            func_type = function_temp;
+                            func_type = function;
                         }
                     }
                     else if (curr_point.Function == 2)
@@ -803,16 +803,16 @@ namespace WeldNode
                     }
                     else if (curr_point.Function == 1)
                     {
-                        func_type = function_temp;
+                        func_type = function;
                     }
                     else
                     {
-                        func_type = function_temp;
+                        func_type = function;
                     }
                 }
                 else
                 {
-                    func_type = function_temp;
+                    func_type = function;
                 }
 
                 // The animation starts before the pose read, so it still plays if reading fails.

@@ -218,7 +218,7 @@ namespace WeldNode
                         double[] offset;
                         // After a function 5 or 6 point, the new point has function 0 and no weld
                         // icon, whatever the mode.
-                        if (curr_point.Function == 5 || curr_point.Function == 6)
+                        if (curr_point.Function == ToolBox.Transition || curr_point.Function == 6)
                         {
                             func_type = 0;
                             curr_WeldImg = "";

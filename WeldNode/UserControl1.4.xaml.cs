@@ -156,7 +156,7 @@ namespace WeldNode
                         
 
                         // Move Line Table before Move Line
-                        if (Before_Code == 5 && MLT_Index == -1) { // if MLT - ML - WL
+                        if (Before_Code == ToolBox.Transition && MLT_Index == -1) { // if MLT - ML - WL
                             // This runs when the previous point is a move-line table (5) and no
                             // table section is open. If the table ended on the previous point,
                             // this is the point right after a table end, so the end marker is
@@ -173,14 +173,14 @@ namespace WeldNode
                         // MLT_Program_No is reset to -1 after each table end, so the next pass
                         // reads the offset row selected by MLT_Index_switch again.
                         if (MLT_Program_No != weldpointCollection[m].MP && MLT_Index != -1) { // if MP has been converted and find the first MLT
-                            if (Next_Code != 5 && After_Code != -1) { // if normal point or not first MLT and not last point
+                            if (Next_Code != ToolBox.Transition && After_Code != -1) { // if normal point or not first MLT and not last point
                                 MLT_Program_No = weldpointCollection[m].MP;
                                 // MLT_Index_switch selects which row of the table is replayed. It
                                 // counts up from 0 on each loop back and is reset to 0 once it
                                 // reaches 29, so at most 30 rows are used.
                                 MLT_OnOff = MLProgram[MLT_Program_No].Program[MLT_Index_switch].ML_OnOff;
                                 if (MLT_OnOff == true) {
-                                    if (Before_Code == 5) {
+                                    if (Before_Code == ToolBox.Transition) {
                                         scriptCommand.Add(MoveLineScript(m - 1));
                                     }
                                         // These five values from the active row are passed to
@@ -204,7 +204,7 @@ namespace WeldNode
                                     }
                                 }
                             } else {
-                                if (Before_Code == 5 && Next_Code == 5) {
+                                if (Before_Code == ToolBox.Transition && Next_Code == ToolBox.Transition) {
                                     scriptCommand.Add(MoveLineScript(m - 1));
                                 }
                             }
@@ -263,7 +263,7 @@ namespace WeldNode
                                     }
                                 }
                                 break;
-                            case 5: // Move Line Table
+                            case ToolBox.Transition: // Move Line Table
                                 break;
                             case 6: //Path Offset
                                 break;
@@ -279,11 +279,11 @@ namespace WeldNode
                         }
 
                         // Loop to MLT Start Function
-                        if (Next_Code == 5 && MLT_Index != -1) {
+                        if (Next_Code == ToolBox.Transition && MLT_Index != -1) {
                             MLT_End_Index = m;
                             // Two table points in a row close the section without looping, and the
                             // second table point is emitted as a plain MoveL.
-                            if (Before_Code == 5) {
+                            if (Before_Code == ToolBox.Transition) {
                                 scriptCommand.Add(MoveLineScript(m));
                                 MLT_Index = -1;
                                 continue;
@@ -560,7 +560,7 @@ namespace WeldNode
                     CB_WP.Focusable = true;
                     CB_MP.IsHitTestVisible = true;
                     CB_MP.Focusable = true;
-                    if (selectWeldPoint.Function <= 1 || selectWeldPoint.Function == 5) {
+                    if (selectWeldPoint.Function <= 1 || selectWeldPoint.Function == ToolBox.Transition) {
                         FunctionImage.Source = new BitmapImage(new Uri("resources/img_weld_line.png", UriKind.RelativeOrAbsolute));
                         lbLineImg.Content = "W" + selectWeldPoint.Index.ToString();
                         lbLineImg.Visibility = Visibility.Visible;

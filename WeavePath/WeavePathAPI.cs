@@ -34,12 +34,12 @@ namespace WeavePath
             // The angle of one zigzag leg, from a lateral travel of 4*amp over a pitch of freq.
             // amp = 2 and freq = 8 give atan(1) = 45 degrees. beta is subtracted in radians.
             double theta=Math.Atan((amplitude*4)/frequency);
-            double thetaOffset_degree=theta-beta;
+            double thetaOffset=theta-beta;
 
             // The forward shift of each apex when the leg is tilted by beta: amp*(cot(theta-beta)
             // - cot(theta)). It is 0 when beta = 0. Even points are pulled back by it and odd
             // points pushed forward.
-            double delta_L=amplitude*(1/Math.Tan(thetaOffset_degree) -1/Math.Tan(theta));
+            double delta_L=amplitude*(1/Math.Tan(thetaOffset) -1/Math.Tan(theta));
 
 
             if(Math.IEEERemainder(frequency,2)==0)
@@ -126,8 +126,7 @@ namespace WeavePath
                 temp[5]=q_p1_p2_tempCalaulate.toEulerVec().getElement(2,0);
                 // The frame is rebuilt for each point from p1's position and the interpolated
                 // orientation, so the swing direction turns along with the tool.
-                double[,] rotationMatrix_temp= GetRotationMatrix4(temp,p2);
-                rotationMatrix4_temp=rotationMatrix_temp;
+                rotationMatrix4_temp=GetRotationMatrix4(temp,p2);
 
                 //這個for做完p1_p2的XY平面展開變換，經過這個動作X是p1指向p2，Y則是展開折線
                 q.setElement(0, 0, (iData[i]*rotationMatrix4_temp[0,0] + jData[i]*rotationMatrix4_temp[0,1] + kData[i]*rotationMatrix4_temp[0,2]+p1[0]));
@@ -452,26 +451,26 @@ namespace WeavePath
             Trans_Matrix=MatrixCS.mergeRTtoH(rotationMatrix,p1_temp);
 
 
-            double a;
+            double angle;
             MatrixCS unit_temp3=new MatrixCS(3,1);
 
             double[] temp=new double[3];
             double[] p1_p2_line=new double[3];
             double[] dest_vector=new double[3];
             Quaternion p1_Quat=new Quaternion(p1[3],p1[4],p1[5]);
-            double[] set9=new double[6];
-            set9[3]=p1_Quat.toEulerVec().getElement(0,0);
-            set9[4]=p1_Quat.toEulerVec().getElement(1,0);
-            set9[5]=p1_Quat.toEulerVec().getElement(2,0);
-            MatrixCS Tool_matrix=MatrixCS.ConvertTSFtoH(set9);
+            double[] orientationPose=new double[6];
+            orientationPose[3]=p1_Quat.toEulerVec().getElement(0,0);
+            orientationPose[4]=p1_Quat.toEulerVec().getElement(1,0);
+            orientationPose[5]=p1_Quat.toEulerVec().getElement(2,0);
+            MatrixCS Tool_matrix=MatrixCS.ConvertTSFtoH(orientationPose);
             MatrixCS tool_z=new MatrixCS(3,1);
             MatrixCS.extractSUBMatrix(0,2,tool_z,Tool_matrix);
             // The result is in degrees: the angle between the tool z axis at p1's orientation and
             // the normal of the plane p1, p2, p3. If rounding pushes the dot product past ±1, Acos
             // returns NaN.
-            a=MatrixCS.ToDegrees(Math.Acos(p1_p2_coord_y_temp^tool_z));  //角度
+            angle=MatrixCS.ToDegrees(Math.Acos(p1_p2_coord_y_temp^tool_z));  //角度
             unit_temp3=MatrixCS.normlize_vector(tool_z*p1_p2_coord_y_temp);           //單位向量
-            return a;
+            return angle;
         }
         
         public double GetToolZ_and_ToolZ_angle(double[] p1,double[] p2)
@@ -483,9 +482,9 @@ namespace WeavePath
             MatrixCS ToolZ_2 = new MatrixCS(3, 1);
             MatrixCS.extractSUBMatrix(0, 2, ToolZ_2, Tool_p2_matrix);
             // Both tool z axes come from the full pose arrays. The value returned is in radians.
-            double Degree=Math.Acos(ToolZ_1^ToolZ_2);
-            double Double_degree=MatrixCS.ToDegrees(Degree);
-            return Degree;
+            double radians=Math.Acos(ToolZ_1^ToolZ_2);
+            double degrees=MatrixCS.ToDegrees(radians);
+            return radians;
         }
 
         public double GetLine_and_P2_angle(double[] p1,double[]p2,double[]p3)  //p1,p2是線段起點，p3是另一點
@@ -528,7 +527,7 @@ namespace WeavePath
             Trans_Matrix=MatrixCS.mergeRTtoH(rotationMatrix,p1_temp);
 
 
-            double a;
+            double angle;
             MatrixCS unit_temp3=new MatrixCS(3,1);
 
             double[] temp=new double[3];
@@ -537,16 +536,16 @@ namespace WeavePath
             // The tool axis here comes from the fixed orientation (0, 0, 180), not from any input
             // pose. p3 only fixes the plane, and the result is in degrees.
             Quaternion p1_Quat=new Quaternion(0, 0, 180);
-            double[] set9=new double[6];
-            set9[3]=p1_Quat.toEulerVec().getElement(0,0);
-            set9[4]=p1_Quat.toEulerVec().getElement(1,0);
-            set9[5]=p1_Quat.toEulerVec().getElement(2,0);
-            MatrixCS Tool_matrix=MatrixCS.ConvertTSFtoH(set9);
-            MatrixCS p3MinusP1_normalized=new MatrixCS(3,1);
-            MatrixCS.extractSUBMatrix(0,2,p3MinusP1_normalized,Tool_matrix);
-            a=MatrixCS.ToDegrees(Math.Acos(p1_p2_coord_y_temp^p3MinusP1_normalized));  //角度
-            unit_temp3=MatrixCS.normlize_vector(p3MinusP1_normalized*p1_p2_coord_y_temp);           //單位向量
-            return a;
+            double[] orientationPose=new double[6];
+            orientationPose[3]=p1_Quat.toEulerVec().getElement(0,0);
+            orientationPose[4]=p1_Quat.toEulerVec().getElement(1,0);
+            orientationPose[5]=p1_Quat.toEulerVec().getElement(2,0);
+            MatrixCS Tool_matrix=MatrixCS.ConvertTSFtoH(orientationPose);
+            MatrixCS tool_z=new MatrixCS(3,1);
+            MatrixCS.extractSUBMatrix(0,2,tool_z,Tool_matrix);
+            angle=MatrixCS.ToDegrees(Math.Acos(p1_p2_coord_y_temp^tool_z));  //角度
+            unit_temp3=MatrixCS.normlize_vector(tool_z*p1_p2_coord_y_temp);           //單位向量
+            return angle;
         }
 
 
@@ -602,18 +601,18 @@ namespace WeavePath
             if ((p1Centerp3 < p1Centerp2 || p1Centerp3 < p2Centerp3) || (p1Centerp2 + p2Centerp3 > Math.PI))    //x大於180或是最小角-p1Centerp3結果是錯的就轉角度，大於180就是大圓弧，轉角度就變小圓弧
                 p1Centerp3 = 2 * Math.PI - p1Centerp3;
             //=====================================================================
-            double frequency = step / centerTopoint1;      //想要每隔幾mm內規劃X格，outputPoint應為幾個點，除法的除數就是幾格
+            double stepAngle = step / centerTopoint1;      //想要每隔幾mm內規劃X格，outputPoint應為幾個點，除法的除數就是幾格
             MatrixCS p1_Center_normalize = new MatrixCS(3, 1);
             for (int i = 0; i < 3; i++)  //center指向p1的方向單位向量
             {
                 p1_Center_normalize.setElement(i,0,p1[i]-center[i]);
             }
             Quaternion q_temp = new Quaternion(p1[3],p1[4],p1[5]);
-            double[] set9=new double[6];
-            set9[3]=q_temp.toEulerVec().getElement(0,0);
-            set9[4]=q_temp.toEulerVec().getElement(1,0);
-            set9[5]=q_temp.toEulerVec().getElement(2,0);
-            MatrixCS HT_temp = MatrixCS.ConvertTSFtoH(set9);
+            double[] orientationPose=new double[6];
+            orientationPose[3]=q_temp.toEulerVec().getElement(0,0);
+            orientationPose[4]=q_temp.toEulerVec().getElement(1,0);
+            orientationPose[5]=q_temp.toEulerVec().getElement(2,0);
+            MatrixCS HT_temp = MatrixCS.ConvertTSFtoH(orientationPose);
 
             p1_Center_normalize = MatrixCS.normlize_vector(p1_Center_normalize);           //指向p1外的單位向量
             MatrixCS ToolZ_matrix= new MatrixCS(3, 1);
@@ -623,7 +622,7 @@ namespace WeavePath
             // This is the step angle step/r divided by the arc's central angle, so it is the
             // fraction of the arc covered by one step. For example, r = 10, step = 2 and an arc of
             // pi/2 give 0.2/1.571, about 0.127.
-            double p1_Delta_P=Math.Abs(frequency/p1Centerp3);               //此向量除以角度計算出sq間距角度
+            double p1_Delta_P=Math.Abs(stepAngle/p1Centerp3);               //此向量除以角度計算出sq間距角度
             double y_1=-1*amplitude*Math.Sin(MatrixCS.ToRadians(p1[4]));       //將rotated p1從切平面投影到XZ平面
             double y_2=1*amplitude*Math.Sin(MatrixCS.ToRadians(p1[4]));
             // If the tool z axis points more than 91 degrees away from the outward radius at p1,

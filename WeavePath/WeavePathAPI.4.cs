@@ -206,16 +206,16 @@ namespace WeavePath
         /// </summary>
         public List<double[]> MultiLayer_Zigzag_Arc(double[] p1, double[] p2, double[] p3, float amp, float step, double[] MLOffset)
         {
-            float sn_amp = 0;
+            float pitch = 0;
             // The pitch is never taken below 1, so zero or negative steps do not produce endless
             // point counts.
             if (step< 1)
             {
-                sn_amp = 1;
+                pitch = 1;
             }
             else
             {
-                sn_amp = step;
+                pitch = step;
             }
 
             List<double[]> zigzagList = new List<double[]>();
@@ -224,7 +224,7 @@ namespace WeavePath
             double RH_input = MLOffset[1];
             double Angle_R_input = MLOffset[2];
             double Angle_P_input = MLOffset[3];
-            double x_input = MLOffset[4];
+            double Angle_Y_input = MLOffset[4];
 
             double length_p1_p2 = GetTwoPointDistance(p1, p2);
             double length_p2_p3 = GetTwoPointDistance(p2, p3);
@@ -285,14 +285,14 @@ namespace WeavePath
                 HG_Matrix1 = GetRotationMatrix_Arc(centreC, p1, p1_3);
             }
 
-            // Only the second angle slot is set, so n2 is a rotation of x_input about a single
+            // Only the second angle slot is set, so n2 is a rotation of Angle_Y_input about a single
             // axis, then applied in each segment frame.
             double[] np = new double[6];
             np[0] = 0;
             np[1] = 0;
             np[2] = 0;
             np[3] = 0;
-            np[4] = x_input;
+            np[4] = Angle_Y_input;
             np[5] = 0;
 
             MatrixCS n1 = MatrixCS.ConvertTSFtoH(np);
@@ -488,9 +488,9 @@ namespace WeavePath
             p4_lay[4] = p3_slay[4];
             p4_lay[5] = p3_slay[5];
 
-            // Named twoAmp, but it holds half the amplitude: each side swings amp/2 from the
+            // Half the amplitude: each side swings amp/2 from the
             // centre line. For example amp=4 gives ±2.
-            double twoAmp = amp / 2;
+            double halfAmp = amp / 2;
 
             // The lifted arc is rebuilt through the start, the middle and the end of the layer.
             double[] swingCircleCenter = GetCircleCenter(p2_lay, p3_lay, p4_lay);
@@ -514,7 +514,7 @@ namespace WeavePath
 
             // Pitch divided by radius is the central angle of one step. For example a step of 2 on
             // a radius of 50 gives 0.04 rad.
-            double RotationRatio = sn_amp / swingLength_A;
+            double RotationRatio = pitch / swingLength_A;
 
             MatrixCS temp_vec_LA = new MatrixCS(3, 1);
             double[] lift_pointA = new double[3];
@@ -583,13 +583,13 @@ namespace WeavePath
             }
 
             // The swing vector of length amp/2 is split between the local Y and Z axes by the
-            // tool's tilt against the arc-plane normal, so Y² + Z² = twoAmp². The sign follows
+            // tool's tilt against the arc-plane normal, so Y² + Z² = halfAmp². The sign follows
             // whether the tool points up and outward.
-            double Y1 = -1 * up_down1 * up_down2 * twoAmp * Math.Sin(MatrixCS.ToRadians(test_DLAO));
+            double Y1 = -1 * up_down1 * up_down2 * halfAmp * Math.Sin(MatrixCS.ToRadians(test_DLAO));
             double Y2 = -1 * Y1;
-            // Y1 is at most twoAmp in magnitude, so the root argument is never negative apart from
+            // Y1 is at most halfAmp in magnitude, so the root argument is never negative apart from
             // rounding.
-            double Z1 = Math.Sqrt(Math.Pow(twoAmp, 2) - Math.Pow(Y1, 2));
+            double Z1 = Math.Sqrt(Math.Pow(halfAmp, 2) - Math.Pow(Y1, 2));
             double Z2 = -1 * Z1;
 
             double[] Q_p2_1 = new double[6];
@@ -603,9 +603,9 @@ namespace WeavePath
             MatrixCS.extractSUBMatrix(0, 2, temp_vec_p2, p2_Q_P);
 
             double test_DLAO_1 = MatrixCS.ToDegrees(Math.Acos(temp_vec_LAO ^ temp_vec_p2));
-            double Y1_1 = -1 * up_down1 * up_down2 * twoAmp * Math.Sin(MatrixCS.ToRadians(test_DLAO_1));
+            double Y1_1 = -1 * up_down1 * up_down2 * halfAmp * Math.Sin(MatrixCS.ToRadians(test_DLAO_1));
             double Y2_1 = -1.0 * Y1_1;
-            double Z1_1 = Math.Sqrt(Math.Pow(twoAmp, 2) - Math.Pow(Y1_1, 2));
+            double Z1_1 = Math.Sqrt(Math.Pow(halfAmp, 2) - Math.Pow(Y1_1, 2));
             double Z2_1 = -1.0 * Z1_1;
 
 
@@ -644,7 +644,7 @@ namespace WeavePath
             // LineCount is the stride through the samples. Each stride consumes one point from L1
             // and one from L2, so roughly two swing points come per stride. It is forced to at
             // least 1 to avoid division by zero.
-            int LineCount = (int)Math.Floor((double)((double)(L1.Length / 6) * direction_proportion));
+            int LineCount = (int)Math.Floor((double)(L1.Length / 6) * direction_proportion);
 
             if (LineCount == 0) LineCount = 1;
 
@@ -653,7 +653,7 @@ namespace WeavePath
             int l_int_1 = (int)Math.Ceiling((double)(L1.Length / 3 / LineCount) * ratio2) + 1;
             int l_int_2 = (int)Math.Ceiling((double)(L1.Length / 3 / LineCount) * ratio3) - 2;
 
-            int key_s = 1;
+            int secondLegStep = 1;
 
             bool tempPoint_up = false;
             bool tempPoint_down = false;
@@ -670,9 +670,9 @@ namespace WeavePath
                 }
                 else if (i > l_int_1)
                 {
-                    slepR = SlerpInterp(ref slep2, ref slep4, (double)key_s / (double)(l_int_2 - 1), (1.0 / (double)(l_int_2 - 1)), false);
+                    slepR = SlerpInterp(ref slep2, ref slep4, (double)secondLegStep / (double)(l_int_2 - 1), (1.0 / (double)(l_int_2 - 1)), false);
 
-                    key_s += 1;
+                    secondLegStep += 1;
                 }
 
                 for (int j = 0; j < 3; j++)
@@ -850,7 +850,7 @@ namespace WeavePath
             {
                 double[] zigzagBuffer1 = new double[6];
 
-                key_s = 1;
+                secondLegStep = 1;
                 for (int i = 0; i < l_int_1 + l_int_2; i++) // L1和 L2
                 {
 
@@ -860,9 +860,9 @@ namespace WeavePath
                     }
                     else if (i > l_int_1)
                     {
-                        slepR = SlerpInterp(ref slep2, ref slep4, (double)key_s / (double)(l_int_2), (1.0 / (double)(l_int_2)), tempPoint_down);
+                        slepR = SlerpInterp(ref slep2, ref slep4, (double)secondLegStep / (double)(l_int_2), (1.0 / (double)(l_int_2)), tempPoint_down);
 
-                        key_s++;
+                        secondLegStep++;
                     }
 
                     for (int j = 0; j < 3; j++)

@@ -7,8 +7,8 @@ namespace WeavePath
     {
         /// <summary>
         /// Builds a weave path along the circular arc from p1 through p2 to p3. Poses are [x, y, z,
-        /// r1, r2, r3]. MLOffset must hold at least five values: weave offset, speed-ratio offset,
-        /// length, height and a rotation about the second axis. It returns an empty list when the
+        /// r1, r2, r3]. MLOffset must hold at least five values: two position offsets, two angle
+        /// increments and a rotation about the second axis. It returns an empty list when the
         /// three points are collinear. Otherwise it returns num_step weave points followed by the
         /// shifted p3.
         /// </summary>
@@ -21,12 +21,12 @@ namespace WeavePath
             if (step < 1)
                 step1 = 1;
             else
-                step1 = (float)step;
-            double zigzag_amp = MLOffset[0];
-            double zigzag_spd_ratio = MLOffset[1];
-            double length = MLOffset[2];
-            double height1 = MLOffset[3];
-            double width1 = MLOffset[4];
+                step1 = step;
+            double LH_input = MLOffset[0];
+            double RH_input = MLOffset[1];
+            double Angle_R_input = MLOffset[2];
+            double Angle_P_input = MLOffset[3];
+            double Angle_Y_input = MLOffset[4];
 
             List<double[]> MLcoord = new List<double[]>();
 
@@ -34,11 +34,11 @@ namespace WeavePath
             double l2 = this.GetTwoPointDistance(p2, p3);
             double l3 = this.GetTwoPointDistance(p1, p3);
 
-            double width = Math.Max(l2, Math.Max(l1, l3));
+            double max = Math.Max(l2, Math.Max(l1, l3));
             // For a triangle, twice the longest side equals the perimeter only when the points are
             // collinear. No circle passes through collinear points, so the method returns an empty
             // list before GetCircleCenter is called.
-            if (Math.Abs(width * 2 - (l1 + l3 + l2)) < 0.0001)
+            if (Math.Abs(max * 2 - (l1 + l3 + l2)) < 0.0001)
                 return MLcoord;
 
             double[] c = GetCircleCenter(p1, p2, p3);
@@ -75,9 +75,9 @@ namespace WeavePath
                 Ry = GetRotationMatrix_Arc(c, p1, otherpoint);
             }
 
-            // Only the fifth slot is set, so Rz is a pure rotation by width1 about the second
+            // Only the fifth slot is set, so Rz is a pure rotation by Angle_Y_input about the second
             // rotation axis. Its 3x3 block is composed with each arc frame.
-            double[] Rz_array = { 0, 0, 0, 0, width1, 0 };
+            double[] Rz_array = { 0, 0, 0, 0, Angle_Y_input, 0 };
             MatrixCS Rz_matrix = MatrixCS.ConvertTSFtoH(Rz_array);
             MatrixCS Rz = new MatrixCS(3, 3);
             MatrixCS.extractSUBMatrix(0, 0, Rz, Rz_matrix);
@@ -103,12 +103,12 @@ namespace WeavePath
             vertical_direction = origin_vertical - (origin_vertical ^ z_axis) * z_axis;
             vertical_direction = MatrixCS.normlize_vector(vertical_direction);
 
-            // The local offset vector is (zigzag_amp, 0, zigzag_spd_ratio) in the rotated arc
+            // The local offset vector is (LH_input, 0, RH_input) in the rotated arc
             // frame. The middle component is zero, so the shift has no part along the frame's
             // second axis.
-            p1_vector_array1[0, 0] = zigzag_amp;
+            p1_vector_array1[0, 0] = LH_input;
             p1_vector_array1[1, 0] = 0;
-            p1_vector_array1[2, 0] = zigzag_spd_ratio;
+            p1_vector_array1[2, 0] = RH_input;
             bool sign = false;
             if (angle_vertical2 < Math.PI / 2.0)
             {
@@ -117,7 +117,7 @@ namespace WeavePath
             MatrixCS sqrt_vector_matrix1 = new MatrixCS(p1_vector_array1);
             MatrixCS M_P1_Oscillation_matrix = R * sqrt_vector_matrix1;
             p1_vector_array1 = M_P1_Oscillation_matrix.getContent();
-            double[] M_P1_Offset_PathY = ML_Rotation_Offset_PathY(p1, length, height1, Ry);
+            double[] M_P1_Offset_PathY = ML_Rotation_Offset_PathY(p1, Angle_R_input, Angle_P_input, Ry);
             // The position is p1 plus the rotated offset. The orientation comes from
             // ML_Rotation_Offset_PathY rather than from p1 itself.
             double[] P1_Oscillation = { p1[0] + p1_vector_array1[0, 0], p1[1] + p1_vector_array1[1, 0], p1[2] + p1_vector_array1[2, 0], M_P1_Offset_PathY[3], M_P1_Offset_PathY[4], M_P1_Offset_PathY[5] };
@@ -156,9 +156,9 @@ namespace WeavePath
             MatrixCS.extractSUBMatrix(0, 2, sqrt_vertical, sqrt_submatrix);
             double angle_vertical21 = Math.Acos(z_axis2 ^ sqrt_vertical);
             double angle_vertical22 = Math.Acos(current_direction2 ^ sqrt_vertical);
-            p2_vector_array1[0, 0] = zigzag_amp;
+            p2_vector_array1[0, 0] = LH_input;
             p2_vector_array1[1, 0] = 0;
-            p2_vector_array1[2, 0] = zigzag_spd_ratio;
+            p2_vector_array1[2, 0] = RH_input;
             bool sign2 = false;
             if (angle_vertical22 < Math.PI / 2.0)
             {
@@ -167,7 +167,7 @@ namespace WeavePath
             MatrixCS sqrt_vector_matrix2 = new MatrixCS(p2_vector_array1);
             MatrixCS M_p2_Oscillation_matrix = Rz2 * sqrt_vector_matrix2;
             p2_vector_array1 = M_p2_Oscillation_matrix.getContent();
-            double[] M_p2_Offset_PathY = ML_Rotation_Offset_PathY(p2, length, height1, R2);
+            double[] M_p2_Offset_PathY = ML_Rotation_Offset_PathY(p2, Angle_R_input, Angle_P_input, R2);
             double[] p2_Oscillation = { p2[0] + p2_vector_array1[0, 0], p2[1] + p2_vector_array1[1, 0], p2[2] + p2_vector_array1[2, 0], M_p2_Offset_PathY[3], M_p2_Offset_PathY[4], M_p2_Offset_PathY[5] };
 
 
@@ -205,9 +205,9 @@ namespace WeavePath
             double p3_angle_vertical1 = Math.Acos(p3_z_axis ^ p3_vertical);
             double p3_angle_vertical2 = Math.Acos(p3_current_direction ^ p3_vertical);
             bool sign3 = false;
-            p3_vector_array1[0, 0] = zigzag_amp;
+            p3_vector_array1[0, 0] = LH_input;
             p3_vector_array1[1, 0] = 0;
-            p3_vector_array1[2, 0] = zigzag_spd_ratio;
+            p3_vector_array1[2, 0] = RH_input;
             if (p3_angle_vertical2 < Math.PI / 2.0)
             {
                 sign3 = true;
@@ -216,7 +216,7 @@ namespace WeavePath
             MatrixCS p3_sqrt_vector_matrix = new MatrixCS(p3_vector_array1);
             MatrixCS M_p3_Oscillation_matrix = Rz3 * p3_sqrt_vector_matrix;
             p3_vector_array1 = M_p3_Oscillation_matrix.getContent();
-            double[] M_p3_Offset_PathY = ML_Rotation_Offset_PathY(p3, length, height1, R3);
+            double[] M_p3_Offset_PathY = ML_Rotation_Offset_PathY(p3, Angle_R_input, Angle_P_input, R3);
             double[] p3_Oscillation = { p3[0] + p3_vector_array1[0, 0], p3[1] + p3_vector_array1[1, 0], p3[2] + p3_vector_array1[2, 0], M_p3_Offset_PathY[3], M_p3_Offset_PathY[4], M_p3_Offset_PathY[5] };
 
             // Each weave point sits half the amplitude to one side of the arc, so consecutive
@@ -307,9 +307,9 @@ namespace WeavePath
 
                 // The point lies at angle seta*i from P1 on the fitted circle. At i = 0 the
                 // formula would give P1 itself, which is why the loop starts at 1.
-                double x = c1[0] + r * (Math.Cos((double)seta * i) * unit_Px[0] + Math.Sin((double)seta * i) * unit_Pxy[0]);
-                double y = c1[1] + r * (Math.Cos((double)seta * i) * unit_Px[1] + Math.Sin((double)seta * i) * unit_Pxy[1]);
-                double z = c1[2] + r * (Math.Cos((double)seta * i) * unit_Px[2] + Math.Sin((double)seta * i) * unit_Pxy[2]);
+                double x = c1[0] + r * (Math.Cos(seta * i) * unit_Px[0] + Math.Sin(seta * i) * unit_Pxy[0]);
+                double y = c1[1] + r * (Math.Cos(seta * i) * unit_Px[1] + Math.Sin(seta * i) * unit_Pxy[1]);
+                double z = c1[2] + r * (Math.Cos(seta * i) * unit_Px[2] + Math.Sin(seta * i) * unit_Pxy[2]);
 
                 temp[0] = x;
                 temp[1] = y;
@@ -388,12 +388,12 @@ namespace WeavePath
             if (step < 1)
                 step1 = 1;
             else
-                step1 = (float)step;
-            double zigzag_amp = MLOffset[0];
-            double zigzag_spd_ratio = MLOffset[1];
-            double length = MLOffset[2];
-            double height1 = MLOffset[3];
-            double width1 = MLOffset[4];
+                step1 = step;
+            double LH_input = MLOffset[0];
+            double RH_input = MLOffset[1];
+            double Angle_R_input = MLOffset[2];
+            double Angle_P_input = MLOffset[3];
+            double Angle_Y_input = MLOffset[4];
 
             List<double[]> MLcoord = new List<double[]>();
 
@@ -401,9 +401,9 @@ namespace WeavePath
             double l2 = this.GetTwoPointDistance(p2, p3);
             double l3 = this.GetTwoPointDistance(p1, p3);
 
-            double width = Math.Max(l2, Math.Max(l1, l3));
+            double max = Math.Max(l2, Math.Max(l1, l3));
             // Collinear points give an empty result, as in the other overload.
-            if (Math.Abs(width * 2 - (l1 + l3 + l2)) < 0.0001)
+            if (Math.Abs(max * 2 - (l1 + l3 + l2)) < 0.0001)
                 return MLcoord;
 
             double[] c = GetCircleCenter(p1, p2, p3);
@@ -434,9 +434,9 @@ namespace WeavePath
                 Ry = GetRotationMatrix_Arc_new(c, p1, otherpoint);
             }
 
-            // Only the fifth slot is set, so this is a pure rotation by width1 applied after each
+            // Only the fifth slot is set, so this is a pure rotation by Angle_Y_input applied after each
             // arc frame.
-            double[] Rz_array = { 0, 0, 0, 0, width1, 0 };
+            double[] Rz_array = { 0, 0, 0, 0, Angle_Y_input, 0 };
             MatrixCS Rz_matrix = MatrixCS.ConvertTSFtoH(Rz_array);
             MatrixCS Rz = new MatrixCS(3, 3);
             MatrixCS.extractSUBMatrix(0, 0, Rz, Rz_matrix);
@@ -445,14 +445,14 @@ namespace WeavePath
 
             double[,] p1_vector_array1 = { { 0 }, { 0 }, { 0 } };
             double[,] p1_vector_array2 = { { 0 }, { 0 }, { 0 } };
-            p1_vector_array1[0, 0] = zigzag_amp;
+            p1_vector_array1[0, 0] = LH_input;
             p1_vector_array1[1, 0] = 0;
-            p1_vector_array1[2, 0] = zigzag_spd_ratio;
+            p1_vector_array1[2, 0] = RH_input;
             MatrixCS sqrt_vector_matrix1 = new MatrixCS(p1_vector_array1);
-            // The offset (zigzag_amp, 0, zigzag_spd_ratio) is rotated by Ry*Rz and added to p1.
+            // The offset (LH_input, 0, RH_input) is rotated by Ry*Rz and added to p1.
             MatrixCS M_P1_Oscillation_matrix = R * sqrt_vector_matrix1;
             p1_vector_array1 = M_P1_Oscillation_matrix.getContent();
-            double[] M_P1_Offset_PathY = ML_Rotation_Offset_PathY(p1, length, height1, Ry);
+            double[] M_P1_Offset_PathY = ML_Rotation_Offset_PathY(p1, Angle_R_input, Angle_P_input, Ry);
             double[] P1_Oscillation = { p1[0] + p1_vector_array1[0, 0], p1[1] + p1_vector_array1[1, 0], p1[2] + p1_vector_array1[2, 0], M_P1_Offset_PathY[3], M_P1_Offset_PathY[4], M_P1_Offset_PathY[5] };
 
 
@@ -488,9 +488,9 @@ namespace WeavePath
             double angle_vertical21 = Math.Acos(z_axis2 ^ sqrt_vertical);
             double angle_vertical22 = Math.Acos(current_direction2 ^ sqrt_vertical);
             bool sign2 = false;
-            p2_vector_array1[0, 0] = zigzag_amp;
+            p2_vector_array1[0, 0] = LH_input;
             p2_vector_array1[1, 0] = 0;
-            p2_vector_array1[2, 0] = zigzag_spd_ratio;
+            p2_vector_array1[2, 0] = RH_input;
             if (angle_vertical22 < Math.PI / 2.0)
             {
                 sign2 = true;
@@ -498,7 +498,7 @@ namespace WeavePath
             MatrixCS sqrt_vector_matrix2 = new MatrixCS(p2_vector_array1);
             MatrixCS M_p2_Oscillation_matrix = Rz2 * sqrt_vector_matrix2;
             p2_vector_array1 = M_p2_Oscillation_matrix.getContent();
-            double[] M_p2_Offset_PathY = ML_Rotation_Offset_PathY(p2, length, height1, R2);
+            double[] M_p2_Offset_PathY = ML_Rotation_Offset_PathY(p2, Angle_R_input, Angle_P_input, R2);
             double[] p2_Oscillation = { p2[0] + p2_vector_array1[0, 0], p2[1] + p2_vector_array1[1, 0], p2[2] + p2_vector_array1[2, 0], M_p2_Offset_PathY[3], M_p2_Offset_PathY[4], M_p2_Offset_PathY[5] };
 
 
@@ -534,9 +534,9 @@ namespace WeavePath
             double p3_angle_vertical1 = Math.Acos(p3_z_axis ^ p3_vertical);
             double p3_angle_vertical2 = Math.Acos(p3_current_direction ^ p3_vertical);
             bool sign3 = false;
-            p3_vector_array1[0, 0] = zigzag_amp;
+            p3_vector_array1[0, 0] = LH_input;
             p3_vector_array1[1, 0] = 0;
-            p3_vector_array1[2, 0] = zigzag_spd_ratio;
+            p3_vector_array1[2, 0] = RH_input;
             if (p3_angle_vertical2 < Math.PI / 2.0)
             {
                 sign3 = true;
@@ -545,7 +545,7 @@ namespace WeavePath
             MatrixCS p3_sqrt_vector_matrix = new MatrixCS(p3_vector_array1);
             MatrixCS M_p3_Oscillation_matrix = Rz3 * p3_sqrt_vector_matrix;
             p3_vector_array1 = M_p3_Oscillation_matrix.getContent();
-            double[] M_p3_Offset_PathY = ML_Rotation_Offset_PathY(p3, length, height1, R3);
+            double[] M_p3_Offset_PathY = ML_Rotation_Offset_PathY(p3, Angle_R_input, Angle_P_input, R3);
             double[] p3_Oscillation = { p3[0] + p3_vector_array1[0, 0], p3[1] + p3_vector_array1[1, 0], p3[2] + p3_vector_array1[2, 0], M_p3_Offset_PathY[3], M_p3_Offset_PathY[4], M_p3_Offset_PathY[5] };
 
             double half_width1 = amp / (double)2;
@@ -619,9 +619,9 @@ namespace WeavePath
 
                 // Circle point at angle seta*i, measured from P1 toward P2 in the plane of the
                 // shifted poses.
-                double x = c1[0] + r * (Math.Cos((double)seta * i) * unit_Px[0] + Math.Sin((double)seta * i) * unit_Pxy[0]);
-                double y = c1[1] + r * (Math.Cos((double)seta * i) * unit_Px[1] + Math.Sin((double)seta * i) * unit_Pxy[1]);
-                double z = c1[2] + r * (Math.Cos((double)seta * i) * unit_Px[2] + Math.Sin((double)seta * i) * unit_Pxy[2]);
+                double x = c1[0] + r * (Math.Cos(seta * i) * unit_Px[0] + Math.Sin(seta * i) * unit_Pxy[0]);
+                double y = c1[1] + r * (Math.Cos(seta * i) * unit_Px[1] + Math.Sin(seta * i) * unit_Pxy[1]);
+                double z = c1[2] + r * (Math.Cos(seta * i) * unit_Px[2] + Math.Sin(seta * i) * unit_Pxy[2]);
 
                 temp[0] = x;
                 temp[1] = y;

@@ -182,8 +182,7 @@ namespace WeavePath
                     // The local frame is rebuilt for each sample from p1's position and the
                     // blended orientation toward p2. This lets the weave direction follow the tool
                     // rotation.
-                    double[,] morient = GetRotationMatrix4(backl, p2offsetMov);
-                    rotationmatrix = morient;
+                    rotationmatrix = GetRotationMatrix4(backl, p2offsetMov);
                     // The X, Y and Z offsets are measured in the local frame and rotated into base
                     // coordinates, then added to p1. sinW stays zero, so there is no Z-side
                     // offset.
@@ -876,8 +875,7 @@ namespace WeavePath
                 posi[5] = tempq2.toEulerVec().getElement(2, 0);
                 // The local frame comes from the blended orientation toward p2 and is then used
                 // for both points of the pair.
-                double[,] morientX = GetRotationMatrix4(posi, p2);
-                tempmatrix = morientX;
+                tempmatrix = GetRotationMatrix4(posi, p2);
 
                 // The layer offset is computed only once, on the first sample, and moffsetvec is
                 // reused for every later point. The CC/CD offset here lies in the X-Z plane of the

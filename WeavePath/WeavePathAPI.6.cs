@@ -733,7 +733,7 @@ namespace WeavePath
             // because a zero step cannot advance.
             if (step / 2 > 0)
             {
-                Path.AddRange(GetZigzag_Arc(p11, p44, p22, amp, (int)(step / 2)));
+                Path.AddRange(GetZigzag_Arc(p11, p44, p22, amp, step / 2));
             }
             else
             {

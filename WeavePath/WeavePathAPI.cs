@@ -277,9 +277,9 @@ namespace WeavePath
             double point2_3_distance=point1_3_distance*Math.Sin(point2_p1_p4_theta)+point1_4_distance*Math.Sin(point3_p1_p4_theta);
             
             // Used below as the pitch between zigzag apexes along p1-p4.
-            double amplitude_percentage=point1_4_distance*Math.Cos(point3_p1_p4_theta)+point1_4_distance*Math.Sin(point3_p1_p4_theta)/Math.Tan(point2_p1_p4_theta);
+            double pitch=point1_4_distance*Math.Cos(point3_p1_p4_theta)+point1_4_distance*Math.Sin(point3_p1_p4_theta)/Math.Tan(point2_p1_p4_theta);
             double start_offset=(point1_3_distance*Math.Cos(point2_p1_p4_theta)+point1_4_distance*Math.Sin(point3_p1_p4_theta)/Math.Tan(point2_p1_p4_theta))/2;
-            double end_offset= (amplitude_percentage-start_offset*2)/2;
+            double end_offset= (pitch-start_offset*2)/2;
             double p1_4_angle=0;
             double p1_4_ToolAngle=0;
             double p1_p1_4_p2_angle=GetLine_and_P2_angle(p1,p4,p2);
@@ -294,23 +294,23 @@ namespace WeavePath
                 p4[4]=p1_4_ToolAngle;
                 p4[5]=p1_p1_4_p2_angle;
             }
-            double frequency=amplitude_percentage;
+            double frequency=pitch;
             if(Math.IEEERemainder(frequency,2)==0)
                 frequency=1/(frequency/2);
             else if(Math.IEEERemainder(frequency,2)!=0)
                 frequency=1/((frequency+1)/2);
             double v1;
             // Two points per pitch over the p1-p4 length, rounded half to even.
-            int numOfPoints=(int)(Math.Round(point1_2_distance*2 / amplitude_percentage));
+            int numOfPoints=(int)(Math.Round(point1_2_distance*2 / pitch));
             MatrixCS q = new MatrixCS(6,1);
             
             int num=0;
-            if(amplitude_percentage>3)
+            if(pitch>3)
             {
-                if(Math.IEEERemainder(amplitude_percentage,2)!=0)
-                    num=(int)(amplitude_percentage-1)/2+1;
-                else if(Math.IEEERemainder(amplitude_percentage,2)==0)
-                    num=(int)amplitude_percentage/2;
+                if(Math.IEEERemainder(pitch,2)!=0)
+                    num=(int)(pitch-1)/2+1;
+                else if(Math.IEEERemainder(pitch,2)==0)
+                    num=(int)pitch/2;
             }
 
             double[,] rotationMatrix_p1_p4=GetRotationMatrix(p1,p4);
@@ -358,14 +358,14 @@ namespace WeavePath
                 {
                     // Always the branch taken. The quarter-pitch start puts the first apex a
                     // quarter pitch into the segment.
-                    iData[i] = (float)i * amplitude_percentage / 2 + amplitude_percentage/4 ;//除2的效果:1號點和0號點在同個平面上相同的x,y；2號點以下依此類推
+                    iData[i] = (float)i * pitch / 2 + pitch/4 ;//除2的效果:1號點和0號點在同個平面上相同的x,y；2號點以下依此類推
                     double theta_judeByOddEven = i % 2;     //偶數點v=0;奇數點v=e
                     v1=-1*point2_3_distance*theta_judeByOddEven;
                     jData[i] = v1 + point2_3_distance/2;
                 }
                 else
                 {
-                    iData[i] = (float)i * amplitude_percentage / 2 + start_offset;//除2的效果:1號點和0號點在同個平面上相同的x,y；2號點以下依此類推
+                    iData[i] = (float)i * pitch / 2 + start_offset;//除2的效果:1號點和0號點在同個平面上相同的x,y；2號點以下依此類推
                     if(i%2==1)
                         iData[i]=iData[i]+(end_offset-start_offset);
                     double theta_judeByOddEven = i % 2;     //偶數點v=0;奇數點v=e
@@ -655,16 +655,16 @@ namespace WeavePath
 
 
             // arc_1.Length counts every element of the 2D array, so dividing by 6 gives the column
-            // count when arc_1 has six rows. num must come out at least 1: a zero here makes the
+            // count when arc_1 has six rows. stepSamples must come out at least 1: a zero here makes the
             // integer divisions below throw DivideByZeroException.
-            int num = (int)Math.Floor((arc_1.Length / 6) * (p1_Delta_P));  //切p1Delta_P份
+            int stepSamples = (int)Math.Floor((arc_1.Length / 6) * (p1_Delta_P));  //切p1Delta_P份
 
 
             // The orientation table is split by GetCircleRatio: the first share slerps p1 to p2
             // and the rest slerps p2 to p3. The +1 and -2 shift columns from the second share to
             // the first.
-            int p1_p2_round_input = (int)Math.Ceiling(((arc_1.Length / 3)) / num * ratio_postPosture)+1;     //姿態為p1,p2
-            int p2_p3_round_input = (int)Math.Ceiling(((arc_1.Length / 3)) / num*ratio_prePosture)-2;    //姿態為p2,p3
+            int p1_p2_round_input = (int)Math.Ceiling(((arc_1.Length / 3)) / stepSamples * ratio_postPosture)+1;     //姿態為p1,p2
+            int p2_p3_round_input = (int)Math.Ceiling(((arc_1.Length / 3)) / stepSamples*ratio_prePosture)-2;    //姿態為p2,p3
 
 
 
@@ -695,19 +695,19 @@ namespace WeavePath
 
 
 
-            MatrixCS zigZag = new MatrixCS(6, ((arc_1.Length) + (arc_2.Length)) / num * 2);
+            MatrixCS zigZag = new MatrixCS(6, ((arc_1.Length) + (arc_2.Length)) / stepSamples * 2);
 
             List<double[]> dArr = new List<double[]>();
 
             int index = 0;
             //得先求切兩份p1,p2，切兩份的中間決定p3方向，然後隔兩份切p1，同樣求兩份,同理求所有...
-            for (int i = 0; i < arc_1.Length / 6; i+=num)
+            for (int i = 0; i < arc_1.Length / 6; i+=stepSamples)
             {
-                if (i < ((arc_1.Length / 6) - (num/2)))
+                if (i < ((arc_1.Length / 6) - (stepSamples/2)))
                 {
                     for (int j = 0; j < 6; j++)
                     {
-                        zigZag.setElement(j, index, arc_1[j,(i + (num / 2))]);
+                        zigZag.setElement(j, index, arc_1[j,(i + (stepSamples / 2))]);
                         if (j == 5)
                         {
                             double[] inList = new double[6];
@@ -744,11 +744,11 @@ namespace WeavePath
                     break;
                 }
                 index++;
-                if (i < ((arc_1.Length / 6) - num))
+                if (i < ((arc_1.Length / 6) - stepSamples))
                 {
                     for (int j = 0; j < 6; j++)
                     {
-                        zigZag.setElement(j, index, arc_2[j,((i + num))]);
+                        zigZag.setElement(j, index, arc_2[j,((i + stepSamples))]);
                         if (j == 5)
                         {
                             double[] inList = new double[6];

@@ -208,13 +208,13 @@ namespace WeavePath
             // This is the number of arc samples per zigzag period. path1.Length / 6 is the column
             // count, since there are 6 rows. The integer division happens before the multiply, so
             // the column count is truncated first. A period shorter than one sample takes one.
-            int Divideding = Math.Max(1, (int)Math.Round(path1.Length / 6 * Zigzag_Couts1));//一个弧的份数
+            int periodSamples = Math.Max(1, (int)Math.Round(path1.Length / 6 * Zigzag_Couts1));//一个弧的份数
 
             // D1 and D2 are the orientation sample counts for the two sub-arcs. The +1 on D1,
             // together with the loop bound D1 + D2 + 1, makes the first segment reach t = 1
             // exactly at P2.
-            int D1 = (int)Math.Round(path1.Length / 3 / Divideding * OC_Ritio) + 1;
-            int D2 = (int)Math.Round(path1.Length / 3 / Divideding * CD_Ritio);
+            int D1 = (int)Math.Round(path1.Length / 3 / periodSamples * OC_Ritio) + 1;
+            int D2 = (int)Math.Round(path1.Length / 3 / periodSamples * CD_Ritio);
             int count1 = 0;
 
             // The first D1 + 1 samples slerp P1→P2 with t running from 0 to 1. The rest slerp
@@ -241,22 +241,22 @@ namespace WeavePath
                 }
             }
             
-            MatrixCS arcPath = new MatrixCS(6, (path1.Length + path2.Length) / Divideding*2);
+            MatrixCS arcPath = new MatrixCS(6, (path1.Length + path2.Length) / periodSamples*2);
 
             List<double[]> RealPath = new List<double[]>();
             int count_path = 0;
             // Each pass emits one left-edge point and then one right-edge point, which forms the
             // zigzag. The left point is taken half a period ahead and the right point a full
             // period ahead, so the path alternates sides every half period.
-            for (int i = 0; i < path1.Length / 6; i = i + Divideding)
+            for (int i = 0; i < path1.Length / 6; i = i + periodSamples)
             {
                 // Near the end of the samples, the look-ahead index would run past the last
                 // column, so the current column i is used instead.
-                if (i < path1.Length / 6 - Divideding / 2)
+                if (i < path1.Length / 6 - periodSamples / 2)
                 {
                     for (int j = 0; j < 6; j++)
                     {
-                        arcPath.setElement(j, count_path, path1[j, i + Divideding / 2]);
+                        arcPath.setElement(j, count_path, path1[j, i + periodSamples / 2]);
                         if (j == 5)
                         {
                             double[] path_temp = new double[6];
@@ -302,11 +302,11 @@ namespace WeavePath
                 // The right-edge point falls back in two stages: a full period ahead, then half a
                 // period ahead, then the current column. Each stage keeps the column index inside
                 // path2.
-                if (i < (path1.Length / 6 - Divideding))
+                if (i < (path1.Length / 6 - periodSamples))
                 {
                     for (int j = 0; j < 6; j++)
                     {
-                        arcPath.setElement(j, count_path, path2[j, i + Divideding]);
+                        arcPath.setElement(j, count_path, path2[j, i + periodSamples]);
                         if (j == 5)
                         {
                             double[] path_temp = new double[6];
@@ -322,11 +322,11 @@ namespace WeavePath
                         }
                     }
                 }
-                else if (i < (path1.Length / 6 - Divideding / 2))
+                else if (i < (path1.Length / 6 - periodSamples / 2))
                 {
                     for (int j = 0; j < 6; j++)
                     {
-                        arcPath.setElement(j, count_path, path2[j, i + Divideding / 2]);
+                        arcPath.setElement(j, count_path, path2[j, i + periodSamples / 2]);
                         if (j == 5)
                         {
                             double[] path_temp = new double[6];

@@ -34,12 +34,12 @@ namespace WeavePath
             // The angle of one zigzag leg, from a lateral travel of 4*amp over a pitch of freq.
             // amp = 2 and freq = 8 give atan(1) = 45 degrees. beta is subtracted in radians.
             double theta=Math.Atan((amplitude*4)/frequency);
-            double thetaOffset_degree=theta-beta;
+            double thetaOffset=theta-beta;
 
             // The forward shift of each apex when the leg is tilted by beta: amp*(cot(theta-beta)
             // - cot(theta)). It is 0 when beta = 0. Even points are pulled back by it and odd
             // points pushed forward.
-            double delta_L=amplitude*(1/Math.Tan(thetaOffset_degree) -1/Math.Tan(theta));
+            double delta_L=amplitude*(1/Math.Tan(thetaOffset) -1/Math.Tan(theta));
 
 
             if(Math.IEEERemainder(frequency,2)==0)
@@ -126,8 +126,7 @@ namespace WeavePath
                 temp[5]=q_p1_p2_tempCalaulate.toEulerVec().getElement(2,0);
                 // The frame is rebuilt for each point from p1's position and the interpolated
                 // orientation, so the swing direction turns along with the tool.
-                double[,] rotationMatrix_temp= GetRotationMatrix4(temp,p2);
-                rotationMatrix4_temp=rotationMatrix_temp;
+                rotationMatrix4_temp=GetRotationMatrix4(temp,p2);
 
                 //這個for做完p1_p2的XY平面展開變換，經過這個動作X是p1指向p2，Y則是展開折線
                 q.setElement(0, 0, (iData[i]*rotationMatrix4_temp[0,0] + jData[i]*rotationMatrix4_temp[0,1] + kData[i]*rotationMatrix4_temp[0,2]+p1[0]));
@@ -278,9 +277,9 @@ namespace WeavePath
             double point2_3_distance=point1_3_distance*Math.Sin(point2_p1_p4_theta)+point1_4_distance*Math.Sin(point3_p1_p4_theta);
             
             // Used below as the pitch between zigzag apexes along p1-p4.
-            double amplitude_percentage=point1_4_distance*Math.Cos(point3_p1_p4_theta)+point1_4_distance*Math.Sin(point3_p1_p4_theta)/Math.Tan(point2_p1_p4_theta);
+            double pitch=point1_4_distance*Math.Cos(point3_p1_p4_theta)+point1_4_distance*Math.Sin(point3_p1_p4_theta)/Math.Tan(point2_p1_p4_theta);
             double start_offset=(point1_3_distance*Math.Cos(point2_p1_p4_theta)+point1_4_distance*Math.Sin(point3_p1_p4_theta)/Math.Tan(point2_p1_p4_theta))/2;
-            double end_offset= (amplitude_percentage-start_offset*2)/2;
+            double end_offset= (pitch-start_offset*2)/2;
             double p1_4_angle=0;
             double p1_4_ToolAngle=0;
             double p1_p1_4_p2_angle=GetLine_and_P2_angle(p1,p4,p2);
@@ -295,23 +294,23 @@ namespace WeavePath
                 p4[4]=p1_4_ToolAngle;
                 p4[5]=p1_p1_4_p2_angle;
             }
-            double frequency=amplitude_percentage;
+            double frequency=pitch;
             if(Math.IEEERemainder(frequency,2)==0)
                 frequency=1/(frequency/2);
             else if(Math.IEEERemainder(frequency,2)!=0)
                 frequency=1/((frequency+1)/2);
             double v1;
             // Two points per pitch over the p1-p4 length, rounded half to even.
-            int numOfPoints=(int)(Math.Round(point1_2_distance*2 / amplitude_percentage));
+            int numOfPoints=(int)(Math.Round(point1_2_distance*2 / pitch));
             MatrixCS q = new MatrixCS(6,1);
             
             int num=0;
-            if(amplitude_percentage>3)
+            if(pitch>3)
             {
-                if(Math.IEEERemainder(amplitude_percentage,2)!=0)
-                    num=(int)(amplitude_percentage-1)/2+1;
-                else if(Math.IEEERemainder(amplitude_percentage,2)==0)
-                    num=(int)amplitude_percentage/2;
+                if(Math.IEEERemainder(pitch,2)!=0)
+                    num=(int)(pitch-1)/2+1;
+                else if(Math.IEEERemainder(pitch,2)==0)
+                    num=(int)pitch/2;
             }
 
             double[,] rotationMatrix_p1_p4=GetRotationMatrix(p1,p4);
@@ -359,14 +358,14 @@ namespace WeavePath
                 {
                     // Always the branch taken. The quarter-pitch start puts the first apex a
                     // quarter pitch into the segment.
-                    iData[i] = (float)i * amplitude_percentage / 2 + amplitude_percentage/4 ;//除2的效果:1號點和0號點在同個平面上相同的x,y；2號點以下依此類推
+                    iData[i] = (float)i * pitch / 2 + pitch/4 ;//除2的效果:1號點和0號點在同個平面上相同的x,y；2號點以下依此類推
                     double theta_judeByOddEven = i % 2;     //偶數點v=0;奇數點v=e
                     v1=-1*point2_3_distance*theta_judeByOddEven;
                     jData[i] = v1 + point2_3_distance/2;
                 }
                 else
                 {
-                    iData[i] = (float)i * amplitude_percentage / 2 + start_offset;//除2的效果:1號點和0號點在同個平面上相同的x,y；2號點以下依此類推
+                    iData[i] = (float)i * pitch / 2 + start_offset;//除2的效果:1號點和0號點在同個平面上相同的x,y；2號點以下依此類推
                     if(i%2==1)
                         iData[i]=iData[i]+(end_offset-start_offset);
                     double theta_judeByOddEven = i % 2;     //偶數點v=0;奇數點v=e
@@ -452,26 +451,26 @@ namespace WeavePath
             Trans_Matrix=MatrixCS.mergeRTtoH(rotationMatrix,p1_temp);
 
 
-            double a;
+            double angle;
             MatrixCS unit_temp3=new MatrixCS(3,1);
 
             double[] temp=new double[3];
             double[] p1_p2_line=new double[3];
             double[] dest_vector=new double[3];
             Quaternion p1_Quat=new Quaternion(p1[3],p1[4],p1[5]);
-            double[] set9=new double[6];
-            set9[3]=p1_Quat.toEulerVec().getElement(0,0);
-            set9[4]=p1_Quat.toEulerVec().getElement(1,0);
-            set9[5]=p1_Quat.toEulerVec().getElement(2,0);
-            MatrixCS Tool_matrix=MatrixCS.ConvertTSFtoH(set9);
+            double[] orientationPose=new double[6];
+            orientationPose[3]=p1_Quat.toEulerVec().getElement(0,0);
+            orientationPose[4]=p1_Quat.toEulerVec().getElement(1,0);
+            orientationPose[5]=p1_Quat.toEulerVec().getElement(2,0);
+            MatrixCS Tool_matrix=MatrixCS.ConvertTSFtoH(orientationPose);
             MatrixCS tool_z=new MatrixCS(3,1);
             MatrixCS.extractSUBMatrix(0,2,tool_z,Tool_matrix);
             // The result is in degrees: the angle between the tool z axis at p1's orientation and
             // the normal of the plane p1, p2, p3. If rounding pushes the dot product past ±1, Acos
             // returns NaN.
-            a=MatrixCS.ToDegrees(Math.Acos(p1_p2_coord_y_temp^tool_z));  //角度
+            angle=MatrixCS.ToDegrees(Math.Acos(p1_p2_coord_y_temp^tool_z));  //角度
             unit_temp3=MatrixCS.normlize_vector(tool_z*p1_p2_coord_y_temp);           //單位向量
-            return a;
+            return angle;
         }
         
         public double GetToolZ_and_ToolZ_angle(double[] p1,double[] p2)
@@ -483,9 +482,9 @@ namespace WeavePath
             MatrixCS ToolZ_2 = new MatrixCS(3, 1);
             MatrixCS.extractSUBMatrix(0, 2, ToolZ_2, Tool_p2_matrix);
             // Both tool z axes come from the full pose arrays. The value returned is in radians.
-            double Degree=Math.Acos(ToolZ_1^ToolZ_2);
-            double Double_degree=MatrixCS.ToDegrees(Degree);
-            return Degree;
+            double radians=Math.Acos(ToolZ_1^ToolZ_2);
+            double degrees=MatrixCS.ToDegrees(radians);
+            return radians;
         }
 
         public double GetLine_and_P2_angle(double[] p1,double[]p2,double[]p3)  //p1,p2是線段起點，p3是另一點
@@ -528,7 +527,7 @@ namespace WeavePath
             Trans_Matrix=MatrixCS.mergeRTtoH(rotationMatrix,p1_temp);
 
 
-            double a;
+            double angle;
             MatrixCS unit_temp3=new MatrixCS(3,1);
 
             double[] temp=new double[3];
@@ -537,16 +536,16 @@ namespace WeavePath
             // The tool axis here comes from the fixed orientation (0, 0, 180), not from any input
             // pose. p3 only fixes the plane, and the result is in degrees.
             Quaternion p1_Quat=new Quaternion(0, 0, 180);
-            double[] set9=new double[6];
-            set9[3]=p1_Quat.toEulerVec().getElement(0,0);
-            set9[4]=p1_Quat.toEulerVec().getElement(1,0);
-            set9[5]=p1_Quat.toEulerVec().getElement(2,0);
-            MatrixCS Tool_matrix=MatrixCS.ConvertTSFtoH(set9);
-            MatrixCS p3MinusP1_normalized=new MatrixCS(3,1);
-            MatrixCS.extractSUBMatrix(0,2,p3MinusP1_normalized,Tool_matrix);
-            a=MatrixCS.ToDegrees(Math.Acos(p1_p2_coord_y_temp^p3MinusP1_normalized));  //角度
-            unit_temp3=MatrixCS.normlize_vector(p3MinusP1_normalized*p1_p2_coord_y_temp);           //單位向量
-            return a;
+            double[] orientationPose=new double[6];
+            orientationPose[3]=p1_Quat.toEulerVec().getElement(0,0);
+            orientationPose[4]=p1_Quat.toEulerVec().getElement(1,0);
+            orientationPose[5]=p1_Quat.toEulerVec().getElement(2,0);
+            MatrixCS Tool_matrix=MatrixCS.ConvertTSFtoH(orientationPose);
+            MatrixCS tool_z=new MatrixCS(3,1);
+            MatrixCS.extractSUBMatrix(0,2,tool_z,Tool_matrix);
+            angle=MatrixCS.ToDegrees(Math.Acos(p1_p2_coord_y_temp^tool_z));  //角度
+            unit_temp3=MatrixCS.normlize_vector(tool_z*p1_p2_coord_y_temp);           //單位向量
+            return angle;
         }
 
 
@@ -602,18 +601,18 @@ namespace WeavePath
             if ((p1Centerp3 < p1Centerp2 || p1Centerp3 < p2Centerp3) || (p1Centerp2 + p2Centerp3 > Math.PI))    //x大於180或是最小角-p1Centerp3結果是錯的就轉角度，大於180就是大圓弧，轉角度就變小圓弧
                 p1Centerp3 = 2 * Math.PI - p1Centerp3;
             //=====================================================================
-            double frequency = step / centerTopoint1;      //想要每隔幾mm內規劃X格，outputPoint應為幾個點，除法的除數就是幾格
+            double stepAngle = step / centerTopoint1;      //想要每隔幾mm內規劃X格，outputPoint應為幾個點，除法的除數就是幾格
             MatrixCS p1_Center_normalize = new MatrixCS(3, 1);
             for (int i = 0; i < 3; i++)  //center指向p1的方向單位向量
             {
                 p1_Center_normalize.setElement(i,0,p1[i]-center[i]);
             }
             Quaternion q_temp = new Quaternion(p1[3],p1[4],p1[5]);
-            double[] set9=new double[6];
-            set9[3]=q_temp.toEulerVec().getElement(0,0);
-            set9[4]=q_temp.toEulerVec().getElement(1,0);
-            set9[5]=q_temp.toEulerVec().getElement(2,0);
-            MatrixCS HT_temp = MatrixCS.ConvertTSFtoH(set9);
+            double[] orientationPose=new double[6];
+            orientationPose[3]=q_temp.toEulerVec().getElement(0,0);
+            orientationPose[4]=q_temp.toEulerVec().getElement(1,0);
+            orientationPose[5]=q_temp.toEulerVec().getElement(2,0);
+            MatrixCS HT_temp = MatrixCS.ConvertTSFtoH(orientationPose);
 
             p1_Center_normalize = MatrixCS.normlize_vector(p1_Center_normalize);           //指向p1外的單位向量
             MatrixCS ToolZ_matrix= new MatrixCS(3, 1);
@@ -623,7 +622,7 @@ namespace WeavePath
             // This is the step angle step/r divided by the arc's central angle, so it is the
             // fraction of the arc covered by one step. For example, r = 10, step = 2 and an arc of
             // pi/2 give 0.2/1.571, about 0.127.
-            double p1_Delta_P=Math.Abs(frequency/p1Centerp3);               //此向量除以角度計算出sq間距角度
+            double p1_Delta_P=Math.Abs(stepAngle/p1Centerp3);               //此向量除以角度計算出sq間距角度
             double y_1=-1*amplitude*Math.Sin(MatrixCS.ToRadians(p1[4]));       //將rotated p1從切平面投影到XZ平面
             double y_2=1*amplitude*Math.Sin(MatrixCS.ToRadians(p1[4]));
             // If the tool z axis points more than 91 degrees away from the outward radius at p1,
@@ -656,16 +655,16 @@ namespace WeavePath
 
 
             // arc_1.Length counts every element of the 2D array, so dividing by 6 gives the column
-            // count when arc_1 has six rows. num must come out at least 1: a zero here makes the
+            // count when arc_1 has six rows. stepSamples must come out at least 1: a zero here makes the
             // integer divisions below throw DivideByZeroException.
-            int num = (int)Math.Floor((arc_1.Length / 6) * (p1_Delta_P));  //切p1Delta_P份
+            int stepSamples = (int)Math.Floor((arc_1.Length / 6) * (p1_Delta_P));  //切p1Delta_P份
 
 
             // The orientation table is split by GetCircleRatio: the first share slerps p1 to p2
             // and the rest slerps p2 to p3. The +1 and -2 shift columns from the second share to
             // the first.
-            int p1_p2_round_input = (int)Math.Ceiling(((arc_1.Length / 3)) / num * ratio_postPosture)+1;     //姿態為p1,p2
-            int p2_p3_round_input = (int)Math.Ceiling(((arc_1.Length / 3)) / num*ratio_prePosture)-2;    //姿態為p2,p3
+            int p1_p2_round_input = (int)Math.Ceiling(((arc_1.Length / 3)) / stepSamples * ratio_postPosture)+1;     //姿態為p1,p2
+            int p2_p3_round_input = (int)Math.Ceiling(((arc_1.Length / 3)) / stepSamples*ratio_prePosture)-2;    //姿態為p2,p3
 
 
 
@@ -696,19 +695,19 @@ namespace WeavePath
 
 
 
-            MatrixCS zigZag = new MatrixCS(6, ((arc_1.Length) + (arc_2.Length)) / num * 2);
+            MatrixCS zigZag = new MatrixCS(6, ((arc_1.Length) + (arc_2.Length)) / stepSamples * 2);
 
             List<double[]> dArr = new List<double[]>();
 
             int index = 0;
             //得先求切兩份p1,p2，切兩份的中間決定p3方向，然後隔兩份切p1，同樣求兩份,同理求所有...
-            for (int i = 0; i < arc_1.Length / 6; i+=num)
+            for (int i = 0; i < arc_1.Length / 6; i+=stepSamples)
             {
-                if (i < ((arc_1.Length / 6) - (num/2)))
+                if (i < ((arc_1.Length / 6) - (stepSamples/2)))
                 {
                     for (int j = 0; j < 6; j++)
                     {
-                        zigZag.setElement(j, index, arc_1[j,(i + (num / 2))]);
+                        zigZag.setElement(j, index, arc_1[j,(i + (stepSamples / 2))]);
                         if (j == 5)
                         {
                             double[] inList = new double[6];
@@ -745,11 +744,11 @@ namespace WeavePath
                     break;
                 }
                 index++;
-                if (i < ((arc_1.Length / 6) - num))
+                if (i < ((arc_1.Length / 6) - stepSamples))
                 {
                     for (int j = 0; j < 6; j++)
                     {
-                        zigZag.setElement(j, index, arc_2[j,((i + num))]);
+                        zigZag.setElement(j, index, arc_2[j,((i + stepSamples))]);
                         if (j == 5)
                         {
                             double[] inList = new double[6];

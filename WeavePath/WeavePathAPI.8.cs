@@ -128,28 +128,27 @@ namespace WeavePath
                 QuatetnionResult3T[4] = QuatetnionResult3.toEulerVec().getElement(1, 0);
                 QuatetnionResult3T[5] = QuatetnionResult3.toEulerVec().getElement(2, 0);
                 MatrixCS QuatetnionMatrix3 = MatrixCS.ConvertTSFtoH(QuatetnionResult3T);
-                MatrixCS quatetnionFirstCol = new MatrixCS(3, 1);
-                // This takes column 2 of the interpolated pose, its tool Z axis, even though the
-                // variable name says first column.
-                MatrixCS.extractSUBMatrix(0, 2, quatetnionFirstCol, QuatetnionMatrix3);
-                vecPR1[0] = quatetnionFirstCol.getElement(0, 0); //采样点姿态第3列
-                vecPR1[1] = quatetnionFirstCol.getElement(1, 0);
-                vecPR1[2] = quatetnionFirstCol.getElement(2, 0);
-                MatrixCS rotmatrix_1_first_col = new MatrixCS(3, 1);                
+                MatrixCS sampleZAxis = new MatrixCS(3, 1);
+                // This takes column 2 of the interpolated pose, its tool Z axis.
+                MatrixCS.extractSUBMatrix(0, 2, sampleZAxis, QuatetnionMatrix3);
+                vecPR1[0] = sampleZAxis.getElement(0, 0); //采样点姿态第3列
+                vecPR1[1] = sampleZAxis.getElement(1, 0);
+                vecPR1[2] = sampleZAxis.getElement(2, 0);
+                MatrixCS pathZAxis = new MatrixCS(3, 1);                
                 // This copies column 2 of matrixR, matching the column taken from the interpolated
                 // pose, so the two axes can be compared directly.
-                rotmatrix_1_first_col.setElement(0, 0, matrixR[0, 2]);
-                rotmatrix_1_first_col.setElement(1, 0, matrixR[1, 2]);
-                rotmatrix_1_first_col.setElement(2, 0, matrixR[2, 2]);
-                VecPR2[0] = rotmatrix_1_first_col.getElement(0, 0); //旋转矩阵姿态第3列
-                VecPR2[1] = rotmatrix_1_first_col.getElement(1, 0);
-                VecPR2[2] = rotmatrix_1_first_col.getElement(2, 0);
+                pathZAxis.setElement(0, 0, matrixR[0, 2]);
+                pathZAxis.setElement(1, 0, matrixR[1, 2]);
+                pathZAxis.setElement(2, 0, matrixR[2, 2]);
+                VecPR2[0] = pathZAxis.getElement(0, 0); //旋转矩阵姿态第3列
+                VecPR2[1] = pathZAxis.getElement(1, 0);
+                VecPR2[2] = pathZAxis.getElement(2, 0);
                 // For unit vectors, ^ is used here as a dot product, and acos of it gives the
                 // angle between the two Z axes, in degrees from 0 to 180.
-                angle = MatrixCS.ToDegrees(Math.Acos(rotmatrix_1_first_col ^ quatetnionFirstCol));
+                angle = MatrixCS.ToDegrees(Math.Acos(pathZAxis ^ sampleZAxis));
                 // The normalised cross product of the two axes is the axis the correction rotates
                 // about.
-                vector = MatrixCS.normlize_vector(quatetnionFirstCol * rotmatrix_1_first_col);
+                vector = MatrixCS.normlize_vector(sampleZAxis * pathZAxis);
                 
                 // At 90 degrees or more the sampled axis is flipped, so the correction is always
                 // the smaller angle, below 90 degrees, and the cross product is recomputed for the
@@ -157,9 +156,9 @@ namespace WeavePath
                 // negative value.
                 if (angle >= 90 || angle < -90)
                 {
-                    quatetnionFirstCol = -1 * quatetnionFirstCol;
-                    angle = MatrixCS.ToDegrees(Math.Acos(rotmatrix_1_first_col ^ quatetnionFirstCol));
-                    vector = MatrixCS.normlize_vector(quatetnionFirstCol * rotmatrix_1_first_col);
+                    sampleZAxis = -1 * sampleZAxis;
+                    angle = MatrixCS.ToDegrees(Math.Acos(pathZAxis ^ sampleZAxis));
+                    vector = MatrixCS.normlize_vector(sampleZAxis * pathZAxis);
 
                 }
                 RotAxis[0] = vector.getElement(0, 0);

@@ -824,15 +824,15 @@ namespace WeavePath
         ///  Support function: Offset Tcp A/B in Path
         /// </summary>
         /// <param name="p1">TCP in ML</param>
-        /// <param name="OffsetRy">TCP Ry rotation to be offset in Path</param>
+        /// <param name="OffsetRx">TCP Rx rotation to be offset in Path</param>
         /// <param name="OffsetRz">TCP Rz rotation to be offset in Path</param>
         /// <returns>The offset TCP in ML</returns>
-        private static double[] ML_Rotation_Offset_PathX(double[] p1, double OffsetRy, double OffsetRz,MatrixCS Path_R)
+        private static double[] ML_Rotation_Offset_PathX(double[] p1, double OffsetRx, double OffsetRz,MatrixCS Path_R)
         {
             MatrixCS ori_matrix_p1 = MatrixCS.ConvertTSFtoH(p1);
-            // This X variant uses OffsetRy as an X-axis angle, even though its name says Ry; only
-            // that slot differs from the Y variant.
-            double[] p2 = new double[6] { 0, 0, 0, OffsetRy, 0, 0 };
+            // This X variant uses OffsetRx as an X-axis angle; only that slot differs from the Y
+            // variant.
+            double[] p2 = new double[6] { 0, 0, 0, OffsetRx, 0, 0 };
             double[] p3 = new double[6] { 0, 0, 0, 0, 0, OffsetRz };
             MatrixCS ori_matrix_p2 = MatrixCS.ConvertTSFtoH(p2);
             MatrixCS ori_matrix_p3 = MatrixCS.ConvertTSFtoH(p3);
@@ -902,11 +902,11 @@ namespace WeavePath
         /// <returns>The upper and lower offset TCP in ML</returns>
         public (double[] p1, double[] p2) Spline_Offset1(double[] p1, double[] p2, float amp, double[] MLOffset)
         {
-            // MLOffset slots read here are 0 (amplitude), 1 (q_) and 4 (the tilt, named longer).
+            // MLOffset slots read here are 0 (amplitude), 1 (q_) and 4 (the tilt, dy_spline).
             // Slots 2 and 3 are not used in this method.
             double Amp = MLOffset[0];
             double q_ = MLOffset[1];
-            double longer = MLOffset[4];
+            double dy_spline = MLOffset[4];
             double[,] R = GetRotationMatrix4(p1, p2);
             double[] p_up = new double[6];
             double[] p_bottom = new double[6];
@@ -915,12 +915,12 @@ namespace WeavePath
             double[] chouxiang_p = new double[6];
             // The tilt is used as a rotation about X, in slot 3; Spline_Offset2 uses its tilt
             // about Y instead.
-            double[] chouxiang_tcp = new double[6] { 0, 0, 0, longer, 0, 0 };
-            MatrixCS chouxiang_p_R = MatrixCS.ConvertTSFtoH(chouxiang_tcp);
-            MatrixCS chouxiang_p_R33 = new MatrixCS(3, 3);
-            MatrixCS.extractSUBMatrix(0, 0, chouxiang_p_R33, chouxiang_p_R);
+            double[] tilt_tcp = new double[6] { 0, 0, 0, dy_spline, 0, 0 };
+            MatrixCS tilt_H = MatrixCS.ConvertTSFtoH(tilt_tcp);
+            MatrixCS tilt_R = new MatrixCS(3, 3);
+            MatrixCS.extractSUBMatrix(0, 0, tilt_R, tilt_H);
             MatrixCS temp_R = new MatrixCS(R);
-            MatrixCS last_R = temp_R * chouxiang_p_R33;
+            MatrixCS last_R = temp_R * tilt_R;
             MatrixCS first_pz_1 = new MatrixCS(3, 1);
             MatrixCS third_pz_1 = new MatrixCS(3, 1);
             MatrixCS.extractSUBMatrix(0, 1, first_pz_1, temp_R);
@@ -1013,14 +1013,14 @@ namespace WeavePath
             MatrixCS.extractSUBMatrix(0, 0, ori_matrix_R_p1, ori_matrix_p1);
             double[,] line_move_1 = new double[3, 1];
             double[,] line_move_2 = new double[3, 1];
-            double[] chouxiang_tcp = new double[6] { 0, 0, 0, 0, A0ffsetRy, 0 };
-            MatrixCS chouxiang_p_R = MatrixCS.ConvertTSFtoH(chouxiang_tcp);
-            MatrixCS chouxiang_p_R33 = new MatrixCS(3, 3);
-            MatrixCS.extractSUBMatrix(0, 0, chouxiang_p_R33, chouxiang_p_R);
+            double[] tilt_tcp = new double[6] { 0, 0, 0, 0, A0ffsetRy, 0 };
+            MatrixCS tilt_H = MatrixCS.ConvertTSFtoH(tilt_tcp);
+            MatrixCS tilt_R = new MatrixCS(3, 3);
+            MatrixCS.extractSUBMatrix(0, 0, tilt_R, tilt_H);
             MatrixCS matrix_P_R = new MatrixCS(R);
             // The correction frame here is p1's own orientation tilted about Y, not the path frame
             // as in Spline_Offset1.
-            MatrixCS matrixNormal = ori_matrix_R_p1 * chouxiang_p_R33;
+            MatrixCS matrixNormal = ori_matrix_R_p1 * tilt_R;
             MatrixCS first_vet = new MatrixCS(3, 1);
             MatrixCS last_vet = new MatrixCS(3, 1);
             MatrixCS.extractSUBMatrix(0, 0, first_vet, matrix_P_R);
@@ -1039,13 +1039,13 @@ namespace WeavePath
             MatrixCS new_pos = matrixNormal * line_Matrix;
             line_move_2 = new_pos.getContent();
             //圆心在normal位置的偏移
-            double[] p_left64 = ML_Rotation_Offset_PathX(p1, OffsetRy1, OffsetRz1, matrix_P_R);
+            double[] pose1 = ML_Rotation_Offset_PathX(p1, OffsetRy1, OffsetRz1, matrix_P_R);
             p_left2[0] = p1[0] + line_move_2[0, 0];
             p_left2[1] = p1[1] + line_move_2[1, 0];
             p_left2[2] = p1[2] + line_move_2[2, 0];
-            p_left2[3] = p_left64[3];
-            p_left2[4] = p_left64[4];
-            p_left2[5] = p_left64[5];
+            p_left2[3] = pose1[3];
+            p_left2[4] = pose1[4];
+            p_left2[5] = pose1[5];
 
             // The sideways spread uses path column 1 at plus and minus amp/2, the same as in
             // Spline_Offset1, but is applied to the corrected point.

@@ -154,27 +154,27 @@ namespace WeavePath
             WAP2 = MatrixCS.normlize_vector(WAP2);
 
             //Check IA1_O1
-            double IA1_OA1 = Math.Acos(WAP1 ^ IA1);//approaching angle1 and IA1 angle
-            double IA1_OA2 = Math.Acos(WAP1 ^ OA1);//approaching angle1 and OA1 angle
-            double IA2_OA1 = Math.Acos(WAP2 ^ OA2);//approaching angle2 and OA2 angle
+            double WAP1_IA1 = Math.Acos(WAP1 ^ IA1);//approaching angle1 and IA1 angle
+            double WAP1_OA1 = Math.Acos(WAP1 ^ OA1);//approaching angle1 and OA1 angle
+            double WAP2_OA2 = Math.Acos(WAP2 ^ OA2);//approaching angle2 and OA2 angle
             double angle_p1_p2 = Math.Acos(p2_p0 ^ p1_p0);//angle between the two point vectors
 
             // The deviations from 90° are signed. Which sign applies flips when WAP1 is within 90°
             // of IA1.
-            double Abs_IA1_OA1 = Math.PI / 2 - IA1_OA2;
-            double Abs_IA2_OA2 = IA2_OA1 - Math.PI / 2;
+            double Dev_WAP1_OA1 = Math.PI / 2 - WAP1_OA1;
+            double Dev_WAP2_OA2 = WAP2_OA2 - Math.PI / 2;
 
-            if (IA1_OA1 < Math.PI / 2)
+            if (WAP1_IA1 < Math.PI / 2)
             {
-                Abs_IA1_OA1 = IA1_OA2 - Math.PI / 2;
-                Abs_IA2_OA2 = Math.PI / 2 - IA2_OA1;
+                Dev_WAP1_OA1 = WAP1_OA1 - Math.PI / 2;
+                Dev_WAP2_OA2 = Math.PI / 2 - WAP2_OA2;
             }
 
 
             // The pose counts as aligned (false) only when the two deviations plus the angle
             // between the points, seen from p0, stay below 180°. A NaN from acos makes the
             // comparison false, so the result stays true.
-            if (Abs_IA1_OA1 + Abs_IA2_OA2 + angle_p1_p2 < Math.PI)
+            if (Dev_WAP1_OA1 + Dev_WAP2_OA2 + angle_p1_p2 < Math.PI)
             {
                 Deleted = false;
             }

@@ -26,23 +26,23 @@ namespace WeavePath
 
             List<double[]> ppt_ = new List<double[]>();
 
-            double a, b, c, Rr;
+            double a, b, c, lmax;
             a = GetTwoPointDistance(p1, p2);
             b = GetTwoPointDistance(p2, p3);
             c = GetTwoPointDistance(p1, p3);
-            Rr = Math.Max(b, Math.Max(a, c));
+            lmax = Math.Max(b, Math.Max(a, c));
             // A triangle is degenerate when its longest side equals the sum of the other two, so
             // the three points are collinear and no arc exists. In that case the method returns
             // the empty list instead of three poses.
-            if (Math.Abs(Rr * 2 - (a + c + b)) < 0.0001) return ppt_;
+            if (Math.Abs(lmax * 2 - (a + c + b)) < 0.0001) return ppt_;
 
-            double longa, longb, longc;
-            // These are law-of-cosines angles. longc is the angle at p1, longa the angle at p2 and
-            // longb the angle at p3. Each one chooses below which of the three points its frame's
+            double angP2, angP3, angP1;
+            // These are law-of-cosines angles. angP1 is the angle at p1, angP2 the angle at p2 and
+            // angP3 the angle at p3. Each one chooses below which of the three points its frame's
             // second reference point comes from.
-            longc = Math.Acos((Math.Pow(a, 2) + Math.Pow(c, 2) - Math.Pow(b, 2)) / (2 * a * c));
-            longa = Math.Acos((Math.Pow(a, 2) + Math.Pow(b, 2) - Math.Pow(c, 2)) / (2 * a * b));
-            longb = Math.Acos((Math.Pow(c, 2) + Math.Pow(b, 2) - Math.Pow(a, 2)) / (2 * c * b));
+            angP1 = Math.Acos((Math.Pow(a, 2) + Math.Pow(c, 2) - Math.Pow(b, 2)) / (2 * a * c));
+            angP2 = Math.Acos((Math.Pow(a, 2) + Math.Pow(b, 2) - Math.Pow(c, 2)) / (2 * a * b));
+            angP3 = Math.Acos((Math.Pow(c, 2) + Math.Pow(b, 2) - Math.Pow(a, 2)) / (2 * c * b));
 
             
 
@@ -57,20 +57,20 @@ namespace WeavePath
             // When the angle at p3 is 90 degrees or more, p2 is not used. The point opposite p3
             // through the circle center (p0 + (p0 - p3)) takes its place, and it keeps p3's
             // orientation values.
-            if (longb < Math.PI / 2)
+            if (angP3 < Math.PI / 2)
             {
                 rot_c = GetRotationMatrix_Arc_new(p0, p1, p2);
             }
             else
             {
-                double[] temp_7 = new double[6];
+                double[] p4 = new double[6];
                 for (int i = 0; i < 3; i++)
                 {
-                    temp_7[i] = p0[i] + (p0[i] - p3[i]);
-                    temp_7[i + 3] = p3[i + 3]; //L/M 연결측 degree 저장
+                    p4[i] = p0[i] + (p0[i] - p3[i]);
+                    p4[i + 3] = p3[i + 3]; //L/M 연결측 degree 저장
                 }
 
-                rot_c = GetRotationMatrix_Arc_new(p0, p1, temp_7);
+                rot_c = GetRotationMatrix_Arc_new(p0, p1, p4);
             }
 
             // Only the fifth element is set here, so only the rotation part of this transform is
@@ -107,7 +107,7 @@ namespace WeavePath
             double[] ML_Rotation_Offset_Pos_4 = ML_Rotation_Offset_PathY(p1, MP_TravRotAngle, MP_TravRotPosY, rot_c);
             // The position comes from the rotated offset, and the orientation comes from
             // ML_Rotation_Offset_PathY for the untilted frame rot_c.
-            double[] SturtPnt_ = new double[6] { p1[0] + EndUp_3[0, 0], p1[1] + EndUp_3[1, 0], p1[2] + EndUp_3[2, 0], ML_Rotation_Offset_Pos_4[3], ML_Rotation_Offset_Pos_4[4], ML_Rotation_Offset_Pos_4[5] };
+            double[] p1_out = new double[6] { p1[0] + EndUp_3[0, 0], p1[1] + EndUp_3[1, 0], p1[2] + EndUp_3[2, 0], ML_Rotation_Offset_Pos_4[3], ML_Rotation_Offset_Pos_4[4], ML_Rotation_Offset_Pos_4[5] };
 
             
             double[] pPt_3 = new double[6];
@@ -120,19 +120,19 @@ namespace WeavePath
             MatrixCS rot_g = new MatrixCS(3, 3);
             // This is the same rule as for p1, but for p2. Its reference is p3, or the point
             // opposite p1 when the angle at p1 is 90 degrees or more.
-            if (longc < Math.PI / 2)
+            if (angP1 < Math.PI / 2)
             {
                 rot_g = GetRotationMatrix_Arc_new(p0, p2, p3);
             }
             else
             {
-                double[] temp_3 = new double[6];
+                double[] p4 = new double[6];
                 for (int i = 0; i < 3; i++)
                 {
-                    temp_3[i] = p0[i] + (p0[i] - p1[i]); //3일 경우 원점에서 1번을 뺀 뒤 0번에 붙여주기
-                    temp_3[i + 3] = p1[i + 3]; //L/M 연결측 degree 저장
+                    p4[i] = p0[i] + (p0[i] - p1[i]); //3일 경우 원점에서 1번을 뺀 뒤 0번에 붙여주기
+                    p4[i + 3] = p1[i + 3]; //L/M 연결측 degree 저장
                 }
-                rot_g = GetRotationMatrix_Arc_new(p0, p2, temp_3);
+                rot_g = GetRotationMatrix_Arc_new(p0, p2, p4);
             }
             MatrixCS rot_gg = rot_g * temp_R;
 
@@ -162,7 +162,7 @@ namespace WeavePath
             MatrixCS StartUp_1Rot = rot_gg * RotTemp_4;
             StartUp_1 = StartUp_1Rot.getContent();
             double[] ML_Rotation_Offset_Pos_2 = ML_Rotation_Offset_PathY(p2, MP_TravRotAngle, MP_TravRotPosY, rot_g);
-            double[] ForPoint3 = new double[6] { p2[0] + StartUp_1[0, 0], p2[1] + StartUp_1[1, 0], p2[2] + StartUp_1[2, 0], ML_Rotation_Offset_Pos_2[3], ML_Rotation_Offset_Pos_2[4], ML_Rotation_Offset_Pos_2[5] };
+            double[] p2_out = new double[6] { p2[0] + StartUp_1[0, 0], p2[1] + StartUp_1[1, 0], p2[2] + StartUp_1[2, 0], ML_Rotation_Offset_Pos_2[3], ML_Rotation_Offset_Pos_2[4], ML_Rotation_Offset_Pos_2[5] };
 
             
             double[] pPt_4 = new double[6];
@@ -175,19 +175,19 @@ namespace WeavePath
             MatrixCS rot_a = new MatrixCS(3, 3);
             // The frame for p3 uses p1 as its reference, or the point opposite p2 when the angle
             // at p2 is 90 degrees or more.
-            if (longa < Math.PI / 2)
+            if (angP2 < Math.PI / 2)
             {
                 rot_a = GetRotationMatrix_Arc_new(p0, p3, p1);
             }
             else
             {
-                double[] temp_5 = new double[6];
+                double[] p4 = new double[6];
                 for (int i = 0; i < 3; i++)
                 {
-                    temp_5[i] = p0[i] + (p0[i] - p2[i]);
-                    temp_5[i + 3] = p2[i + 3]; //L/M 연결측 degree 저장
+                    p4[i] = p0[i] + (p0[i] - p2[i]);
+                    p4[i + 3] = p2[i + 3]; //L/M 연결측 degree 저장
                 }
-                rot_a = GetRotationMatrix_Arc_new(p0, p3, temp_5);
+                rot_a = GetRotationMatrix_Arc_new(p0, p3, p4);
             }
             MatrixCS rot_aa = rot_a * temp_R;
 
@@ -203,12 +203,12 @@ namespace WeavePath
             MatrixCS EndUp_2Rot = rot_aa * RotTemp_5;
             StartUp_2 = EndUp_2Rot.getContent();
             double[] ML_Rotation_Offset_Pos_3 = ML_Rotation_Offset_PathY(p3, MP_TravRotAngle, MP_TravRotPosY, rot_a);
-            double[] ForPoint4 = new double[6] { p3[0] + StartUp_2[0, 0], p3[1] + StartUp_2[1, 0], p3[2] + StartUp_2[2, 0], ML_Rotation_Offset_Pos_3[3], ML_Rotation_Offset_Pos_3[4], ML_Rotation_Offset_Pos_3[5] };
+            double[] p3_out = new double[6] { p3[0] + StartUp_2[0, 0], p3[1] + StartUp_2[1, 0], p3[2] + StartUp_2[2, 0], ML_Rotation_Offset_Pos_3[3], ML_Rotation_Offset_Pos_3[4], ML_Rotation_Offset_Pos_3[5] };
             
             // The output order is always p1, p2, p3, matching the input order.
-            ppt_.Add(SturtPnt_);
-            ppt_.Add(ForPoint3);
-            ppt_.Add(ForPoint4);
+            ppt_.Add(p1_out);
+            ppt_.Add(p2_out);
+            ppt_.Add(p3_out);
             return ppt_;
         }
 

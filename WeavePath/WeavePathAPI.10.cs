@@ -274,17 +274,17 @@ namespace WeavePath
             MatrixCS.assignSUBMatrix(0, 1, RotY, finalHomo);
             MatrixCS.assignSUBMatrix(0, 2, RotZ, finalHomo);
 
-            MatrixCS tempterror = new MatrixCS(3, 3);
+            MatrixCS rotation = new MatrixCS(3, 3);
 
-            MatrixCS.assignSUBMatrix(0, 0, RotX, tempterror);
-            MatrixCS.assignSUBMatrix(0, 1, RotY, tempterror);
-            MatrixCS.assignSUBMatrix(0, 2, RotZ, tempterror);
-            tempterror.IsRT = true;
+            MatrixCS.assignSUBMatrix(0, 0, RotX, rotation);
+            MatrixCS.assignSUBMatrix(0, 1, RotY, rotation);
+            MatrixCS.assignSUBMatrix(0, 2, RotZ, rotation);
+            rotation.IsRT = true;
 
-            double[,] root = new double[3, 3];
-            tempterror.getContent(root);
+            double[,] result = new double[3, 3];
+            rotation.getContent(result);
 
-            return root;
+            return result;
         }
         /// <summary>
         /// Columns are dir, Z x dir, and dir x (Z x dir), so the direction of travel becomes the
@@ -325,17 +325,17 @@ namespace WeavePath
             RotY = TranslationVector * RotX;
             RotY = MatrixCS.normlize_vector(RotY);
 
-            MatrixCS tempterror = new MatrixCS(3, 3);
+            MatrixCS rotation = new MatrixCS(3, 3);
 
-            MatrixCS.assignSUBMatrix(0, 0, TranslationVector, tempterror);
-            MatrixCS.assignSUBMatrix(0, 1, RotX, tempterror);
-            MatrixCS.assignSUBMatrix(0, 2, RotY, tempterror);
-            tempterror.IsRT = true;
+            MatrixCS.assignSUBMatrix(0, 0, TranslationVector, rotation);
+            MatrixCS.assignSUBMatrix(0, 1, RotX, rotation);
+            MatrixCS.assignSUBMatrix(0, 2, RotY, rotation);
+            rotation.IsRT = true;
 
-            double[,] root = new double[3, 3];
-            tempterror.getContent(root);
+            double[,] result = new double[3, 3];
+            rotation.getContent(result);
 
-            return root;
+            return result;
         }
         /// <summary>
         /// X = dir x (Z x dir) is the part of the tool Z perpendicular to the travel direction.
@@ -379,16 +379,16 @@ namespace WeavePath
             MatrixCS.assignSUBMatrix(0, 1, RotY, finalHomo);
             MatrixCS.assignSUBMatrix(0, 2, RotX, finalHomo);
 
-            MatrixCS tempterror = new MatrixCS(3, 3);
-            MatrixCS.assignSUBMatrix(0, 0, TranslationVector, tempterror);
-            MatrixCS.assignSUBMatrix(0, 1, RotY, tempterror);
-            MatrixCS.assignSUBMatrix(0, 2, RotX, tempterror);
-            tempterror.IsRT = true;
+            MatrixCS rotation = new MatrixCS(3, 3);
+            MatrixCS.assignSUBMatrix(0, 0, TranslationVector, rotation);
+            MatrixCS.assignSUBMatrix(0, 1, RotY, rotation);
+            MatrixCS.assignSUBMatrix(0, 2, RotX, rotation);
+            rotation.IsRT = true;
 
-            double[,] root = new double[3, 3];
-            tempterror.getContent(root);
+            double[,] result = new double[3, 3];
+            rotation.getContent(result);
 
-            return root;
+            return result;
         }
         /// <summary>
         /// Column 0 of B is the unit direction from p1 to p2. It is built from the azimuth atan2(z,

@@ -486,8 +486,8 @@ namespace WeavePath
             MatrixCS b = new MatrixCS(3, 1);
             MatrixCS c = new MatrixCS(3, 1);
             a = q1 - q0;
-            double temp_a = MatrixCS.Norm(a, 2); //temp_a length
-            a = (1 / temp_a) * a;
+            double len_a = MatrixCS.Norm(a, 2); //len_a length
+            a = (1 / len_a) * a;
 
             b = q2 - q0;
             double dot, len_b;
@@ -498,8 +498,8 @@ namespace WeavePath
             b = (1 / len_b) * b;
 
             c = ( a * b );
-            double temp_c = MatrixCS.Norm(c, 2);
-            c = (1 / temp_c) * c;
+            double len_c = MatrixCS.Norm(c, 2);
+            c = (1 / len_c) * c;
 
             MatrixCS g = new MatrixCS(3, 3);
             MatrixCS.assignSUBMatrix(0, 0, a, g);
@@ -706,8 +706,8 @@ namespace WeavePath
             }
             
 
-            double[,] q_2 = new double[2, 2];
-            q_2 = GetIntersectionPoints(a1, b1, r1, a2, b2, r2);
+            double[,] crossPoints = new double[2, 2];
+            crossPoints = GetIntersectionPoints(a1, b1, r1, a2, b2, r2);
 
             int c1 = 0, c2 = 0, c3 = 0;
             double gap_2 = 0.5;
@@ -715,7 +715,7 @@ namespace WeavePath
             {
                 // A sample counts as reaching the intersection when both x and y are within 0.5 of
                 // the second intersection point. The first match ends the search.
-                if (Math.Abs(A1x_vec2[i] - q_2[1, 0]) < gap_2 && Math.Abs(A1_[i] - q_2[1, 1]) < gap_2)
+                if (Math.Abs(A1x_vec2[i] - crossPoints[1, 0]) < gap_2 && Math.Abs(A1_[i] - crossPoints[1, 1]) < gap_2)
                 {
                     c3 = c2;
                     break;
@@ -725,7 +725,7 @@ namespace WeavePath
             int b = 0;
             for (int i = 0; i < A2x_vec2.Length; i++)
             {
-                if (Math.Abs(A2x_vec2[i] - q_2[1, 0]) < gap_2 && Math.Abs(A2_[i] - q_2[1, 1]) < gap_2)
+                if (Math.Abs(A2x_vec2[i] - crossPoints[1, 0]) < gap_2 && Math.Abs(A2_[i] - crossPoints[1, 1]) < gap_2)
                 {
                     c1 = b;
                     break;

@@ -498,7 +498,7 @@ namespace WeavePath
             double[] co;
             double cosseta;
             double coscita;
-            double cos1, cos11;
+            double angle12, angle23;
             double totalAngle;
             mid1 = new double[3];
             mid2 = new double[3];
@@ -530,8 +530,8 @@ namespace WeavePath
             }
             cosseta = vecDot(ao, bo) / (Math.Sqrt(Math.Pow(ao[0], 2) + Math.Pow(ao[1], 2) + Math.Pow(ao[2], 2)) * Math.Sqrt(Math.Pow(bo[0], 2) + Math.Pow(bo[1], 2) + Math.Pow(bo[2], 2)));
             coscita = vecDot(bo, co) / (Math.Sqrt(Math.Pow(bo[0], 2) + Math.Pow(bo[1], 2) + Math.Pow(bo[2], 2)) * Math.Sqrt(Math.Pow(co[0], 2) + Math.Pow(co[1], 2) + Math.Pow(co[2], 2)));
-            cos1 = Math.Acos(cosseta);
-            cos11 = Math.Acos(coscita);
+            angle12 = Math.Acos(cosseta);
+            angle23 = Math.Acos(coscita);
 
 
             // The total comes from GetTotalDegree, so a reflex arc is handled there and the ratio
@@ -539,7 +539,7 @@ namespace WeavePath
             totalAngle = GetTotalDegree(p1, p2, p3);
             //前一段姿态占总方位角的比值
 
-            return cos1 / totalAngle;
+            return angle12 / totalAngle;
         }
 
         /// <summary>
@@ -851,7 +851,7 @@ namespace WeavePath
             double cosseta;
             double coscita;
             double cosao;
-            double cos1, cos11;
+            double angle12, angle23;
             double totalAngle;
             mid1 = new double[3];
             mid2 = new double[3];
@@ -884,12 +884,12 @@ namespace WeavePath
             cosseta = vecDot(ao, bo) / (Math.Sqrt(Math.Pow(ao[0], 2) + Math.Pow(ao[1], 2) + Math.Pow(ao[2], 2)) * Math.Sqrt(Math.Pow(bo[0], 2) + Math.Pow(bo[1], 2) + Math.Pow(bo[2], 2)));
             coscita = vecDot(bo, co) / (Math.Sqrt(Math.Pow(bo[0], 2) + Math.Pow(bo[1], 2) + Math.Pow(bo[2], 2)) * Math.Sqrt(Math.Pow(co[0], 2) + Math.Pow(co[1], 2) + Math.Pow(co[2], 2)));
             cosao = vecDot(ao, co) / (Math.Sqrt(Math.Pow(ao[0], 2) + Math.Pow(ao[1], 2) + Math.Pow(ao[2], 2)) * Math.Sqrt(Math.Pow(co[0], 2) + Math.Pow(co[1], 2) + Math.Pow(co[2], 2)));
-            cos1 = Math.Acos(cosseta);
-            cos11 = Math.Acos(coscita);
+            angle12 = Math.Acos(cosseta);
+            angle23 = Math.Acos(coscita);
             totalAngle = Math.Acos(cosao);
 
             //圆弧总角度
-            if (cos1 + cos11 - totalAngle > 0.0001)
+            if (angle12 + angle23 - totalAngle > 0.0001)
             {
                 totalAngle = 2 * Math.PI - totalAngle;
             }

@@ -848,9 +848,7 @@ namespace WeavePath
             double cosA = (b + c - a) / (2 * bb * cc);
             // cosA can leave [-1, 1] by rounding; sinA is then taken as 0 rather than NaN.
             double sinA = Math.Sqrt(Math.Max(0, 1 - Math.Pow(cosA, 2)));
-            double dd = aa / (2 * sinA);
-
-            return dd;
+            return aa / (2 * sinA);
         }
     }
 }

@@ -534,9 +534,9 @@ namespace WeavePath
             angle23 = Math.Acos(coscita);
 
 
-            // The total comes from GetTotalDegree, so a reflex arc is handled there and the ratio
+            // The total comes from GetTotalAngle, so a reflex arc is handled there and the ratio
             // stays at or below 1 for points in order along the arc.
-            totalAngle = GetTotalDegree(p1, p2, p3);
+            totalAngle = GetTotalAngle(p1, p2, p3);
             //前一段姿态占总方位角的比值
 
             return angle12 / totalAngle;
@@ -823,7 +823,7 @@ namespace WeavePath
         /// <summary>
         /// Returns the arc angle p1-&gt;p3 through p2 in radians, within 0..2π.
         /// </summary>
-        public double GetTotalDegree(double[] p1, double[] p2, double[] p3)
+        public double GetTotalAngle(double[] p1, double[] p2, double[] p3)
         {
             double[] bz = new double[] { p2[0] - p1[0], p2[1] - p1[1], p2[2] - p1[2] };//计算两个圆弧间的向量差
             double[] by = new double[] { p3[0] - p2[0], p3[1] - p2[1], p3[2] - p2[2] };

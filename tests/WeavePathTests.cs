@@ -367,7 +367,7 @@ namespace Tests
             // 200 degrees of a radius 10 circle, p2 halfway.
             double a = 100 * Math.PI / 180;
             double[] p1 = { 10, 0, 0 }, p2 = { 10 * Math.Cos(a), 10 * Math.Sin(a), 0 }, p3 = { 10 * Math.Cos(2 * a), 10 * Math.Sin(2 * a), 0 };
-            Assert.Equal(2 * a, api.GetTotalDegree(p1, p2, p3), 6);
+            Assert.Equal(2 * a, api.GetTotalAngle(p1, p2, p3), 6);
             Assert.Equal(0.5, api.GetCircleRatio(p1, p2, p3), 6);
         }
 

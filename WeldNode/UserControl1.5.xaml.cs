@@ -139,23 +139,23 @@ namespace WeldNode
                     // becomes "12.5*2", and DataTable.Compute returns 25. The number is written
                     // with ToString and read back with float.Parse, both using the current
                     // culture.
-                    string t1 = Variables[8].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
-                    var result = new DataTable().Compute(t1, null);
-                    fWeld_VoltageOutput1 = float.Parse(result.ToString());
+                    string voltageExpr = Variables[8].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
+                    var voltageResult = new DataTable().Compute(voltageExpr, null);
+                    fWeld_VoltageOutput1 = float.Parse(voltageResult.ToString());
                     // The current formula comes from Variables[9] and follows the same
                     // text-substitution rule as the voltage formula.
-                    string t2 = Variables[9].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
-                    var result2 = new DataTable().Compute(t2, null);
-                    fWeld_CurrentOutput1 = float.Parse(result2.ToString());
+                    string currentExpr = Variables[9].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
+                    var currentResult = new DataTable().Compute(currentExpr, null);
+                    fWeld_CurrentOutput1 = float.Parse(currentResult.ToString());
 
                     // Each entry is a name/value pair. Both outputs are sent in one
                     // ChangeProjectVariableValue call.
-                    List<string[]> clsting = new List<string[]>();
+                    List<string[]> outputValues = new List<string[]>();
                     string[] voltageOut = { "var_Weld_VoltageOutput1", fWeld_VoltageOutput1.ToString() };
                     string[] currentOut = { "var_Weld_CurrentOutput1", fWeld_CurrentOutput1.ToString() };
-                    clsting.Add(voltageOut);
-                    clsting.Add(currentOut);
-                    TMNodeEditor.VariableProvider.ChangeProjectVariableValue(clsting);
+                    outputValues.Add(voltageOut);
+                    outputValues.Add(currentOut);
+                    TMNodeEditor.VariableProvider.ChangeProjectVariableValue(outputValues);
                 }
                 catch (Exception ex)
                 {
@@ -274,20 +274,20 @@ namespace WeldNode
                     // The voltage formula is Variables[12]; the current formula is Variables[13].
                     // The results go to the same project variables as the gas test, so the last
                     // test run decides their values.
-                    string t1 = Variables[12].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
-                    var result = new DataTable().Compute(t1, null);
-                    fWeld_VoltageOutput1 = float.Parse(result.ToString());
-                    string t2 = Variables[13].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
-                    var result2 = new DataTable().Compute(t2, null);
-                    fWeld_CurrentOutput1 = float.Parse(result2.ToString());
+                    string voltageExpr = Variables[12].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
+                    var voltageResult = new DataTable().Compute(voltageExpr, null);
+                    fWeld_VoltageOutput1 = float.Parse(voltageResult.ToString());
+                    string currentExpr = Variables[13].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
+                    var currentResult = new DataTable().Compute(currentExpr, null);
+                    fWeld_CurrentOutput1 = float.Parse(currentResult.ToString());
 
 
-                    List<string[]> clsting = new List<string[]>();
+                    List<string[]> outputValues = new List<string[]>();
                     string[] voltageOut = { "var_Weld_VoltageOutput1", fWeld_VoltageOutput1.ToString() };
                     string[] currentOut = { "var_Weld_CurrentOutput1", fWeld_CurrentOutput1.ToString() };
-                    clsting.Add(voltageOut);
-                    clsting.Add(currentOut);
-                    TMNodeEditor.VariableProvider.ChangeProjectVariableValue(clsting);
+                    outputValues.Add(voltageOut);
+                    outputValues.Add(currentOut);
+                    TMNodeEditor.VariableProvider.ChangeProjectVariableValue(outputValues);
                 }
                 catch (Exception ex)
                 {
@@ -399,19 +399,19 @@ namespace WeldNode
                     }
                     // The formulas are taken from indices 38 and 39 and write the same two output
                     // variables as the other tests.
-                    string t1 = Variables[38].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
-                    var result = new DataTable().Compute(t1, null);
-                    fWeld_VoltageOutput1 = float.Parse(result.ToString());
-                    string t2 = Variables[39].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
-                    var result2 = new DataTable().Compute(t2, null);
-                    fWeld_CurrentOutput1 = float.Parse(result2.ToString());
+                    string voltageExpr = Variables[38].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
+                    var voltageResult = new DataTable().Compute(voltageExpr, null);
+                    fWeld_VoltageOutput1 = float.Parse(voltageResult.ToString());
+                    string currentExpr = Variables[39].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
+                    var currentResult = new DataTable().Compute(currentExpr, null);
+                    fWeld_CurrentOutput1 = float.Parse(currentResult.ToString());
                     
-                    List<string[]> clsting = new List<string[]>();
+                    List<string[]> outputValues = new List<string[]>();
                     string[] voltageOut = { "var_Weld_VoltageOutput1", fWeld_VoltageOutput1.ToString() };
                     string[] currentOut = { "var_Weld_CurrentOutput1", fWeld_CurrentOutput1.ToString() };
-                    clsting.Add(voltageOut);
-                    clsting.Add(currentOut);
-                    TMNodeEditor.VariableProvider.ChangeProjectVariableValue(clsting);
+                    outputValues.Add(voltageOut);
+                    outputValues.Add(currentOut);
+                    TMNodeEditor.VariableProvider.ChangeProjectVariableValue(outputValues);
                 }
                 catch (Exception ex)
                 {

@@ -102,12 +102,12 @@ namespace WeldNode
                 
                 // Only the success flag is kept. The failure message from HslCommunication is not
                 // shown to the user.
-                bool bconnectRobot = modbus.ConnectServer().IsSuccess;
+                bool connected = modbus.ConnectServer().IsSuccess;
                 // Pauses 30 ms after connecting, before the first write.
                 Thread.Sleep(30);
 
               
-                if (bconnectRobot)
+                if (connected)
                 {
                     #region Weld ON
 
@@ -285,11 +285,11 @@ namespace WeldNode
                 // A new client is built from the TB_Modbus text for this press only.
                 modbus = new ModbusTcpNet(TB_Modbus.Text);
                 
-                bool bconnectRobot = modbus.ConnectServer().IsSuccess;
+                bool connected = modbus.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
 
               
-                if (bconnectRobot)
+                if (connected)
                 {
                     #region Weld ON
                     // "-1" marks an unmapped slot. Any other Var_Name must be a numeric index into
@@ -450,11 +450,11 @@ namespace WeldNode
                 // A per-press client is built from the TB_Modbus address text.
                 modbus = new ModbusTcpNet(TB_Modbus.Text);
                 
-                bool bconnectRobot = modbus.ConnectServer().IsSuccess;
+                bool connected = modbus.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
 
               
-                if (bconnectRobot)
+                if (connected)
                 {
                     #region Weld ON
                     // An unmapped slot ("-1") is skipped. Otherwise Var_Name selects the
@@ -612,11 +612,11 @@ namespace WeldNode
                 // A new Modbus client per press, addressed by the TB_Modbus text.
                 modbus = new ModbusTcpNet(TB_Modbus.Text);
                 
-                bool bconnectRobot = modbus.ConnectServer().IsSuccess;
+                bool connected = modbus.ConnectServer().IsSuccess;
                 Thread.Sleep(30);
 
               
-                if (bconnectRobot)
+                if (connected)
                 {
                     #region Weld ON
                     // Slot 10 is sent first. Each later slot is written only if every earlier one

@@ -166,14 +166,14 @@ namespace WeldNode
             {
                 // All six fields are parsed before any point moves, so a parse error leaves every
                 // point unchanged.
-                float[] temp_offset = { float.Parse(OffsetT_X.Text), float.Parse(OffsetT_Y.Text), float.Parse(OffsetT_Z.Text),
+                float[] offset = { float.Parse(OffsetT_X.Text), float.Parse(OffsetT_Y.Text), float.Parse(OffsetT_Z.Text),
                     float.Parse(OffsetT_RX.Text), float.Parse(OffsetT_RY.Text), float.Parse(OffsetT_RZ.Text) };
                 foreach (int i in selectedIndex)
                 {
 
                     // Each entered value is added to the current coordinate, so the offset is
                     // relative rather than absolute.
-                    for (int j = 0; j < 6; j++) { weldpointCollection[i].Coord[j] += temp_offset[j]; }
+                    for (int j = 0; j < 6; j++) { weldpointCollection[i].Coord[j] += offset[j]; }
 
                 }
                 
@@ -206,12 +206,12 @@ namespace WeldNode
                 double[] CP1r = Array.ConvertAll(CP1, x => (double)x);
                 double[] CP2r = Array.ConvertAll(CP2, x => (double)x);
                 double[] CP3r = Array.ConvertAll(CP3, x => (double)x);
-                double[] tcp1 = GetCircleCenter(CP1r, CP2r, CP3r);
-                float[] tcp = Array.ConvertAll(tcp1, x => (float)x);
+                double[] centerR = GetCircleCenter(CP1r, CP2r, CP3r);
+                float[] center = Array.ConvertAll(centerR, x => (float)x);
 
                 // The current radius is measured from the first point only; the other two points
                 // are assumed to lie at the same distance from the computed center.
-                float DistanceR = GetTwoPointDistance(CP1, tcp);
+                float DistanceR = GetTwoPointDistance(CP1, center);
 
                 // The entered offset is added to the radius, so a negative value shrinks the arc.
                 // Example: radius 50 with offset −10 scales each point's offset from the center by
@@ -223,9 +223,9 @@ namespace WeldNode
                 {
                     // Only the position components are scaled radially about the center;
                     // orientation 3..5 is kept from each original point.
-                    NewPoint[j] = (CP1[j] - tcp[j]) * NewR / DistanceR + tcp[j]; NewPoint[j + 3] = CP1[j + 3];
-                    NewPoint1[j] = (CP2[j] - tcp[j]) * NewR / DistanceR + tcp[j]; NewPoint1[j + 3] = CP2[j + 3];
-                    NewPoint2[j] = (CP3[j] - tcp[j]) * NewR / DistanceR + tcp[j]; NewPoint2[j + 3] = CP3[j + 3];
+                    NewPoint[j] = (CP1[j] - center[j]) * NewR / DistanceR + center[j]; NewPoint[j + 3] = CP1[j + 3];
+                    NewPoint1[j] = (CP2[j] - center[j]) * NewR / DistanceR + center[j]; NewPoint1[j + 3] = CP2[j + 3];
+                    NewPoint2[j] = (CP3[j] - center[j]) * NewR / DistanceR + center[j]; NewPoint2[j + 3] = CP3[j + 3];
                 }
                 // New coordinates are copied in only after all three have been computed, so a
                 // parse or math exception leaves every point unchanged.
@@ -464,8 +464,8 @@ namespace WeldNode
         /// </summary>
         private void Edit_Click(object sender, RoutedEventArgs e)
         {
-            string Name = ((Button)sender).Tag.ToString();
-            int index = Convert.ToInt32(Name);
+            string tag = ((Button)sender).Tag.ToString();
+            int index = Convert.ToInt32(tag);
             // Data_Initial runs before the edit flag is set, because it clears every edit flag.
             Data_Initial(regMLList - 1);
             if (Tab_WD.IsSelected)
@@ -502,8 +502,8 @@ namespace WeldNode
         /// </summary>
         private void Cancel_Click(object sender, RoutedEventArgs e)
         {
-            string Name = ((Button)sender).Tag.ToString();
-            int index = Convert.ToInt32(Name);
+            string tag = ((Button)sender).Tag.ToString();
+            int index = Convert.ToInt32(tag);
             Data_Initial(regMLList - 1);
             if (Tab_WD.IsSelected)
             {
@@ -538,8 +538,8 @@ namespace WeldNode
         private void Confirm_Click(object sender, RoutedEventArgs e)
         {
 
-            string Name = ((Button)sender).Tag.ToString();
-            int index = Convert.ToInt32(Name);
+            string tag = ((Button)sender).Tag.ToString();
+            int index = Convert.ToInt32(tag);
             if (Tab_WD.IsSelected)
             {
                 regWD.Clear();
@@ -862,9 +862,9 @@ namespace WeldNode
             }
             try
             {
-                float[] Coord_temp = new float[6];
-                TMNodeEditor.RobotStatusProvider.GetCurrentPoseByCurrentBase(ref Coord_temp);
-                SetPointPose(Coord_temp);
+                float[] currentPose = new float[6];
+                TMNodeEditor.RobotStatusProvider.GetCurrentPoseByCurrentBase(ref currentPose);
+                SetPointPose(currentPose);
             }
             catch (Exception Except_)
             {
@@ -879,17 +879,17 @@ namespace WeldNode
         /// </summary>
         private void SetPointPose(float[] rawPose)
         {
-            float[] temp_offset = new float[6];
+            float[] offset = new float[6];
             for (int i = curr_Index - 1; i >= 0; i--)
             {
                 if (weldpointCollection[i].Function == 6)
                 {
-                    temp_offset = weldpointCollection[i].Offset;
+                    offset = weldpointCollection[i].Offset;
                     break;
                 }
             }
             float[] NewPoint = new float[6];
-            for (int j = 0; j < 6; j++) { NewPoint[j] = rawPose[j] + temp_offset[j]; }
+            for (int j = 0; j < 6; j++) { NewPoint[j] = rawPose[j] + offset[j]; }
             WeldPoints point = weldpointCollection[curr_Index];
             point.Coord_withoutOffset = rawPose;
             point.Coord = NewPoint;

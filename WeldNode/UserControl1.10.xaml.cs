@@ -497,9 +497,9 @@ namespace WeldNode
         [Serializable]
         public class IO
         {
-            public IO(int name, bool? value, bool visibility)
+            public IO(int num, bool? value, bool visibility)
             {
-                IO_Num = name;
+                IO_Num = num;
                 IO_Value = value;
                 IO_Visibility = visibility;
             }
@@ -517,7 +517,7 @@ namespace WeldNode
         /// </summary>
         public async Task<bool> GetCurrPose2(float[] Point, CancellationToken token)
         {
-            bool bFlag = false;
+            bool arrived = false;
             try
             {
                 if (TMNodeEditor != null)
@@ -543,7 +543,7 @@ namespace WeldNode
                         // condition ends it.
                         if (distance < 1)
                         {
-                            bFlag = true;
+                            arrived = true;
                         }
                         await Task.Delay(100);
 
@@ -558,7 +558,7 @@ namespace WeldNode
 
                         counter += 1;
 
-                    } while (!bFlag && counter <= 300);
+                    } while (!arrived && counter <= 300);
 
                     Pose = null; //Initialize Pose.
                 }
@@ -570,7 +570,7 @@ namespace WeldNode
                 MessageBox.Show("Async Task Error" + ex.Message);
             }
 
-            return bFlag;
+            return arrived;
         }
     }
 }

@@ -561,10 +561,10 @@ namespace WeldNode
         #region Listview Click
         private void ListViewItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            MLLists ListviewItem = (sender as FrameworkElement).DataContext as MLLists;
-            if (ListviewItem != null)
+            MLLists mlList = (sender as FrameworkElement).DataContext as MLLists;
+            if (mlList != null)
             {
-                Display_MLProgram(ListviewItem.ML_Num);
+                Display_MLProgram(mlList.ML_Num);
                 // regML keeps copies of the displayed rows, with the edit flag set to false, as a
                 // snapshot that later edits of MLDisplay can be compared with or reverted to.
                 regML.Clear();
@@ -572,7 +572,7 @@ namespace WeldNode
                 {
                     regML.Add(new ML(MLDisplay[i].ML_Num, MLDisplay[i].ML_OnOff, MLDisplay[i].ML_X, MLDisplay[i].ML_Z, MLDisplay[i].ML_Ry, MLDisplay[i].ML_Rz, MLDisplay[i].ML_PRy, false));
                 }
-                regMLList = ListviewItem.ML_Num;
+                regMLList = mlList.ML_Num;
             }
         }
         #endregion
@@ -597,21 +597,21 @@ namespace WeldNode
                     var window = Window.GetWindow(this);
                     var window_numpad = new Keypad(window);
                     window_numpad.WindowStartupLocation = WindowStartupLocation.Manual;
-                    var pos1 = sender as TextBox;
-                    var p = ((UIElement)pos1).TransformToAncestor(window).Transform(new Point(0, 0));
+                    var textBox = sender as TextBox;
+                    var p = textBox.TransformToAncestor(window).Transform(new Point(0, 0));
                     var posx = p.X;
                     var posy = p.Y;
-                    window_numpad.Left = window.Left + posx + ((FrameworkElement)pos1).ActualWidth * 1.1;
-                    window_numpad.Top = window.Top + posy + ((FrameworkElement)pos1).ActualHeight * 1.55;
+                    window_numpad.Left = window.Left + posx + textBox.ActualWidth * 1.1;
+                    window_numpad.Top = window.Top + posy + textBox.ActualHeight * 1.55;
                     // When less than 313 px is left below the box, the keypad moves above it. When
                     // less than 300 px is left to the right, it shifts 400 px left.
                     if ((SystemParameters.FullPrimaryScreenHeight - window.Top - posy) < 313) //15+281+17
                     {
-                        window_numpad.Top = window.Top + posy + ((FrameworkElement)pos1).ActualHeight * 1.5 - 343;
+                        window_numpad.Top = window.Top + posy + textBox.ActualHeight * 1.5 - 343;
                     }
                     if (SystemParameters.FullPrimaryScreenWidth - window.Left - posx < 300)
                     {
-                        window_numpad.Left = window.Left + posx + ((FrameworkElement)pos1).ActualWidth * 1.1 - 400;
+                        window_numpad.Left = window.Left + posx + textBox.ActualWidth * 1.1 - 400;
                     }
                     window_numpad.ResizeMode = ResizeMode.NoResize;
                     window_numpad.AllowsTransparency = true;
@@ -623,7 +623,7 @@ namespace WeldNode
                     if (result != null)
                     {
                         bnumpad = false;
-                        if (result == true) pos1.Text = window_numpad.Result;
+                        if (result == true) textBox.Text = window_numpad.Result;
                     }
                 }
                 catch (Exception ex)

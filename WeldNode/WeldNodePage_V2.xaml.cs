@@ -65,13 +65,13 @@ namespace WeldNode
                     // target of 20 evaluates to 41. A formula that does not parse throws into the
                     // catch below.
                     string voltage_compute = Variables[46].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
-                    var voltage_temp = new DataTable().Compute(voltage_compute, null);
+                    var voltage_result = new DataTable().Compute(voltage_compute, null);
                     // Compute may return an int, a decimal or a double. Going through ToString and
                     // float.Parse turns any of them into the float output field.
-                    fWeld_VoltageOutput1 = float.Parse(voltage_temp.ToString());
+                    fWeld_VoltageOutput1 = float.Parse(voltage_result.ToString());
                     string current_compute = Variables[47].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
-                    var current_temp = new DataTable().Compute(current_compute, null);
-                    fWeld_CurrentOutput1 = float.Parse(current_temp.ToString());
+                    var current_result = new DataTable().Compute(current_compute, null);
+                    fWeld_CurrentOutput1 = float.Parse(current_result.ToString());
 
                     List<string[]> arg_list = new List<string[]>();
                     string[] arg1 = new string[] { "var_Weld_VoltageOutput1", fWeld_VoltageOutput1.ToString() };
@@ -706,9 +706,9 @@ namespace WeldNode
             int i = 1;
             for (i = 0; i < WeldDevice.Count; i++)
             {
-                int temp = i + 1;
+                int num = i + 1;
                 WeldDevice[i].Clear_All();
-                WeldDevice[i].WD_Title = "WD_" + temp.ToString();
+                WeldDevice[i].WD_Title = "WD_" + num.ToString();
             }
             ICollectionView cv = CollectionViewSource.GetDefaultView(WeldDevice);
             cv.Refresh();
@@ -747,11 +747,11 @@ namespace WeldNode
                         Temp_Value[8] = WeldDevice[temp].WD_MSpeed;
                         Temp_Value[9] = WeldDevice[temp].WD_Blending;
 
-                        string str1 = "g_WD_Parameters_Global_" + i.ToString();
+                        string str_Name = "g_WD_Parameters_Global_" + i.ToString();
                         // The numbers are joined with the current culture's formatting. Under a
                         // decimal-comma culture the fields no longer split cleanly on ",".
-                        string str2 = "{" + String.Join(",", Temp_Value) + "}";
-                        string[] arg = new string[] { str1, str2 };
+                        string str_Value = "{" + String.Join(",", Temp_Value) + "}";
+                        string[] arg = new string[] { str_Name, str_Value };
                         arg_list.Add(arg);
                         if (temp > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[temp].WD_Title + "\"";
                     }
@@ -797,9 +797,9 @@ namespace WeldNode
                         Temp_Value[8] = WeldDevice[temp].WD_MSpeed;
                         Temp_Value[9] = WeldDevice[temp].WD_Blending;
 
-                        string str1 = "var_WD_Parameters_Local_" + i.ToString();
-                        string str2 = "{" + String.Join(",", Temp_Value) + "}";
-                        string[] arg = new string[] { str1, str2 };
+                        string str_Name = "var_WD_Parameters_Local_" + i.ToString();
+                        string str_Value = "{" + String.Join(",", Temp_Value) + "}";
+                        string[] arg = new string[] { str_Name, str_Value };
                         arg_list.Add(arg);
                         if (temp > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[temp].WD_Title + "\"";
                     }
@@ -831,13 +831,13 @@ namespace WeldNode
                     TMNodeEditor.VariableProvider.GetGlobalVariableList(ref Varlist);
                     int i = 0;
 
-                    VariableInfo tempvalue = Varlist.Where(x => x.Name == "g_WD_Name").FirstOrDefault();
-                    if (tempvalue != null)
+                    VariableInfo titleVar = Varlist.Where(x => x.Name == "g_WD_Name").FirstOrDefault();
+                    if (titleVar != null)
                     {
                         // The first and last characters, the braces, are dropped. Then each title
                         // drops its surrounding quotes. Fewer than 30 titles throws
                         // IndexOutOfRange.
-                        var s1 = tempvalue.value.Substring(1, tempvalue.value.Length - 2);
+                        var s1 = titleVar.value.Substring(1, titleVar.value.Length - 2);
                         var data = s1.Split(',');
                         for (int j = 0; j < 30; j++)
                         {
@@ -850,10 +850,10 @@ namespace WeldNode
                     {
                         i = temp + 1;
                         string str_Name = "g_WD_Parameters_Global_" + i.ToString();
-                        VariableInfo tempvalue0 = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
-                        if (tempvalue0 != null)
+                        VariableInfo paramVar = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
+                        if (paramVar != null)
                         {
-                            var s3 = tempvalue0.value.Substring(1, tempvalue0.value.Length - 2);
+                            var s3 = paramVar.value.Substring(1, paramVar.value.Length - 2);
                             // float.Parse uses the current culture. Fields other than the two
                             // times are truncated toward zero by the int casts, so 12.9 becomes
                             // 12.
@@ -895,10 +895,10 @@ namespace WeldNode
                     TMNodeEditor.VariableProvider.GetProjectVariableList(ref Varlist);
                     int i = 0;
                     
-                    VariableInfo tempvalue = Varlist.Where(x => x.Name == "var_WD_Name").FirstOrDefault();
-                    if (tempvalue != null)
+                    VariableInfo titleVar = Varlist.Where(x => x.Name == "var_WD_Name").FirstOrDefault();
+                    if (titleVar != null)
                     {
-                        var s1 = tempvalue.value.Substring(1, tempvalue.value.Length - 2);
+                        var s1 = titleVar.value.Substring(1, titleVar.value.Length - 2);
                         var data = s1.Split(',');
                         for (int j = 0; j < 30; j++)
                         {
@@ -911,10 +911,10 @@ namespace WeldNode
                     {
                         i = temp + 1;
                         string str_Name = "var_WD_Parameters_Local_" + i.ToString();
-                        VariableInfo tempvalue0 = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
-                        if (tempvalue0 != null)
+                        VariableInfo paramVar = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
+                        if (paramVar != null)
                         {
-                            var s3 = tempvalue0.value.Substring(1, tempvalue0.value.Length - 2);
+                            var s3 = paramVar.value.Substring(1, paramVar.value.Length - 2);
                             float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
                             WeldDevice[temp].WD_SVoltage = (int)Temp_Value[0];
                             WeldDevice[temp].WD_SCurrent = (int)Temp_Value[1];
@@ -948,9 +948,9 @@ namespace WeldNode
             int i = 1;
             for (i = 0; i < WeaveProgram.Count; i++)
             {
-                int temp = i + 1;
+                int num = i + 1;
                 WeaveProgram[i].Clear_All();
-                WeaveProgram[i].WP_Title = "WP_" + temp.ToString();
+                WeaveProgram[i].WP_Title = "WP_" + num.ToString();
             }
             ICollectionView cv = CollectionViewSource.GetDefaultView(WeaveProgram);
             cv.Refresh();
@@ -1004,9 +1004,9 @@ namespace WeldNode
                         Temp_Value[2] = WeaveProgram[temp].WP_DMode;
                         Temp_Value[3] = WeaveProgram[temp].WP_WTime;
 
-                        string str1 = str_Param + (temp + 1).ToString();
-                        string str2 = "{" + String.Join(",", Temp_Value) + "}";
-                        arg_list.Add(new string[] { str1, str2 });
+                        string str_Name = str_Param + (temp + 1).ToString();
+                        string str_Value = "{" + String.Join(",", Temp_Value) + "}";
+                        arg_list.Add(new string[] { str_Name, str_Value });
                         if (temp > 0) Save_WP_Title = Save_WP_Title + ",\"" + WeaveProgram[temp].WP_Title + "\"";
                     }
                     Save_WP_Title = Save_WP_Title + "}";
@@ -1035,10 +1035,10 @@ namespace WeldNode
                     if (global) TMNodeEditor.VariableProvider.GetGlobalVariableList(ref Varlist);
                     else TMNodeEditor.VariableProvider.GetProjectVariableList(ref Varlist);
 
-                    VariableInfo tempvalue = Varlist.Where(x => x.Name == str_Title).FirstOrDefault();
-                    if (tempvalue != null)
+                    VariableInfo titleVar = Varlist.Where(x => x.Name == str_Title).FirstOrDefault();
+                    if (titleVar != null)
                     {
-                        var s1 = tempvalue.value.Substring(1, tempvalue.value.Length - 2);
+                        var s1 = titleVar.value.Substring(1, titleVar.value.Length - 2);
                         var data = s1.Split(',');
                         for (int j = 0; j < 30; j++)
                         {
@@ -1049,10 +1049,10 @@ namespace WeldNode
                     for (int temp = 0; temp < 30; temp++)
                     {
                         string str_Name = str_Param + (temp + 1).ToString();
-                        VariableInfo tempvalue0 = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
-                        if (tempvalue0 != null)
+                        VariableInfo paramVar = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
+                        if (paramVar != null)
                         {
-                            var s3 = tempvalue0.value.Substring(1, tempvalue0.value.Length - 2);
+                            var s3 = paramVar.value.Substring(1, paramVar.value.Length - 2);
                             float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
                             WeaveProgram[temp].WP_Width = Temp_Value[0];
                             WeaveProgram[temp].WP_Step = Temp_Value[1];

@@ -445,7 +445,7 @@ namespace WeldNode
                         }
                     }
                 }
-                if (weldpointCollection[i].Function == 5)
+                if (weldpointCollection[i].Function == ToolBox.Transition)
                 {
                     move_count++;
                 }

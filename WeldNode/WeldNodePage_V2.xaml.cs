@@ -727,33 +727,33 @@ namespace WeldNode
                 {
                     List<VariableInfo> Varlist = new List<VariableInfo>();
                     TMNodeEditor.VariableProvider.GetGlobalVariableList(ref Varlist);
-                    double[] Temp_Value = new double[10];
+                    double[] paramValues = new double[10];
                     List<string[]> arg_list = new List<string[]>();
                     int i = 0;
                     // The titles are wrapped in quotes with no escaping. A title that contains a
                     // comma or a quote breaks the split when it is loaded back.
                     string Save_WD_Title = "{\"" + WeldDevice[0].WD_Title + "\"";
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        i = temp + 1;
-                        Temp_Value[0] = WeldDevice[temp].WD_SVoltage;
-                        Temp_Value[1] = WeldDevice[temp].WD_SCurrent;
-                        Temp_Value[2] = WeldDevice[temp].WD_STime;
-                        Temp_Value[3] = WeldDevice[temp].WD_EVoltage;
-                        Temp_Value[4] = WeldDevice[temp].WD_ECurrent;
-                        Temp_Value[5] = WeldDevice[temp].WD_ETime;
-                        Temp_Value[6] = WeldDevice[temp].WD_LWSpeed;
-                        Temp_Value[7] = WeldDevice[temp].WD_RWSpeed;
-                        Temp_Value[8] = WeldDevice[temp].WD_MSpeed;
-                        Temp_Value[9] = WeldDevice[temp].WD_Blending;
+                        i = index + 1;
+                        paramValues[0] = WeldDevice[index].WD_SVoltage;
+                        paramValues[1] = WeldDevice[index].WD_SCurrent;
+                        paramValues[2] = WeldDevice[index].WD_STime;
+                        paramValues[3] = WeldDevice[index].WD_EVoltage;
+                        paramValues[4] = WeldDevice[index].WD_ECurrent;
+                        paramValues[5] = WeldDevice[index].WD_ETime;
+                        paramValues[6] = WeldDevice[index].WD_LWSpeed;
+                        paramValues[7] = WeldDevice[index].WD_RWSpeed;
+                        paramValues[8] = WeldDevice[index].WD_MSpeed;
+                        paramValues[9] = WeldDevice[index].WD_Blending;
 
                         string str_Name = "g_WD_Parameters_Global_" + i.ToString();
                         // The numbers are joined with the current culture's formatting. Under a
                         // decimal-comma culture the fields no longer split cleanly on ",".
-                        string str_Value = "{" + String.Join(",", Temp_Value) + "}";
+                        string str_Value = "{" + String.Join(",", paramValues) + "}";
                         string[] arg = new string[] { str_Name, str_Value };
                         arg_list.Add(arg);
-                        if (temp > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[temp].WD_Title + "\"";
+                        if (index > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[index].WD_Title + "\"";
                     }
                     Save_WD_Title = Save_WD_Title + "}";
                     string[] WD_Title = new string[] { "g_WD_Name", Save_WD_Title };
@@ -779,29 +779,29 @@ namespace WeldNode
                 {
                     List<VariableInfo> Varlist = new List<VariableInfo>();
                     TMNodeEditor.VariableProvider.GetProjectVariableList(ref Varlist);
-                    double[] Temp_Value = new double[10];
+                    double[] paramValues = new double[10];
                     List<string[]> arg_list = new List<string[]>();
                     int i = 0;
                     string Save_WD_Title = "{\"" + WeldDevice[0].WD_Title + "\"";
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        i = temp + 1;
-                        Temp_Value[0] = WeldDevice[temp].WD_SVoltage;
-                        Temp_Value[1] = WeldDevice[temp].WD_SCurrent;
-                        Temp_Value[2] = WeldDevice[temp].WD_STime;
-                        Temp_Value[3] = WeldDevice[temp].WD_EVoltage;
-                        Temp_Value[4] = WeldDevice[temp].WD_ECurrent;
-                        Temp_Value[5] = WeldDevice[temp].WD_ETime;
-                        Temp_Value[6] = WeldDevice[temp].WD_LWSpeed;
-                        Temp_Value[7] = WeldDevice[temp].WD_RWSpeed;
-                        Temp_Value[8] = WeldDevice[temp].WD_MSpeed;
-                        Temp_Value[9] = WeldDevice[temp].WD_Blending;
+                        i = index + 1;
+                        paramValues[0] = WeldDevice[index].WD_SVoltage;
+                        paramValues[1] = WeldDevice[index].WD_SCurrent;
+                        paramValues[2] = WeldDevice[index].WD_STime;
+                        paramValues[3] = WeldDevice[index].WD_EVoltage;
+                        paramValues[4] = WeldDevice[index].WD_ECurrent;
+                        paramValues[5] = WeldDevice[index].WD_ETime;
+                        paramValues[6] = WeldDevice[index].WD_LWSpeed;
+                        paramValues[7] = WeldDevice[index].WD_RWSpeed;
+                        paramValues[8] = WeldDevice[index].WD_MSpeed;
+                        paramValues[9] = WeldDevice[index].WD_Blending;
 
                         string str_Name = "var_WD_Parameters_Local_" + i.ToString();
-                        string str_Value = "{" + String.Join(",", Temp_Value) + "}";
+                        string str_Value = "{" + String.Join(",", paramValues) + "}";
                         string[] arg = new string[] { str_Name, str_Value };
                         arg_list.Add(arg);
-                        if (temp > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[temp].WD_Title + "\"";
+                        if (index > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[index].WD_Title + "\"";
                     }
 
                     Save_WD_Title = Save_WD_Title + "}";
@@ -846,9 +846,9 @@ namespace WeldNode
                         }
                     }
 
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        i = temp + 1;
+                        i = index + 1;
                         string str_Name = "g_WD_Parameters_Global_" + i.ToString();
                         VariableInfo paramVar = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
                         if (paramVar != null)
@@ -857,17 +857,17 @@ namespace WeldNode
                             // float.Parse uses the current culture. Fields other than the two
                             // times are truncated toward zero by the int casts, so 12.9 becomes
                             // 12.
-                            float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
-                            WeldDevice[temp].WD_SVoltage = (int)Temp_Value[0];
-                            WeldDevice[temp].WD_SCurrent = (int)Temp_Value[1];
-                            WeldDevice[temp].WD_STime = Temp_Value[2];
-                            WeldDevice[temp].WD_EVoltage = (int)Temp_Value[3];
-                            WeldDevice[temp].WD_ECurrent = (int)Temp_Value[4];
-                            WeldDevice[temp].WD_ETime = Temp_Value[5];
-                            WeldDevice[temp].WD_LWSpeed = (int)Temp_Value[6];
-                            WeldDevice[temp].WD_RWSpeed = (int)Temp_Value[7];
-                            WeldDevice[temp].WD_MSpeed = (int)Temp_Value[8];
-                            WeldDevice[temp].WD_Blending = (int)Temp_Value[9];
+                            float[] paramValues = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
+                            WeldDevice[index].WD_SVoltage = (int)paramValues[0];
+                            WeldDevice[index].WD_SCurrent = (int)paramValues[1];
+                            WeldDevice[index].WD_STime = paramValues[2];
+                            WeldDevice[index].WD_EVoltage = (int)paramValues[3];
+                            WeldDevice[index].WD_ECurrent = (int)paramValues[4];
+                            WeldDevice[index].WD_ETime = paramValues[5];
+                            WeldDevice[index].WD_LWSpeed = (int)paramValues[6];
+                            WeldDevice[index].WD_RWSpeed = (int)paramValues[7];
+                            WeldDevice[index].WD_MSpeed = (int)paramValues[8];
+                            WeldDevice[index].WD_Blending = (int)paramValues[9];
                         }
 
                     }
@@ -907,25 +907,25 @@ namespace WeldNode
                         }
                     }
 
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        i = temp + 1;
+                        i = index + 1;
                         string str_Name = "var_WD_Parameters_Local_" + i.ToString();
                         VariableInfo paramVar = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
                         if (paramVar != null)
                         {
                             var s3 = paramVar.value.Substring(1, paramVar.value.Length - 2);
-                            float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
-                            WeldDevice[temp].WD_SVoltage = (int)Temp_Value[0];
-                            WeldDevice[temp].WD_SCurrent = (int)Temp_Value[1];
-                            WeldDevice[temp].WD_STime = Temp_Value[2];
-                            WeldDevice[temp].WD_EVoltage = (int)Temp_Value[3];
-                            WeldDevice[temp].WD_ECurrent = (int)Temp_Value[4];
-                            WeldDevice[temp].WD_ETime = Temp_Value[5];
-                            WeldDevice[temp].WD_LWSpeed = (int)Temp_Value[6];
-                            WeldDevice[temp].WD_RWSpeed = (int)Temp_Value[7];
-                            WeldDevice[temp].WD_MSpeed = (int)Temp_Value[8];
-                            WeldDevice[temp].WD_Blending = (int)Temp_Value[9];
+                            float[] paramValues = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
+                            WeldDevice[index].WD_SVoltage = (int)paramValues[0];
+                            WeldDevice[index].WD_SCurrent = (int)paramValues[1];
+                            WeldDevice[index].WD_STime = paramValues[2];
+                            WeldDevice[index].WD_EVoltage = (int)paramValues[3];
+                            WeldDevice[index].WD_ECurrent = (int)paramValues[4];
+                            WeldDevice[index].WD_ETime = paramValues[5];
+                            WeldDevice[index].WD_LWSpeed = (int)paramValues[6];
+                            WeldDevice[index].WD_RWSpeed = (int)paramValues[7];
+                            WeldDevice[index].WD_MSpeed = (int)paramValues[8];
+                            WeldDevice[index].WD_Blending = (int)paramValues[9];
                         }
 
                     }
@@ -992,22 +992,22 @@ namespace WeldNode
             {
                 try
                 {
-                    float[] Temp_Value = new float[4];
+                    float[] paramValues = new float[4];
                     List<string[]> arg_list = new List<string[]>();
                     // As with the WD titles, a title that contains a comma or a quote breaks the
                     // split when it is loaded back.
                     string Save_WP_Title = "{\"" + WeaveProgram[0].WP_Title + "\"";
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        Temp_Value[0] = WeaveProgram[temp].WP_Width;
-                        Temp_Value[1] = WeaveProgram[temp].WP_Step;
-                        Temp_Value[2] = WeaveProgram[temp].WP_DMode;
-                        Temp_Value[3] = WeaveProgram[temp].WP_WTime;
+                        paramValues[0] = WeaveProgram[index].WP_Width;
+                        paramValues[1] = WeaveProgram[index].WP_Step;
+                        paramValues[2] = WeaveProgram[index].WP_DMode;
+                        paramValues[3] = WeaveProgram[index].WP_WTime;
 
-                        string str_Name = str_Param + (temp + 1).ToString();
-                        string str_Value = "{" + String.Join(",", Temp_Value) + "}";
+                        string str_Name = str_Param + (index + 1).ToString();
+                        string str_Value = "{" + String.Join(",", paramValues) + "}";
                         arg_list.Add(new string[] { str_Name, str_Value });
-                        if (temp > 0) Save_WP_Title = Save_WP_Title + ",\"" + WeaveProgram[temp].WP_Title + "\"";
+                        if (index > 0) Save_WP_Title = Save_WP_Title + ",\"" + WeaveProgram[index].WP_Title + "\"";
                     }
                     Save_WP_Title = Save_WP_Title + "}";
                     arg_list.Add(new string[] { str_Title, Save_WP_Title });
@@ -1046,18 +1046,18 @@ namespace WeldNode
                         }
                     }
 
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        string str_Name = str_Param + (temp + 1).ToString();
+                        string str_Name = str_Param + (index + 1).ToString();
                         VariableInfo paramVar = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
                         if (paramVar != null)
                         {
                             var s3 = paramVar.value.Substring(1, paramVar.value.Length - 2);
-                            float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
-                            WeaveProgram[temp].WP_Width = Temp_Value[0];
-                            WeaveProgram[temp].WP_Step = Temp_Value[1];
-                            WeaveProgram[temp].WP_DMode = (int)Temp_Value[2];
-                            WeaveProgram[temp].WP_WTime = Temp_Value[3];
+                            float[] paramValues = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
+                            WeaveProgram[index].WP_Width = paramValues[0];
+                            WeaveProgram[index].WP_Step = paramValues[1];
+                            WeaveProgram[index].WP_DMode = (int)paramValues[2];
+                            WeaveProgram[index].WP_WTime = paramValues[3];
                         }
                     }
                     ICollectionView cv = CollectionViewSource.GetDefaultView(WeaveProgram);

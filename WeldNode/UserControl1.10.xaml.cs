@@ -515,7 +515,7 @@ namespace WeldNode
         /// Returns true when it arrives and false on timeout, cancellation, an exception, or when
         /// no node editor is attached.
         /// </summary>
-        public async Task<bool> GetCurrPose2(float[] Point, CancellationToken token)
+        public async Task<bool> WaitForPose(float[] Point, CancellationToken token)
         {
             bool arrived = false;
             try

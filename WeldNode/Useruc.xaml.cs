@@ -672,7 +672,7 @@ namespace WeldNode
             ML_Group_DataGrid.Columns.Add(new DataGridTextColumn { Header = nameof(MLLists.ML_Num), Binding = new Binding(nameof(MLLists.ML_Num)) });
             ML_Group_DataGrid.Columns.Add(new DataGridTextColumn { Header = nameof(MLLists.ML_Title), Binding = new Binding(nameof(MLLists.ML_Title)) });
             Style groupRowStyle = new Style(typeof(DataGridRow));
-            groupRowStyle.Setters.Add(new EventSetter(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(ListViewItem_PreviewMouseLeftButtonDown)));
+            groupRowStyle.Setters.Add(new EventSetter(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(MLGroupRow_PreviewMouseLeftButtonDown)));
             ML_Group_DataGrid.RowStyle = groupRowStyle;
 
             Grid weavePathGrid = new Grid();

@@ -239,7 +239,7 @@ namespace WeldNode
             }
             int target = Toggle_Reverse.IsChecked == true ? curr_Index : Math.Max(curr_Index - 1, 0);
             if (TMNodeEditor != null) TMNodeEditor.RobotJogProvider.StopJog();
-            // Stops the wait on the old target; GetCurrPose2 then sets mtp_change, so that wait
+            // Stops the wait on the old target; WaitForPose then sets mtp_change, so that wait
             // leaves the toggle alone.
             cts_mtp.Cancel();
             await MoveToWeldPoint(weldpointCollection[target]);
@@ -247,7 +247,7 @@ namespace WeldNode
 
         /// <summary>
         /// Jogs the arm toward the point's pose (Coord, the pose the script moves to) and waits in
-        /// GetCurrPose2 until it is there. Arrival, and the timeout, end move-to-point by
+        /// WaitForPose until it is there. Arrival, and the timeout, end move-to-point by
         /// unchecking MoveToPoint. A wait stopped through cts_mtp (MoveToPoint_Unchecked, or
         /// Reverse turning the move round) comes back with mtp_change set and changes nothing.
         /// </summary>
@@ -263,7 +263,7 @@ namespace WeldNode
             {
                 MessageBox.Show("Move to Point Error: \n" + ex.Message);
             }
-            await GetCurrPose2(point.Coord, cts_mtp.Token);
+            await WaitForPose(point.Coord, cts_mtp.Token);
             if (!mtp_change)
             {
                 MoveToPoint.IsChecked = false;
@@ -559,7 +559,7 @@ namespace WeldNode
         #endregion
 
         #region Listview Click
-        private void ListViewItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void MLGroupRow_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             MLLists mlList = (sender as FrameworkElement).DataContext as MLLists;
             if (mlList != null)

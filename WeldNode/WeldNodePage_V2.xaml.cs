@@ -65,13 +65,13 @@ namespace WeldNode
                     // target of 20 evaluates to 41. A formula that does not parse throws into the
                     // catch below.
                     string voltage_compute = Variables[46].Var_Data.Replace("var_Weld_VoltageTarget1", fWeld_VoltageTarget1.ToString());
-                    var voltage_temp = new DataTable().Compute(voltage_compute, null);
+                    var voltage_result = new DataTable().Compute(voltage_compute, null);
                     // Compute may return an int, a decimal or a double. Going through ToString and
                     // float.Parse turns any of them into the float output field.
-                    fWeld_VoltageOutput1 = float.Parse(voltage_temp.ToString());
+                    fWeld_VoltageOutput1 = float.Parse(voltage_result.ToString());
                     string current_compute = Variables[47].Var_Data.Replace("var_Weld_CurrentTarget1", fWeld_CurrentTarget1.ToString());
-                    var current_temp = new DataTable().Compute(current_compute, null);
-                    fWeld_CurrentOutput1 = float.Parse(current_temp.ToString());
+                    var current_result = new DataTable().Compute(current_compute, null);
+                    fWeld_CurrentOutput1 = float.Parse(current_result.ToString());
 
                     List<string[]> arg_list = new List<string[]>();
                     string[] arg1 = new string[] { "var_Weld_VoltageOutput1", fWeld_VoltageOutput1.ToString() };
@@ -239,7 +239,7 @@ namespace WeldNode
             }
             int target = Toggle_Reverse.IsChecked == true ? curr_Index : Math.Max(curr_Index - 1, 0);
             if (TMNodeEditor != null) TMNodeEditor.RobotJogProvider.StopJog();
-            // Stops the wait on the old target; GetCurrPose2 then sets mtp_change, so that wait
+            // Stops the wait on the old target; WaitForPose then sets mtp_change, so that wait
             // leaves the toggle alone.
             cts_mtp.Cancel();
             await MoveToWeldPoint(weldpointCollection[target]);
@@ -247,7 +247,7 @@ namespace WeldNode
 
         /// <summary>
         /// Jogs the arm toward the point's pose (Coord, the pose the script moves to) and waits in
-        /// GetCurrPose2 until it is there. Arrival, and the timeout, end move-to-point by
+        /// WaitForPose until it is there. Arrival, and the timeout, end move-to-point by
         /// unchecking MoveToPoint. A wait stopped through cts_mtp (MoveToPoint_Unchecked, or
         /// Reverse turning the move round) comes back with mtp_change set and changes nothing.
         /// </summary>
@@ -263,7 +263,7 @@ namespace WeldNode
             {
                 MessageBox.Show("Move to Point Error: \n" + ex.Message);
             }
-            await GetCurrPose2(point.Coord, cts_mtp.Token);
+            await WaitForPose(point.Coord, cts_mtp.Token);
             if (!mtp_change)
             {
                 MoveToPoint.IsChecked = false;
@@ -445,7 +445,7 @@ namespace WeldNode
                         }
                     }
                 }
-                if (weldpointCollection[i].Function == 5)
+                if (weldpointCollection[i].Function == ToolBox.Transition)
                 {
                     move_count++;
                 }
@@ -559,12 +559,12 @@ namespace WeldNode
         #endregion
 
         #region Listview Click
-        private void ListViewItem_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void MLGroupRow_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            MLLists ListviewItem = (sender as FrameworkElement).DataContext as MLLists;
-            if (ListviewItem != null)
+            MLLists mlList = (sender as FrameworkElement).DataContext as MLLists;
+            if (mlList != null)
             {
-                Display_MLProgram(ListviewItem.ML_Num);
+                Display_MLProgram(mlList.ML_Num);
                 // regML keeps copies of the displayed rows, with the edit flag set to false, as a
                 // snapshot that later edits of MLDisplay can be compared with or reverted to.
                 regML.Clear();
@@ -572,7 +572,7 @@ namespace WeldNode
                 {
                     regML.Add(new ML(MLDisplay[i].ML_Num, MLDisplay[i].ML_OnOff, MLDisplay[i].ML_X, MLDisplay[i].ML_Z, MLDisplay[i].ML_Ry, MLDisplay[i].ML_Rz, MLDisplay[i].ML_PRy, false));
                 }
-                regMLList = ListviewItem.ML_Num;
+                regMLList = mlList.ML_Num;
             }
         }
         #endregion
@@ -597,21 +597,21 @@ namespace WeldNode
                     var window = Window.GetWindow(this);
                     var window_numpad = new Keypad(window);
                     window_numpad.WindowStartupLocation = WindowStartupLocation.Manual;
-                    var pos1 = sender as TextBox;
-                    var p = ((UIElement)pos1).TransformToAncestor(window).Transform(new Point(0, 0));
+                    var textBox = sender as TextBox;
+                    var p = textBox.TransformToAncestor(window).Transform(new Point(0, 0));
                     var posx = p.X;
                     var posy = p.Y;
-                    window_numpad.Left = window.Left + posx + ((FrameworkElement)pos1).ActualWidth * 1.1;
-                    window_numpad.Top = window.Top + posy + ((FrameworkElement)pos1).ActualHeight * 1.55;
+                    window_numpad.Left = window.Left + posx + textBox.ActualWidth * 1.1;
+                    window_numpad.Top = window.Top + posy + textBox.ActualHeight * 1.55;
                     // When less than 313 px is left below the box, the keypad moves above it. When
                     // less than 300 px is left to the right, it shifts 400 px left.
                     if ((SystemParameters.FullPrimaryScreenHeight - window.Top - posy) < 313) //15+281+17
                     {
-                        window_numpad.Top = window.Top + posy + ((FrameworkElement)pos1).ActualHeight * 1.5 - 343;
+                        window_numpad.Top = window.Top + posy + textBox.ActualHeight * 1.5 - 343;
                     }
                     if (SystemParameters.FullPrimaryScreenWidth - window.Left - posx < 300)
                     {
-                        window_numpad.Left = window.Left + posx + ((FrameworkElement)pos1).ActualWidth * 1.1 - 400;
+                        window_numpad.Left = window.Left + posx + textBox.ActualWidth * 1.1 - 400;
                     }
                     window_numpad.ResizeMode = ResizeMode.NoResize;
                     window_numpad.AllowsTransparency = true;
@@ -623,7 +623,7 @@ namespace WeldNode
                     if (result != null)
                     {
                         bnumpad = false;
-                        if (result == true) pos1.Text = window_numpad.Result;
+                        if (result == true) textBox.Text = window_numpad.Result;
                     }
                 }
                 catch (Exception ex)
@@ -706,9 +706,9 @@ namespace WeldNode
             int i = 1;
             for (i = 0; i < WeldDevice.Count; i++)
             {
-                int temp = i + 1;
+                int num = i + 1;
                 WeldDevice[i].Clear_All();
-                WeldDevice[i].WD_Title = "WD_" + temp.ToString();
+                WeldDevice[i].WD_Title = "WD_" + num.ToString();
             }
             ICollectionView cv = CollectionViewSource.GetDefaultView(WeldDevice);
             cv.Refresh();
@@ -727,33 +727,33 @@ namespace WeldNode
                 {
                     List<VariableInfo> Varlist = new List<VariableInfo>();
                     TMNodeEditor.VariableProvider.GetGlobalVariableList(ref Varlist);
-                    double[] Temp_Value = new double[10];
+                    double[] paramValues = new double[10];
                     List<string[]> arg_list = new List<string[]>();
                     int i = 0;
                     // The titles are wrapped in quotes with no escaping. A title that contains a
                     // comma or a quote breaks the split when it is loaded back.
                     string Save_WD_Title = "{\"" + WeldDevice[0].WD_Title + "\"";
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        i = temp + 1;
-                        Temp_Value[0] = WeldDevice[temp].WD_SVoltage;
-                        Temp_Value[1] = WeldDevice[temp].WD_SCurrent;
-                        Temp_Value[2] = WeldDevice[temp].WD_STime;
-                        Temp_Value[3] = WeldDevice[temp].WD_EVoltage;
-                        Temp_Value[4] = WeldDevice[temp].WD_ECurrent;
-                        Temp_Value[5] = WeldDevice[temp].WD_ETime;
-                        Temp_Value[6] = WeldDevice[temp].WD_LWSpeed;
-                        Temp_Value[7] = WeldDevice[temp].WD_RWSpeed;
-                        Temp_Value[8] = WeldDevice[temp].WD_MSpeed;
-                        Temp_Value[9] = WeldDevice[temp].WD_Blending;
+                        i = index + 1;
+                        paramValues[0] = WeldDevice[index].WD_SVoltage;
+                        paramValues[1] = WeldDevice[index].WD_SCurrent;
+                        paramValues[2] = WeldDevice[index].WD_STime;
+                        paramValues[3] = WeldDevice[index].WD_EVoltage;
+                        paramValues[4] = WeldDevice[index].WD_ECurrent;
+                        paramValues[5] = WeldDevice[index].WD_ETime;
+                        paramValues[6] = WeldDevice[index].WD_LWSpeed;
+                        paramValues[7] = WeldDevice[index].WD_RWSpeed;
+                        paramValues[8] = WeldDevice[index].WD_MSpeed;
+                        paramValues[9] = WeldDevice[index].WD_Blending;
 
-                        string str1 = "g_WD_Parameters_Global_" + i.ToString();
+                        string str_Name = "g_WD_Parameters_Global_" + i.ToString();
                         // The numbers are joined with the current culture's formatting. Under a
                         // decimal-comma culture the fields no longer split cleanly on ",".
-                        string str2 = "{" + String.Join(",", Temp_Value) + "}";
-                        string[] arg = new string[] { str1, str2 };
+                        string str_Value = "{" + String.Join(",", paramValues) + "}";
+                        string[] arg = new string[] { str_Name, str_Value };
                         arg_list.Add(arg);
-                        if (temp > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[temp].WD_Title + "\"";
+                        if (index > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[index].WD_Title + "\"";
                     }
                     Save_WD_Title = Save_WD_Title + "}";
                     string[] WD_Title = new string[] { "g_WD_Name", Save_WD_Title };
@@ -779,29 +779,29 @@ namespace WeldNode
                 {
                     List<VariableInfo> Varlist = new List<VariableInfo>();
                     TMNodeEditor.VariableProvider.GetProjectVariableList(ref Varlist);
-                    double[] Temp_Value = new double[10];
+                    double[] paramValues = new double[10];
                     List<string[]> arg_list = new List<string[]>();
                     int i = 0;
                     string Save_WD_Title = "{\"" + WeldDevice[0].WD_Title + "\"";
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        i = temp + 1;
-                        Temp_Value[0] = WeldDevice[temp].WD_SVoltage;
-                        Temp_Value[1] = WeldDevice[temp].WD_SCurrent;
-                        Temp_Value[2] = WeldDevice[temp].WD_STime;
-                        Temp_Value[3] = WeldDevice[temp].WD_EVoltage;
-                        Temp_Value[4] = WeldDevice[temp].WD_ECurrent;
-                        Temp_Value[5] = WeldDevice[temp].WD_ETime;
-                        Temp_Value[6] = WeldDevice[temp].WD_LWSpeed;
-                        Temp_Value[7] = WeldDevice[temp].WD_RWSpeed;
-                        Temp_Value[8] = WeldDevice[temp].WD_MSpeed;
-                        Temp_Value[9] = WeldDevice[temp].WD_Blending;
+                        i = index + 1;
+                        paramValues[0] = WeldDevice[index].WD_SVoltage;
+                        paramValues[1] = WeldDevice[index].WD_SCurrent;
+                        paramValues[2] = WeldDevice[index].WD_STime;
+                        paramValues[3] = WeldDevice[index].WD_EVoltage;
+                        paramValues[4] = WeldDevice[index].WD_ECurrent;
+                        paramValues[5] = WeldDevice[index].WD_ETime;
+                        paramValues[6] = WeldDevice[index].WD_LWSpeed;
+                        paramValues[7] = WeldDevice[index].WD_RWSpeed;
+                        paramValues[8] = WeldDevice[index].WD_MSpeed;
+                        paramValues[9] = WeldDevice[index].WD_Blending;
 
-                        string str1 = "var_WD_Parameters_Local_" + i.ToString();
-                        string str2 = "{" + String.Join(",", Temp_Value) + "}";
-                        string[] arg = new string[] { str1, str2 };
+                        string str_Name = "var_WD_Parameters_Local_" + i.ToString();
+                        string str_Value = "{" + String.Join(",", paramValues) + "}";
+                        string[] arg = new string[] { str_Name, str_Value };
                         arg_list.Add(arg);
-                        if (temp > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[temp].WD_Title + "\"";
+                        if (index > 0) Save_WD_Title = Save_WD_Title + ",\"" + WeldDevice[index].WD_Title + "\"";
                     }
 
                     Save_WD_Title = Save_WD_Title + "}";
@@ -831,13 +831,13 @@ namespace WeldNode
                     TMNodeEditor.VariableProvider.GetGlobalVariableList(ref Varlist);
                     int i = 0;
 
-                    VariableInfo tempvalue = Varlist.Where(x => x.Name == "g_WD_Name").FirstOrDefault();
-                    if (tempvalue != null)
+                    VariableInfo titleVar = Varlist.Where(x => x.Name == "g_WD_Name").FirstOrDefault();
+                    if (titleVar != null)
                     {
                         // The first and last characters, the braces, are dropped. Then each title
                         // drops its surrounding quotes. Fewer than 30 titles throws
                         // IndexOutOfRange.
-                        var s1 = tempvalue.value.Substring(1, tempvalue.value.Length - 2);
+                        var s1 = titleVar.value.Substring(1, titleVar.value.Length - 2);
                         var data = s1.Split(',');
                         for (int j = 0; j < 30; j++)
                         {
@@ -846,28 +846,28 @@ namespace WeldNode
                         }
                     }
 
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        i = temp + 1;
+                        i = index + 1;
                         string str_Name = "g_WD_Parameters_Global_" + i.ToString();
-                        VariableInfo tempvalue0 = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
-                        if (tempvalue0 != null)
+                        VariableInfo paramVar = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
+                        if (paramVar != null)
                         {
-                            var s3 = tempvalue0.value.Substring(1, tempvalue0.value.Length - 2);
+                            var s3 = paramVar.value.Substring(1, paramVar.value.Length - 2);
                             // float.Parse uses the current culture. Fields other than the two
                             // times are truncated toward zero by the int casts, so 12.9 becomes
                             // 12.
-                            float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
-                            WeldDevice[temp].WD_SVoltage = (int)Temp_Value[0];
-                            WeldDevice[temp].WD_SCurrent = (int)Temp_Value[1];
-                            WeldDevice[temp].WD_STime = Temp_Value[2];
-                            WeldDevice[temp].WD_EVoltage = (int)Temp_Value[3];
-                            WeldDevice[temp].WD_ECurrent = (int)Temp_Value[4];
-                            WeldDevice[temp].WD_ETime = Temp_Value[5];
-                            WeldDevice[temp].WD_LWSpeed = (int)Temp_Value[6];
-                            WeldDevice[temp].WD_RWSpeed = (int)Temp_Value[7];
-                            WeldDevice[temp].WD_MSpeed = (int)Temp_Value[8];
-                            WeldDevice[temp].WD_Blending = (int)Temp_Value[9];
+                            float[] paramValues = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
+                            WeldDevice[index].WD_SVoltage = (int)paramValues[0];
+                            WeldDevice[index].WD_SCurrent = (int)paramValues[1];
+                            WeldDevice[index].WD_STime = paramValues[2];
+                            WeldDevice[index].WD_EVoltage = (int)paramValues[3];
+                            WeldDevice[index].WD_ECurrent = (int)paramValues[4];
+                            WeldDevice[index].WD_ETime = paramValues[5];
+                            WeldDevice[index].WD_LWSpeed = (int)paramValues[6];
+                            WeldDevice[index].WD_RWSpeed = (int)paramValues[7];
+                            WeldDevice[index].WD_MSpeed = (int)paramValues[8];
+                            WeldDevice[index].WD_Blending = (int)paramValues[9];
                         }
 
                     }
@@ -895,10 +895,10 @@ namespace WeldNode
                     TMNodeEditor.VariableProvider.GetProjectVariableList(ref Varlist);
                     int i = 0;
                     
-                    VariableInfo tempvalue = Varlist.Where(x => x.Name == "var_WD_Name").FirstOrDefault();
-                    if (tempvalue != null)
+                    VariableInfo titleVar = Varlist.Where(x => x.Name == "var_WD_Name").FirstOrDefault();
+                    if (titleVar != null)
                     {
-                        var s1 = tempvalue.value.Substring(1, tempvalue.value.Length - 2);
+                        var s1 = titleVar.value.Substring(1, titleVar.value.Length - 2);
                         var data = s1.Split(',');
                         for (int j = 0; j < 30; j++)
                         {
@@ -907,25 +907,25 @@ namespace WeldNode
                         }
                     }
 
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        i = temp + 1;
+                        i = index + 1;
                         string str_Name = "var_WD_Parameters_Local_" + i.ToString();
-                        VariableInfo tempvalue0 = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
-                        if (tempvalue0 != null)
+                        VariableInfo paramVar = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
+                        if (paramVar != null)
                         {
-                            var s3 = tempvalue0.value.Substring(1, tempvalue0.value.Length - 2);
-                            float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
-                            WeldDevice[temp].WD_SVoltage = (int)Temp_Value[0];
-                            WeldDevice[temp].WD_SCurrent = (int)Temp_Value[1];
-                            WeldDevice[temp].WD_STime = Temp_Value[2];
-                            WeldDevice[temp].WD_EVoltage = (int)Temp_Value[3];
-                            WeldDevice[temp].WD_ECurrent = (int)Temp_Value[4];
-                            WeldDevice[temp].WD_ETime = Temp_Value[5];
-                            WeldDevice[temp].WD_LWSpeed = (int)Temp_Value[6];
-                            WeldDevice[temp].WD_RWSpeed = (int)Temp_Value[7];
-                            WeldDevice[temp].WD_MSpeed = (int)Temp_Value[8];
-                            WeldDevice[temp].WD_Blending = (int)Temp_Value[9];
+                            var s3 = paramVar.value.Substring(1, paramVar.value.Length - 2);
+                            float[] paramValues = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
+                            WeldDevice[index].WD_SVoltage = (int)paramValues[0];
+                            WeldDevice[index].WD_SCurrent = (int)paramValues[1];
+                            WeldDevice[index].WD_STime = paramValues[2];
+                            WeldDevice[index].WD_EVoltage = (int)paramValues[3];
+                            WeldDevice[index].WD_ECurrent = (int)paramValues[4];
+                            WeldDevice[index].WD_ETime = paramValues[5];
+                            WeldDevice[index].WD_LWSpeed = (int)paramValues[6];
+                            WeldDevice[index].WD_RWSpeed = (int)paramValues[7];
+                            WeldDevice[index].WD_MSpeed = (int)paramValues[8];
+                            WeldDevice[index].WD_Blending = (int)paramValues[9];
                         }
 
                     }
@@ -948,9 +948,9 @@ namespace WeldNode
             int i = 1;
             for (i = 0; i < WeaveProgram.Count; i++)
             {
-                int temp = i + 1;
+                int num = i + 1;
                 WeaveProgram[i].Clear_All();
-                WeaveProgram[i].WP_Title = "WP_" + temp.ToString();
+                WeaveProgram[i].WP_Title = "WP_" + num.ToString();
             }
             ICollectionView cv = CollectionViewSource.GetDefaultView(WeaveProgram);
             cv.Refresh();
@@ -992,22 +992,22 @@ namespace WeldNode
             {
                 try
                 {
-                    float[] Temp_Value = new float[4];
+                    float[] paramValues = new float[4];
                     List<string[]> arg_list = new List<string[]>();
                     // As with the WD titles, a title that contains a comma or a quote breaks the
                     // split when it is loaded back.
                     string Save_WP_Title = "{\"" + WeaveProgram[0].WP_Title + "\"";
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        Temp_Value[0] = WeaveProgram[temp].WP_Width;
-                        Temp_Value[1] = WeaveProgram[temp].WP_Step;
-                        Temp_Value[2] = WeaveProgram[temp].WP_DMode;
-                        Temp_Value[3] = WeaveProgram[temp].WP_WTime;
+                        paramValues[0] = WeaveProgram[index].WP_Width;
+                        paramValues[1] = WeaveProgram[index].WP_Step;
+                        paramValues[2] = WeaveProgram[index].WP_DMode;
+                        paramValues[3] = WeaveProgram[index].WP_WTime;
 
-                        string str1 = str_Param + (temp + 1).ToString();
-                        string str2 = "{" + String.Join(",", Temp_Value) + "}";
-                        arg_list.Add(new string[] { str1, str2 });
-                        if (temp > 0) Save_WP_Title = Save_WP_Title + ",\"" + WeaveProgram[temp].WP_Title + "\"";
+                        string str_Name = str_Param + (index + 1).ToString();
+                        string str_Value = "{" + String.Join(",", paramValues) + "}";
+                        arg_list.Add(new string[] { str_Name, str_Value });
+                        if (index > 0) Save_WP_Title = Save_WP_Title + ",\"" + WeaveProgram[index].WP_Title + "\"";
                     }
                     Save_WP_Title = Save_WP_Title + "}";
                     arg_list.Add(new string[] { str_Title, Save_WP_Title });
@@ -1035,10 +1035,10 @@ namespace WeldNode
                     if (global) TMNodeEditor.VariableProvider.GetGlobalVariableList(ref Varlist);
                     else TMNodeEditor.VariableProvider.GetProjectVariableList(ref Varlist);
 
-                    VariableInfo tempvalue = Varlist.Where(x => x.Name == str_Title).FirstOrDefault();
-                    if (tempvalue != null)
+                    VariableInfo titleVar = Varlist.Where(x => x.Name == str_Title).FirstOrDefault();
+                    if (titleVar != null)
                     {
-                        var s1 = tempvalue.value.Substring(1, tempvalue.value.Length - 2);
+                        var s1 = titleVar.value.Substring(1, titleVar.value.Length - 2);
                         var data = s1.Split(',');
                         for (int j = 0; j < 30; j++)
                         {
@@ -1046,18 +1046,18 @@ namespace WeldNode
                         }
                     }
 
-                    for (int temp = 0; temp < 30; temp++)
+                    for (int index = 0; index < 30; index++)
                     {
-                        string str_Name = str_Param + (temp + 1).ToString();
-                        VariableInfo tempvalue0 = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
-                        if (tempvalue0 != null)
+                        string str_Name = str_Param + (index + 1).ToString();
+                        VariableInfo paramVar = Varlist.Where(x => x.Name == str_Name).FirstOrDefault();
+                        if (paramVar != null)
                         {
-                            var s3 = tempvalue0.value.Substring(1, tempvalue0.value.Length - 2);
-                            float[] Temp_Value = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
-                            WeaveProgram[temp].WP_Width = Temp_Value[0];
-                            WeaveProgram[temp].WP_Step = Temp_Value[1];
-                            WeaveProgram[temp].WP_DMode = (int)Temp_Value[2];
-                            WeaveProgram[temp].WP_WTime = Temp_Value[3];
+                            var s3 = paramVar.value.Substring(1, paramVar.value.Length - 2);
+                            float[] paramValues = Array.ConvertAll<string, float>(s3.Split(','), float.Parse);
+                            WeaveProgram[index].WP_Width = paramValues[0];
+                            WeaveProgram[index].WP_Step = paramValues[1];
+                            WeaveProgram[index].WP_DMode = (int)paramValues[2];
+                            WeaveProgram[index].WP_WTime = paramValues[3];
                         }
                     }
                     ICollectionView cv = CollectionViewSource.GetDefaultView(WeaveProgram);

@@ -34,8 +34,8 @@ namespace WeldNode
         private TMcraftNodeAPI TMNodeEditor;
 
         private List<int> del_Label = new List<int>();                  // Store deleted label number for future use.
-        private int temp_ival = 0;
-        private double temp_dval = 0;
+        private int focusIntValue = 0;
+        private double focusDoubleValue = 0;
         /// <summary>
         /// Holds positions in weldpointCollection, not point labels. It must be cleared whenever
         /// points are unselected or the list is re-indexed.

@@ -645,7 +645,7 @@ namespace WeldNode
             int result = 0;
             if (!int.TryParse(textBox.Text, out result))
             {
-                textBox.Text = temp_ival.ToString();
+                textBox.Text = focusIntValue.ToString();
             }
         }
 
@@ -655,14 +655,14 @@ namespace WeldNode
             double result = 0;
             if (!double.TryParse(textBox.Text, out result))
             {
-                textBox.Text = temp_dval.ToString();
+                textBox.Text = focusDoubleValue.ToString();
                 textBox.GetBindingExpression(TextBox.TextProperty).UpdateSource();
             }
         }
 
         /// <summary>
         /// Saves the last valid value for the LostFocus handlers to restore. A value that parses
-        /// only as a double leaves temp_ival unchanged.
+        /// only as a double leaves focusIntValue unchanged.
         /// </summary>
         private void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
@@ -671,11 +671,11 @@ namespace WeldNode
             int result_i = 0;
             if (double.TryParse(textBox.Text, out result_d))
             {
-                temp_dval = result_d;
+                focusDoubleValue = result_d;
             }
             if (int.TryParse(textBox.Text, out result_i))
             {
-                temp_ival = result_i;
+                focusIntValue = result_i;
             }
         }
 
